@@ -1,0 +1,7 @@
+using UnityEngine;
+/// <summary>
+/// Uses BaseCheckpointManager unchanged; it adds no members of its own.
+/// </summary>
+public class CheckpointManager : BaseCheckpointManager
+{
+}

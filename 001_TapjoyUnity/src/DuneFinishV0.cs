@@ -1,0 +1,26 @@
+using System;
+using UnityEngine;
+
+public class DuneFinishV0 : ActionV0 {
+
+    //====================
+    // PUBLIC METHODS
+    //====================
+
+    public override void Write( System.IO.BinaryWriter writer ) {
+        base.Write( writer );
+    }
+
+
+    public override void Read( System.IO.BinaryReader reader ) {
+        base.Read( reader );
+    }
+
+
+    public override void Dump ()
+    {
+        // Time is formatted as an OLE Automation date; an out-of-range value makes FromOADate
+        // throw.
+        Debug.Log( "Dune Finish , Time = " + DateTime.FromOADate (Time) + " " );
+    }
+}

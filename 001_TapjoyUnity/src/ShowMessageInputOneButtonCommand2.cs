@@ -1,0 +1,6 @@
+/// <summary>
+/// No members here; everything is inherited from Command.
+/// </summary>
+public class ShowMessageInputOneButtonCommand2 : Command
+{
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+using System.Collections;
+
+public class SupplySpawnPoint : MonoBehaviour 
+{
+    public string prefab;
+    private GameObject created;
+    public int destroyAfter = -1;
+    
+	// Use this for initialization
+	void Start() 
+	{
+	
+	}
+	
+	// Update is called once per frame
+	void Update() 
+	{
+	
+	}
+
+    /// <summary>
+    /// Creates the prefab by resource name on every client. With destroyAfter set to -1 it stays
+    /// until something else removes it.
+    /// </summary>
+    public void Spawn() 
+    {
+        created = PhotonNetwork.Instantiate( prefab, transform.position, transform.rotation, 0 );
+        if (destroyAfter != -1)
+        {
+            // Only the latest object is tracked; if Spawn runs again before the delay ends, the
+            // earlier timer destroys the newer object.
+            StartCoroutine(dodestroy(destroyAfter));
+        }
+    }
+
+    IEnumerator dodestroy(int delay)
+    {
+        yield return new WaitForSeconds(delay);
+        PhotonNetwork.Destroy(created);
+    }
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+[AddComponentMenu("FingerGestures/Toolbox/LongPress")]
+public class TBLongPress : TBComponent
+{	
+	public Message message = new Message("OnLongPress");
+
+	public event EventHandler<TBLongPress> OnLongPress;
+
+	/// <summary>
+	/// Sets the finger data before raising, so both the event handlers and the message receiver can
+	/// read it. Always returns true.
+	/// </summary>
+	public bool RaiseLongPress( int fingerIndex, Vector2 fingerPos )
+	{
+		FingerIndex = fingerIndex;
+		FingerPos = fingerPos;
+
+		if( OnLongPress != null )
+			OnLongPress(this);
+
+		Send( message );
+
+		return true;
+	}
+}

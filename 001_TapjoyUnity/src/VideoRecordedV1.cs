@@ -1,0 +1,31 @@
+using System;
+using UnityEngine;
+
+public class VideoRecordedV1 : ActionV0 {
+    
+    //====================
+    // PUBLIC METHODS
+    //====================
+    
+    public override void Write( System.IO.BinaryWriter writer ) {
+        base.Write( writer );
+    }
+    
+    
+    public override void Read( System.IO.BinaryReader reader ) {
+        base.Read( reader );
+    }
+    
+    public override int GetBytesSize()
+    {
+        // No fields beyond the base, so the size is the base size unchanged.
+        var size = base.GetBytesSize();
+        
+        return size;
+    }
+
+    public override void Dump ()
+    {
+        Debug.Log( "VideoRecordedV1 , Time = " + DateTime.FromOADate (Time) + " "  );
+    }
+}
