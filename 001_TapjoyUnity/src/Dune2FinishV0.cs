@@ -74,6 +74,11 @@ public class Dune2FinishV0 : ActionV0 {
     }
 
 
+    public override int GetBytesSize()
+    {
+        return base.GetBytesSize() + 2 + 24 * recordCount;
+    }
+
     public override void Dump ()
     {
         Debug.Log( "Dune 2 Finish , Time = " + DateTime.FromOADate (Time) + " "  );

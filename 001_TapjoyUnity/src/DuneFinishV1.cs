@@ -75,6 +75,11 @@ public class DuneFinishV1 : ActionV0 {
     }
 
 
+    public override int GetBytesSize()
+    {
+        return base.GetBytesSize() + 2 + 24 * recordCount;
+    }
+
     public override void Dump ()
     {
         Debug.Log( "Dune Finish , Time = " + DateTime.FromOADate (Time) + " "  );

@@ -30,6 +30,11 @@ public class LikeUsedV0 : ActionV0 {
         bundle = reader.ReadString();
     }
 
+    public override int GetBytesSize()
+    {
+        return base.GetBytesSize() + GetStringBytesSize( id ) + GetStringBytesSize( bundle );
+    }
+
     public override void Dump ()
     {
         Debug.Log( "Like Used , Time = " + DateTime.FromOADate (Time) + "  id == " + id +  " bundle == " + bundle);

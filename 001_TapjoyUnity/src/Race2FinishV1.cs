@@ -71,6 +71,11 @@ public class Race2FinishV1 : ActionV0 {
         }
     }
 
+    public override int GetBytesSize()
+    {
+        return base.GetBytesSize() + 2 + 24 * recordCount;
+    }
+
     public override void Dump ()
     {
         Debug.Log( "Race 2 Finish , Time = " + DateTime.FromOADate (Time) + " "  );

@@ -72,6 +72,11 @@ public class Race3FinishV0 : ActionV0 {
     }
 
 
+    public override int GetBytesSize()
+    {
+        return base.GetBytesSize() + 2 + 24 * recordCount;
+    }
+
     public override void Dump ()
     {
         Debug.Log( "Race 3 Finish , Time = " + DateTime.FromOADate (Time) + " "  );

@@ -73,6 +73,11 @@ public class RaceFinishV1 : ActionV0 {
     }
 
 
+    public override int GetBytesSize()
+    {
+        return base.GetBytesSize() + 2 + 24 * recordCount;
+    }
+
     public override void Dump ()
     {
         Debug.Log( "Race Finish , Time = " + DateTime.FromOADate (Time) + " " );

@@ -44,7 +44,7 @@ public class VideoAdWatchedV1 : ActionV0 {
 
 	public override int GetBytesSize()
 	{
-		var size = base.GetBytesSize();
+		var size = base.GetBytesSize() + GetStringBytesSize( car ?? string.Empty ) + 1;
 		
 		return size;
 	}

@@ -1,0 +1,29 @@
+using System;
+
+/// <summary>
+/// Server addresses and account state. Every URL is a path on the one server named by the
+/// GAME_SERVER_URL environment variable (a loopback address by default).
+/// </summary>
+public class ConfigFile
+{
+	private static string serverSetting = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+
+	// Callers append a page name directly, so each URL ends with a slash.
+	public static string SERVER_URL = (string.IsNullOrEmpty(serverSetting) ? "http://127.0.0.1:8085/" : serverSetting).TrimEnd('/') + "/";
+	public static string InformationServer = SERVER_URL + "info/";
+	public static string InAppVerificationServer = SERVER_URL + "inapp/";
+	public static string REVIEW_SERVER_URL = SERVER_URL + "DubaiDriftReview/";
+	// Host and port (and any base path) without the scheme: UserInfo posts to
+	// "http://" + REVIEW_DOMAIN + "/DubaiDriftReview/add_report.jsp".
+	public static string REVIEW_DOMAIN = SERVER_URL.Substring(SERVER_URL.IndexOf("://") + 3).TrimEnd('/');
+
+	// Set once the player has signed in.
+	public static string UserId = string.Empty;
+	public static string UserToken = string.Empty;
+
+	public static string defaultFlag = "ae";
+	public static bool underDebugging = false;
+	public static bool IOSUnderReview = false;
+	public static string AdColonyAppId = string.Empty;
+	public static string AdColonyZoneId = string.Empty;
+}

@@ -1,0 +1,50 @@
+using UnityEngine;
+
+/// <summary>
+/// Passes every read and write through to PlayerPrefs.
+/// </summary>
+public class PlayerPrefsWrapper
+{
+	// Starts at 1: StatsView reads the zero value as "no type".
+	public enum DataType
+	{
+		StringType = 1,
+		IntType,
+		FloatType,
+	}
+
+	public static string GetString(string key, string defaultValue = "")
+	{
+		return PlayerPrefs.GetString(key, defaultValue);
+	}
+
+	public static void SetString(string key, string value)
+	{
+		PlayerPrefs.SetString(key, value);
+	}
+
+	public static int GetInt(string key, int defaultValue = 0)
+	{
+		return PlayerPrefs.GetInt(key, defaultValue);
+	}
+
+	public static void SetInt(string key, int value)
+	{
+		PlayerPrefs.SetInt(key, value);
+	}
+
+	public static float GetFloat(string key, float defaultValue = 0f)
+	{
+		return PlayerPrefs.GetFloat(key, defaultValue);
+	}
+
+	public static void SetFloat(string key, float value)
+	{
+		PlayerPrefs.SetFloat(key, value);
+	}
+
+	public static void Save()
+	{
+		PlayerPrefs.Save();
+	}
+}

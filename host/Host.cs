@@ -1,0 +1,107 @@
+// The start: plays the engine's part. It registers the views, creates the boot objects with the
+// game's managers, loads the first scene and runs frames; lines on standard input stand for the
+// player's input.
+using System;
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static class Host
+{
+	public static void Boot()
+	{
+		Levels.Register();
+		var boot = new GameObject("_Boot");
+		boot.AddComponent<NetworkChecker>();
+		Object.DontDestroyOnLoad(boot);
+		Application.LoadLevel(NetworkChecker.sceneToLoad);
+		EngineLoop.Frame();
+	}
+
+	/// <summary>Carries out one line of input; false when the game should end.</summary>
+	public static bool Execute(string line)
+	{
+		string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0) return true;
+		string arg = words.Length > 1 ? words[1] : null, rest = words.Length > 2 ? words[2] : null;
+		switch (words[0])
+		{
+			case "quit":
+				return false;
+			case "wait":
+				EngineLoop.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+				break;
+			case "load":
+				Application.LoadLevel(arg);
+				EngineLoop.Frame();
+				break;
+			case "key":
+				var key = (KeyCode)Enum.Parse(typeof(KeyCode), arg, true);
+				Input.Press(key);
+				EngineLoop.Frame();
+				Input.Release(key);
+				EngineLoop.Frame();
+				break;
+			case "click":
+				var clicked = Target(arg);
+				if (clicked == null) break;
+				clicked.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+				clicked.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+				clicked.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+				EngineLoop.Frame();
+				break;
+			case "type":
+				var typed = Target(arg);
+				var input = typed == null ? null : typed.GetComponent<UIInput>();
+				if (input == null) { Console.WriteLine("no input " + arg); break; }
+				input.text = rest ?? string.Empty;
+				typed.SendMessage("OnSubmit", input.text, SendMessageOptions.DontRequireReceiver);
+				EngineLoop.Frame();
+				break;
+			case "send":
+				var receiver = Target(arg);
+				if (receiver == null || rest == null) break;
+				string[] message = rest.Split(new[] { ' ' }, 2);
+				receiver.SendMessage(message[0], message.Length > 1 ? Argument(message[1]) : null, SendMessageOptions.DontRequireReceiver);
+				EngineLoop.Frame();
+				break;
+			case "labels":
+				foreach (var label in Object.FindObjectsOfType<UILabel>())
+					Console.WriteLine(PathOf(label.transform) + ": " + label.text);
+				break;
+			default:
+				Console.WriteLine("unknown command: " + words[0]);
+				break;
+		}
+		return true;
+	}
+
+	static GameObject Target(string name)
+	{
+		var go = GameObject.Find(name);
+		if (go == null) Console.WriteLine("no object " + name);
+		return go;
+	}
+
+	// An engine message's argument: the collider of a named object, the object itself, else the text.
+	static object Argument(string text)
+	{
+		var go = GameObject.Find(text);
+		if (go == null) return text;
+		return (object)go.GetComponent<Collider>() ?? go;
+	}
+
+	static string PathOf(Transform t)
+	{
+		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+	}
+
+	public static int Main()
+	{
+		Boot();
+		string line;
+		while ((line = Console.ReadLine()) != null && Execute(line)) { }
+		PlayerPrefs.Save();
+		return 0;
+	}
+}

@@ -1,0 +1,273 @@
+// Engine stand-in (UnityEngine): the frame loop on a virtual clock. The host and the tests call
+// EngineLoop.Frame or EngineLoop.Run; nothing sleeps.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time { get; internal set; }
+		public static float deltaTime { get; internal set; }
+		public static float unscaledDeltaTime { get; internal set; }
+		public static float smoothDeltaTime { get { return deltaTime; } }
+		public static float timeScale = 1f;
+		public static float fixedDeltaTime = 0.02f;
+		public static float fixedTime { get { return time; } }
+		public static float realtimeSinceStartup { get; internal set; }
+		public static float unscaledTime { get { return realtimeSinceStartup; } }
+		public static float timeSinceLevelLoad { get { return time - EngineLoop.levelLoadTime; } }
+		public static int frameCount { get; internal set; }
+		public static int captureFramerate;
+	}
+
+	public static class EngineLoop
+	{
+		public const float FrameSeconds = 1f / 30f;
+
+		internal class Invocation { public MonoBehaviour target; public string method; public float due, repeat; }
+
+		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+		internal static readonly List<Invocation> invokes = new List<Invocation>();
+		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+		internal static readonly List<Object> destroyQueue = new List<Object>();
+		internal static readonly List<KeyValuePair<float, Object>> delayedDestroys = new List<KeyValuePair<float, Object>>();
+		internal static readonly List<WWW> requests = new List<WWW>();
+		internal static int buildingAsset;
+		internal static float levelLoadTime;
+		internal static string pendingLevel;
+		internal static AsyncOperation pendingLevelOperation;
+		static bool inFrame;
+
+		static readonly Dictionary<string, Action> levelBuilders = new Dictionary<string, Action>();
+		static readonly Dictionary<string, Func<GameObject>> prefabBuilders = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
+		internal static readonly List<string> levelNames = new List<string>();
+
+		/// <summary>Registers the builder that makes a level's objects when Application.LoadLevel loads it.</summary>
+		public static void RegisterLevel(string name, Action build)
+		{
+			levelBuilders[name] = build;
+			if (!levelNames.Contains(name)) levelNames.Add(name);
+		}
+
+		/// <summary>Registers the builder of the prefab that Resources.Load finds at this path.</summary>
+		public static void RegisterPrefab(string path, Func<GameObject> build) { prefabBuilders[path] = build; }
+
+		internal static GameObject BuildPrefab(string path)
+		{
+			Func<GameObject> build;
+			if (!prefabBuilders.TryGetValue(path, out build)) return null;
+			buildingAsset++;
+			try { return build(); }
+			finally { buildingAsset--; }
+		}
+
+		/// <summary>Runs one frame: Start, FixedUpdate, Update, invokes, coroutines, LateUpdate, end of frame.</summary>
+		public static void Frame()
+		{
+			foreach (var w in requests.ToArray()) w.Wait();
+			requests.Clear();
+			inFrame = true;
+			Time.unscaledDeltaTime = FrameSeconds;
+			Time.deltaTime = FrameSeconds * Time.timeScale;
+			Time.realtimeSinceStartup += FrameSeconds;
+			Time.time += Time.deltaTime;
+			Time.frameCount++;
+			Input.BeginFrame();
+
+			foreach (var mb in Live()) if (!mb.started) { mb.started = true; mb.Call("Start"); }
+			if (Time.timeScale > 0) foreach (var mb in Live()) mb.Call("FixedUpdate");
+			ResumeCoroutines(w => w is WaitForFixedUpdate);
+			foreach (var mb in Live()) if (mb.started) mb.Call("Update");
+			foreach (var inv in invokes.ToArray())
+			{
+				if (inv.due > Time.time || !invokes.Contains(inv)) continue;
+				if (inv.repeat < 0) invokes.Remove(inv); else inv.due += Math.Max(inv.repeat, 0.0001f);
+				if (!inv.target.destroyed && inv.target.gameObject.activeInHierarchy) inv.target.Call(inv.method);
+			}
+			ResumeCoroutines(w => !(w is WaitForFixedUpdate) && !(w is WaitForEndOfFrame));
+			foreach (var mb in Live()) if (mb.started) mb.Call("LateUpdate");
+			ResumeCoroutines(w => w is WaitForEndOfFrame);
+			EndOfFrame();
+			inFrame = false;
+		}
+
+		/// <summary>Runs frames for this many seconds of the virtual clock.</summary>
+		public static void Run(float seconds)
+		{
+			int frames = Math.Max(1, (int)Math.Ceiling(seconds / FrameSeconds - 1e-4));
+			for (int i = 0; i < frames; i++) Frame();
+		}
+
+		static IEnumerable<MonoBehaviour> Live()
+		{
+			foreach (var mb in behaviours.ToArray())
+				if (!mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy) yield return mb;
+		}
+
+		static void EndOfFrame()
+		{
+			foreach (var d in delayedDestroys.ToArray())
+				if (d.Key <= Time.time) { delayedDestroys.Remove(d); destroyQueue.Add(d.Value); }
+			foreach (var o in destroyQueue.ToArray()) o.DestroyNow();
+			destroyQueue.Clear();
+			behaviours.RemoveAll(b => b.destroyed);
+			if (pendingLevel != null) LoadLevelNow();
+		}
+
+		internal static void RequestLevel(string name, AsyncOperation op)
+		{
+			pendingLevel = name;
+			pendingLevelOperation = op;
+			if (!inFrame) LoadLevelNow();
+		}
+
+		static void LoadLevelNow()
+		{
+			string name = pendingLevel;
+			var op = pendingLevelOperation;
+			pendingLevel = null;
+			pendingLevelOperation = null;
+			foreach (var go in GameObject.sceneObjects.ToArray())
+				if (go.transform.parent == null && !go.keepOnLoad) go.DestroyNow();
+			Application.loadedLevelName = name;
+			Application.loadedLevel = levelNames.IndexOf(name);
+			levelLoadTime = Time.time;
+			Action build;
+			if (levelBuilders.TryGetValue(name, out build)) build();
+			else Debug.LogWarning("Level '" + name + "' has no builder: it loads empty.");
+			foreach (var mb in behaviours.ToArray())
+				if (!mb.destroyed && mb.gameObject.activeInHierarchy) mb.Call("OnLevelWasLoaded", Application.loadedLevel);
+			if (op != null) op.finished = true;
+		}
+
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		{
+			var c = new Coroutine { owner = owner, methodName = methodName };
+			if (routine == null) { c.done = true; return c; }
+			c.routines.Push(routine);
+			coroutines.Add(c);
+			Step(c);
+			return c;
+		}
+
+		internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+		{
+			foreach (var c in coroutines.ToArray())
+				if (c.owner == owner && (which == null || which(c))) { c.done = true; coroutines.Remove(c); }
+		}
+
+		static void ResumeCoroutines(Func<object, bool> phase)
+		{
+			foreach (var c in coroutines.ToArray())
+			{
+				if (c.done || !phase(c.waitingOn) || !Ready(c.waitingOn)) continue;
+				if (c.lastFrame == Time.frameCount && !(c.waitingOn is WaitForEndOfFrame)) continue;
+				Step(c);
+			}
+		}
+
+		static bool Ready(object w)
+		{
+			if (w is WaitForSeconds) return Time.time >= ((WaitForSeconds)w).seconds;
+			if (w is WWW) return ((WWW)w).isDone;
+			if (w is AsyncOperation) return ((AsyncOperation)w).isDone;
+			if (w is Coroutine) return ((Coroutine)w).done;
+			return true;
+		}
+
+		// Runs the coroutine up to its next yield.
+		static void Step(Coroutine c)
+		{
+			c.lastFrame = Time.frameCount;
+			while (!c.done)
+			{
+				if (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy) { Finish(c); return; }
+				var top = c.routines.Peek();
+				bool more;
+				try { more = top.MoveNext(); }
+				catch (Exception e) { Debug.LogException(e); Finish(c); return; }
+				if (c.done) return;
+				if (!more)
+				{
+					c.routines.Pop();
+					if (c.routines.Count == 0) { Finish(c); return; }
+					continue;
+				}
+				object y = top.Current;
+				if (y is IEnumerator) { c.routines.Push((IEnumerator)y); continue; }
+				if (y is WaitForSeconds) y = new WaitForSeconds(Time.time + ((WaitForSeconds)y).seconds);
+				c.waitingOn = y;
+				return;
+			}
+		}
+
+		static void Finish(Coroutine c) { c.done = true; coroutines.Remove(c); }
+
+		internal static Type FindType(string name)
+		{
+			foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				var t = a.GetType(name, false);
+				if (t != null) return t;
+			}
+			return null;
+		}
+
+		// Points the fields of a cloned component at the clones of the objects they referred to.
+		internal static void Remap(Component c, Dictionary<Object, Object> map)
+		{
+			for (Type t = c.GetType(); t != null && t != typeof(Component); t = t.BaseType)
+			{
+				foreach (var f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+				{
+					if (f.Name == "owner" || f.Name == "parentTransform" || f.Name == "children") continue;
+					object v = f.GetValue(c);
+					if (v is Object)
+					{
+						Object mapped;
+						if (map.TryGetValue((Object)v, out mapped)) f.SetValue(c, mapped);
+					}
+					else if (v is Array && typeof(Object).IsAssignableFrom(v.GetType().GetElementType()))
+					{
+						var arr = (Array)((Array)v).Clone();
+						for (int i = 0; i < arr.Length; i++)
+						{
+							Object mapped, o = arr.GetValue(i) as Object;
+							if ((object)o != null && map.TryGetValue(o, out mapped)) arr.SetValue(mapped, i);
+						}
+						f.SetValue(c, arr);
+					}
+					else if (v is IList && v.GetType().IsGenericType && typeof(Object).IsAssignableFrom(v.GetType().GetGenericArguments()[0]))
+					{
+						var list = (IList)Activator.CreateInstance(v.GetType());
+						foreach (object o in (IList)v)
+						{
+							Object mapped;
+							list.Add(o is Object && map.TryGetValue((Object)o, out mapped) ? mapped : o);
+						}
+						f.SetValue(c, list);
+					}
+				}
+			}
+		}
+
+		/// <summary>Ends the world: every object, pending call and coroutine is gone, the clock is at zero.</summary>
+		public static void Reset()
+		{
+			foreach (var go in GameObject.sceneObjects.ToArray()) if (go.transform.parent == null) go.DestroyNow();
+			GameObject.sceneObjects.Clear();
+			behaviours.Clear(); invokes.Clear(); coroutines.Clear(); destroyQueue.Clear(); delayedDestroys.Clear(); requests.Clear();
+			levelBuilders.Clear(); prefabBuilders.Clear(); levelNames.Clear();
+			Resources.cache.Clear();
+			pendingLevel = null;
+			Time.time = Time.realtimeSinceStartup = 0; Time.frameCount = 0; Time.timeScale = 1; levelLoadTime = 0;
+			Application.loadedLevelName = string.Empty;
+			Input.Clear();
+			PlayerPrefs.Reload();
+		}
+	}
+}

@@ -1,0 +1,140 @@
+// Engine stand-in (UnityEngine): WWW and WWWForm over real HTTP, to loopback addresses only; a
+// request to any other host fails at once and sends nothing. Ping sends nothing.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class WWWForm
+	{
+		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+		readonly List<Tuple<string, byte[], string, string>> files = new List<Tuple<string, byte[], string, string>>();
+		const string Boundary = "----WWWFormBoundary";
+
+		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? string.Empty)); }
+		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
+		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) { files.Add(Tuple.Create(fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream")); }
+		public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, null); }
+		public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, null, null); }
+
+		public Dictionary<string, string> headers
+		{
+			get
+			{
+				return new Dictionary<string, string> { { "Content-Type", files.Count == 0 ? "application/x-www-form-urlencoded" : "multipart/form-data; boundary=" + Boundary } };
+			}
+		}
+
+		public byte[] data
+		{
+			get
+			{
+				if (files.Count == 0)
+					return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value))));
+				var body = new List<byte>();
+				foreach (var f in fields)
+					body.AddRange(Encoding.UTF8.GetBytes("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"\r\n\r\n" + f.Value + "\r\n"));
+				foreach (var f in files)
+				{
+					body.AddRange(Encoding.UTF8.GetBytes("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Item1 + "\"; filename=\"" + f.Item3 + "\"\r\nContent-Type: " + f.Item4 + "\r\n\r\n"));
+					body.AddRange(f.Item2);
+					body.AddRange(Encoding.UTF8.GetBytes("\r\n"));
+				}
+				body.AddRange(Encoding.UTF8.GetBytes("--" + Boundary + "--\r\n"));
+				return body.ToArray();
+			}
+		}
+	}
+
+	public class WWW : IDisposable
+	{
+		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
+		readonly Task task;
+		byte[] body = new byte[0];
+		string failure;
+		public string url { get; private set; }
+		public Dictionary<string, string> responseHeaders = new Dictionary<string, string>();
+
+		public WWW(string url) : this(url, null, null) { }
+		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
+		public WWW(string url, byte[] postData) : this(url, postData, null) { }
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		{
+			this.url = url;
+			Uri uri;
+			if (!Uri.TryCreate(url, UriKind.Absolute, out uri) || (uri.Scheme != "http" && uri.Scheme != "https"))
+			{
+				failure = "Couldn't resolve url: " + url;
+				return;
+			}
+			if (!uri.IsLoopback)
+			{
+				failure = "Cannot connect to destination host " + uri.Host + " (only this machine is reachable)";
+				return;
+			}
+			var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, uri);
+			string contentType = null;
+			if (headers != null)
+				foreach (var h in headers)
+					if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) contentType = h.Value;
+					else request.Headers.TryAddWithoutValidation(h.Key, h.Value);
+			if (postData != null)
+			{
+				request.Content = new ByteArrayContent(postData);
+				request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType ?? "application/x-www-form-urlencoded");
+			}
+			task = Send(request);
+			EngineLoop.requests.Add(this);
+		}
+
+		async Task Send(HttpRequestMessage request)
+		{
+			try
+			{
+				using (var response = await client.SendAsync(request).ConfigureAwait(false))
+				{
+					body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+					foreach (var h in response.Headers.Concat(response.Content.Headers)) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
+					if (!response.IsSuccessStatusCode) failure = (int)response.StatusCode + " " + response.ReasonPhrase;
+				}
+			}
+			catch (Exception e) { failure = e.GetBaseException().Message; }
+		}
+
+		internal void Wait() { if (task != null) task.Wait(TimeSpan.FromSeconds(25)); }
+
+		public bool isDone { get { return task == null || task.IsCompleted; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
+		public float uploadProgress { get { return isDone ? 1f : 0f; } }
+		public string error { get { return isDone ? failure : null; } }
+		public byte[] bytes { get { return isDone ? body : new byte[0]; } }
+		public string text { get { return Encoding.UTF8.GetString(bytes); } }
+		public Texture2D texture
+		{
+			get
+			{
+				var t = new Texture2D(1, 1);
+				t.LoadImage(bytes);
+				return t;
+			}
+		}
+		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
+		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
+		public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
+		public void Dispose() { }
+	}
+
+	/// <summary>Sends nothing: the ping never completes.</summary>
+	public sealed class Ping
+	{
+		public Ping(string address) { ip = address; }
+		public string ip { get; private set; }
+		public bool isDone { get { return false; } }
+		public int time { get { return -1; } }
+	}
+}
