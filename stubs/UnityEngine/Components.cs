@@ -157,7 +157,7 @@ namespace UnityEngine
 		public static void IgnoreCollision(Collider a, Collider b, bool ignore) { }
 	}
 
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Color = 2, Depth = 3, Nothing = 4 }
 
 	public class Camera : Behaviour
 	{

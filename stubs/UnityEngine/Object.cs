@@ -92,7 +92,15 @@ namespace UnityEngine
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
+		// As in Unity, the array is of the asked type, so "as Camera[]" works on it.
 		public static Object[] FindObjectsOfType(Type type)
+		{
+			var found = FindAll(type);
+			var typed = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(typed);
+			return typed;
+		}
+		static List<Object> FindAll(Type type)
 		{
 			var found = new List<Object>();
 			foreach (var go in GameObject.sceneObjects.ToArray())
@@ -102,7 +110,7 @@ namespace UnityEngine
 				foreach (var c in go.components)
 					if (type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled)) found.Add(c);
 			}
-			return found.ToArray();
+			return found;
 		}
 	}
 
