@@ -11,8 +11,12 @@ public static class Host
 	public static void Boot()
 	{
 		Levels.Register();
+		Prefabs.Register();
 		var boot = new GameObject("_Boot");
 		boot.AddComponent<NetworkChecker>();
+		boot.AddComponent<AudioSource>();
+		boot.AddComponent<Manager>();
+		boot.AddComponent<GuiManager>();
 		Object.DontDestroyOnLoad(boot);
 		Application.LoadLevel(NetworkChecker.sceneToLoad);
 		EngineLoop.Frame();
@@ -45,6 +49,7 @@ public static class Host
 			case "click":
 				var clicked = Target(arg);
 				if (clicked == null) break;
+				UICamera.selectedObject = clicked;
 				clicked.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 				clicked.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 				clicked.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
@@ -76,9 +81,11 @@ public static class Host
 		return true;
 	}
 
+	// An object by name or path, as `labels` prints paths (names may hold slashes).
 	static GameObject Target(string name)
 	{
-		var go = GameObject.Find(name);
+		var go = GameObject.Find(name) ?? Object.FindObjectsOfType<Transform>()
+			.Select(t => t.gameObject).FirstOrDefault(g => PathOf(g.transform) == name || PathOf(g.transform).EndsWith("/" + name));
 		if (go == null) Console.WriteLine("no object " + name);
 		return go;
 	}
@@ -100,7 +107,7 @@ public static class Host
 	{
 		Boot();
 		string line;
-		while ((line = Console.ReadLine()) != null && Execute(line)) { }
+		while (!Application.quitRequested && (line = Console.ReadLine()) != null && Execute(line)) { }
 		PlayerPrefs.Save();
 		return 0;
 	}

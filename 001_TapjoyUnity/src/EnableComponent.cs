@@ -12,14 +12,13 @@ public class EnableComponent : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Matches on the component's name, which is the GameObject's name, so the first MonoBehaviour
-	/// is enabled when that matches.
+	/// Enables the first MonoBehaviour whose type is named cName.
 	/// </summary>
 	public void enableComponent( string cName ) {
 		
 		MonoBehaviour[] behaves = GetComponents<MonoBehaviour>();
 		foreach ( MonoBehaviour behaviour in behaves ) {
-			if (behaviour.name == cName) {
+			if (behaviour.GetType().Name == cName) {
 				behaviour.enabled = true;
 				break;
 			}

@@ -13,6 +13,12 @@ public static class Levels
 
 	static void Garage()
 	{
-		new GameObject("_Inst_GarageScene");
+		GameObject scene = new GameObject("_Inst_GarageScene");
+		GameObject camera = Prefabs.Child(scene, "Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		scene.AddComponent<CameraRotate>().cameraObject = camera;
+		Prefabs.Button(scene, "Exit", null, false).AddComponent<PopGuiButton>();
+		Prefabs.Button(scene, "PrivacyPolicyButton", null, false).AddComponent<PrivacyPolicyButton>();
 	}
 }

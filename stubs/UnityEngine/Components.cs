@@ -101,6 +101,8 @@ namespace UnityEngine
 		}
 		public void AddRelativeForce(Vector3 f) { AddForce(transform.TransformDirection(f)); }
 		public void AddTorque(Vector3 t) { }
+		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
+		public Vector3 GetPointVelocity(Vector3 worldPoint) { return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass); }
 		public void MovePosition(Vector3 p) { position = p; }
 		public void MoveRotation(Quaternion q) { rotation = q; }
 		public void Sleep() { velocity = angularVelocity = Vector3.zero; }
@@ -273,6 +275,7 @@ namespace UnityEngine
 		public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) ? (int)v : 0; }
 		public void SetTrigger(string name) { parameters[name] = true; }
 		public void Play(string state) { parameters["state"] = state; }
+		public void Play(string state, int layer, float normalizedTime) { Play(state); }
 	}
 
 	public class ParticleSystem : Component
@@ -359,5 +362,45 @@ namespace UnityEngine
 		public static Color fogColor, ambientLight;
 		public static float fogDensity, fogStartDistance, fogEndDistance;
 		public static Material skybox;
+	}
+}
+
+namespace UnityEngine
+{
+	public class GUITexture : Behaviour
+	{
+		public Color color = Color.gray;
+		public Texture texture;
+		public Rect pixelInset;
+		public bool HitTest(Vector3 screenPosition) { return enabled && pixelInset.Contains(screenPosition); }
+	}
+
+	public struct JointSpring { public float spring, damper, targetPosition; }
+	public struct WheelHit { public float force, forwardSlip, sidewaysSlip; public Vector3 point, normal; public Collider collider; }
+
+	/// <summary>No ground: a wheel touches nothing unless a test sets groundHit.</summary>
+	public class WheelCollider : Collider
+	{
+		public float radius = 0.5f, suspensionDistance = 0.1f, rpm, steerAngle, motorTorque, brakeTorque, mass = 1;
+		public JointSpring suspensionSpring;
+		public WheelHit? groundHit;
+		public bool isGrounded { get { return groundHit.HasValue; } }
+		public bool GetGroundHit(out WheelHit hit) { hit = groundHit ?? new WheelHit(); return groundHit.HasValue; }
+	}
+
+	public class ParticleEmitter : Component
+	{
+		public bool emit = true;
+		public float minEmission, maxEmission, minSize, maxSize, minEnergy, maxEnergy;
+		public Vector3 localVelocity, worldVelocity;
+		public void Emit() { }
+		public void ClearParticles() { }
+	}
+
+	public class ParticleAnimator : Component
+	{
+		public bool autodestruct;
+		public Vector3 force;
+		public Color[] colorAnimation = new Color[5];
 	}
 }

@@ -1,0 +1,7 @@
+// Reflection camera stand-in (ReflectionCamera): holds the camera it reflects; nothing is rendered.
+using UnityEngine;
+
+public class ReflectionCamera : MonoBehaviour
+{
+	public Camera currentCamera;
+}
