@@ -63,9 +63,11 @@ public static class Prefabs
 		GameObject go = Message(name, text);
 		UIInput input = Child(go, "Input").AddComponent<UIInput>();
 		input.functionName = ok;
-		UIButtonMessageParam submit = Button(go, "OK", null, true).AddComponent<UIButtonMessageParam>();
+		GameObject button = Button(go, "OK", null, false);
+		UIButtonMessageParam submit = button.AddComponent<UIButtonMessageParam>();
 		submit.target = input.gameObject;
 		submit.functionName = "Submit";
+		button.AddComponent<PopGuiButton>();
 		Button(go, "Cancel", cancel, true);
 		return go;
 	}

@@ -30,7 +30,18 @@ namespace UnityEngine
 		}
 
 		// Calls a method by name on this behaviour, as the engine's messages do.
-		internal bool Call(string methodName, object value = null)
+		// Stands for "no argument given", which only methods without parameters take.
+		internal static readonly object NoArg = new object();
+
+		internal bool Call(string methodName) { return Call(methodName, NoArg); }
+
+		internal bool Call(string methodName, object value)
+		{
+			// With an argument, a method taking it wins over one without parameters.
+			return Call(methodName, value, value != NoArg) || (value != NoArg && Call(methodName, value, false));
+		}
+
+		bool Call(string methodName, object value, bool withArgument)
 		{
 			for (Type t = GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 			{
@@ -39,7 +50,7 @@ namespace UnityEngine
 					if (m.Name != methodName) continue;
 					var ps = m.GetParameters();
 					object[] args;
-					if (ps.Length == 0) args = new object[0];
+					if (!withArgument) { if (ps.Length != 0) continue; args = new object[0]; }
 					else if (ps.Length != 1) continue;
 					else if (value != null) { if (!ps[0].ParameterType.IsInstanceOfType(value)) continue; args = new[] { value }; }
 					else args = new[] { ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : null };

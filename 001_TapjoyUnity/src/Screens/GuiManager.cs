@@ -121,6 +121,9 @@ public class GuiManager : MonoBehaviour
 		foreach (UIButtonMessageParam button in go.GetComponentsInChildren<UIButtonMessageParam>(true))
 			if (button.target == null)
 				button.target = caller;
+		foreach (UIInput input in go.GetComponentsInChildren<UIInput>(true))
+			if (input.eventReceiver == null)
+				input.eventReceiver = caller;
 		return go;
 	}
 
