@@ -173,7 +173,7 @@ public class ChatIcon : MonoBehaviour
     /// <summary>
     /// Fills the row from a message; a null message collapses the row to zero height and returns.
     /// </summary>
-    public void setChatMessage(ChatMessage chatMessage, int index, bool newMessage)
+    public void setChatMessage(ChatMessage chatMessage, int index, bool newMessage = false)
     {
         if (!inited)
         {

@@ -204,4 +204,28 @@ public partial class PortalSpawner : MonoBehaviour
 		
 		InsertPortal();
 	}
+	
+	/// <summary>
+	/// The point distance ahead of origin: where the way ahead meets a wall when walls are allowed
+	/// (validNormal is the wall's normal), else the ground below that point (validForwardVector is
+	/// the ground's up). With nothing hit it is the point ahead itself, on flat ground.
+	/// </summary>
+	Vector3 GetValidPointFrom( Vector3 origin, Vector3 forward, float distance, bool allowWall, out Vector3 validForwardVector, out Vector3 validNormal )
+	{
+		validForwardVector	= Vector3.up;
+		validNormal			= Vector3.zero;
+		RaycastHit hit;
+		if( allowWall && Physics.Raycast( origin, forward, out hit, distance, layerWall ) )
+		{
+			validNormal		= hit.normal;
+			return hit.point;
+		}
+		Vector3 point		= origin + forward.normalized * distance;
+		if( Physics.Raycast( point, Vector3.down, out hit, 100.0f, layerGround ) )
+		{
+			validForwardVector	= hit.normal;
+			return hit.point;
+		}
+		return point;
+	}
 }

@@ -121,7 +121,7 @@ public class SupportChatIcon : MonoBehaviour
         }
         return " not sure ";
     }
-    public void setSupportMessage(SupportChatView.SupportMessage Supportmessage, int index, bool newMessage)
+    public void setSupportMessage(SupportChatView.SupportMessage Supportmessage, int index, bool newMessage = false)
     {
         if (!this.inited)
         {

@@ -23,13 +23,20 @@ namespace UnityEngine
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 		public bool LoadImage(byte[] data) { encoded = data ?? new byte[0]; return encoded.Length > 0; }
 		public byte[] EncodeToPNG() { return encoded; }
+		Color32[] pixels;
+		public Color32[] GetPixels32() { return pixels ?? (pixels = new Color32[width * height]); }
+		public void SetPixels32(Color32[] colors) { pixels = colors; }
+		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
 	}
 
 	public class RenderTexture : Texture
 	{
 		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
 	}
+
+	public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf }
 
 	public class Shader : Object
 	{
@@ -50,6 +57,8 @@ namespace UnityEngine
 		public void SetTexture(string property, Texture t) { properties[property] = t; if (property == "_MainTex") mainTexture = t; }
 		public Texture GetTexture(string property) { object v; return properties.TryGetValue(property, out v) ? (Texture)v : property == "_MainTex" ? mainTexture : null; }
 		public void SetFloat(string property, float f) { properties[property] = f; }
+		public void SetTextureOffset(string property, Vector2 offset) { properties[property + "_ST_offset"] = offset; if (property == "_MainTex") mainTextureOffset = offset; }
+		public void SetTextureScale(string property, Vector2 scale) { properties[property + "_ST_scale"] = scale; if (property == "_MainTex") mainTextureScale = scale; }
 		public float GetFloat(string property) { object v; return properties.TryGetValue(property, out v) ? (float)v : 0f; }
 		public bool HasProperty(string property) { return true; }
 	}
@@ -84,6 +93,8 @@ namespace UnityEngine
 
 	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 	public enum RigidbodyConstraints { None = 0, FreezeAll = 126 }
+	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
 
 	public class Rigidbody : Component
 	{
@@ -91,6 +102,10 @@ namespace UnityEngine
 		public float mass = 1, drag, angularDrag = 0.05f, maxAngularVelocity = 7;
 		public bool isKinematic, useGravity = true, detectCollisions = true;
 		public RigidbodyConstraints constraints;
+		public RigidbodyInterpolation interpolation;
+		public CollisionDetectionMode collisionDetectionMode;
+		public void AddForceAtPosition(Vector3 f, Vector3 position) { AddForce(f); }
+		public void AddForceAtPosition(Vector3 f, Vector3 position, ForceMode mode) { AddForce(f, mode); }
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
@@ -170,6 +185,7 @@ namespace UnityEngine
 		public CameraClearFlags clearFlags;
 		public RenderTexture targetTexture;
 		public Rect rect = new Rect(0, 0, 1, 1);
+		public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
 		public static Camera main { get { var go = GameObject.FindWithTag("MainCamera"); return go == null ? null : go.GetComponent<Camera>(); } }
 		public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
 		public Vector3 WorldToScreenPoint(Vector3 p) { return transform.InverseTransformPoint(p); }
@@ -220,6 +236,7 @@ namespace UnityEngine
 
 	public class AnimationState
 	{
+		public static implicit operator bool(AnimationState s) { return s != null; }
 		public string name;
 		public float speed = 1, time, normalizedTime, weight, length = 1;
 		public bool enabled;
@@ -281,6 +298,8 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		public bool loop = true, playOnAwake = true;
+		public int maxParticles = 1000;
+		public float gravityModifier;
 		public float emissionRate = 10, startSpeed = 5, startSize = 1, startLifetime = 5;
 		public Color startColor = Color.white;
 		public bool enableEmission = true;
@@ -304,9 +323,14 @@ namespace UnityEngine
 	}
 	public class MeshFilter : Component { public Mesh mesh = new Mesh(); public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
 
+	public class Font : Object { }
+	public class GUIStyleState { public Color textColor = Color.white; public Texture2D background; }
+
 	public class GUIStyle
 	{
 		public int fontSize;
+		public Font font;
+		public GUIStyleState normal = new GUIStyleState();
 		public GUIStyle() { }
 		public GUIStyle(GUIStyle other) { fontSize = other.fontSize; }
 	}
@@ -391,6 +415,8 @@ namespace UnityEngine
 	public class ParticleEmitter : Component
 	{
 		public bool emit = true;
+		public Vector3 rndVelocity, rndRotation, angularVelocity;
+		public float rndAngularVelocity, emitterVelocityScale;
 		public float minEmission, maxEmission, minSize, maxSize, minEnergy, maxEnergy;
 		public Vector3 localVelocity, worldVelocity;
 		public void Emit() { }
@@ -402,5 +428,80 @@ namespace UnityEngine
 		public bool autodestruct;
 		public Vector3 force;
 		public Color[] colorAnimation = new Color[5];
+	}
+}
+
+namespace UnityEngine
+{
+	public class Projector : Behaviour
+	{
+		public Material material;
+		public float orthographicSize = 10, nearClipPlane = 0.1f, farClipPlane = 100, fieldOfView = 60;
+		public bool orthographic;
+	}
+
+	public class LightmapData { public Texture2D lightmapFar, lightmapNear; }
+	public class LightProbes : Object { }
+	public static class LightmapSettings
+	{
+		public static LightmapData[] lightmaps = new LightmapData[0];
+		public static LightProbes lightProbes;
+	}
+
+	public class AssetBundle : Object
+	{
+		public Object Load(string name) { return Resources.Load(name); }
+		public Object Load(string name, System.Type type) { return Resources.Load(name, type); }
+		public void Unload(bool unloadAllLoadedObjects) { destroyed = true; }
+	}
+
+	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+
+	/// <summary>Immediate-mode layout: nothing is drawn.</summary>
+	public static class GUILayout
+	{
+		public static void BeginArea(Rect area) { }
+		public static void EndArea() { }
+		public static void Label(string text) { }
+	}
+
+	/// <summary>The old built-in networking: never a client here.</summary>
+	public static class Network
+	{
+		public static bool isClient { get { return false; } }
+	}
+}
+
+namespace UnityEngine.SocialPlatforms
+{
+	public interface ILocalUser
+	{
+		string id { get; }
+		string userName { get; }
+		bool authenticated { get; }
+	}
+}
+
+namespace UnityEngine
+{
+	/// <summary>Sign-in stand-in: the local user is signed in, with the id and name of the settings
+	/// GAME_USER_ID and GAME_USER_NAME.</summary>
+	public static class Social
+	{
+		class LocalUser : SocialPlatforms.ILocalUser
+		{
+			public string id { get { return System.Environment.GetEnvironmentVariable("GAME_USER_ID") ?? "1000"; } }
+			public string userName { get { return System.Environment.GetEnvironmentVariable("GAME_USER_NAME") ?? "Player"; } }
+			public bool authenticated { get { return true; } }
+		}
+		public static readonly SocialPlatforms.ILocalUser localUser = new LocalUser();
+	}
+}
+
+namespace UnityScript.Lang
+{
+	public static class UnityRuntimeServices
+	{
+		public static System.Type GetTypeOf(object o) { return o == null ? null : o.GetType(); }
 	}
 }

@@ -79,6 +79,8 @@ namespace UnityEngine
 			else EngineLoop.delayedDestroys.Add(new KeyValuePair<float, Object>(Time.time + t, obj));
 		}
 		public static void Destroy(Object obj) { Destroy(obj, 0); }
+		public static void DestroyObject(Object obj) { Destroy(obj); }
+		public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { if (obj != null) obj.DestroyNow(); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
 		internal virtual void DestroyNow() { destroyed = true; }

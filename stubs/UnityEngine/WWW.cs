@@ -110,6 +110,8 @@ namespace UnityEngine
 
 		public bool isDone { get { return task == null || task.IsCompleted; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
+		public int bytesDownloaded { get { return bytes.Length; } }
+		public AssetBundle assetBundle { get { return isDone && failure == null ? new AssetBundle { name = url } : null; } }
 		public float uploadProgress { get { return isDone ? 1f : 0f; } }
 		public string error { get { return isDone ? failure : null; } }
 		public byte[] bytes { get { return isDone ? body : new byte[0]; } }
@@ -136,5 +138,6 @@ namespace UnityEngine
 		public string ip { get; private set; }
 		public bool isDone { get { return false; } }
 		public int time { get { return -1; } }
+		public void DestroyPing() { }
 	}
 }

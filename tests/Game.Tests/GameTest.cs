@@ -14,11 +14,13 @@ public abstract class GameTest : IDisposable
 	{
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		EngineLoop.Reset();
+		PhotonCloud.Reset();
 	}
 
 	public virtual void Dispose()
 	{
 		EngineLoop.Reset();
+		PhotonCloud.Reset();
 		if (Directory.Exists(dataDir)) Directory.Delete(dataDir, true);
 	}
 }

@@ -1,0 +1,6 @@
+/// <summary>
+/// A car's number plate as the network sends it.
+/// </summary>
+public class PlateData
+{
+}
