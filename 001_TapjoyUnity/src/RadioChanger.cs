@@ -28,7 +28,7 @@ public class RadioChanger : MonoBehaviour
 	
 	private UITextureDynamic texture;
 	private UISprite sprite;
-	private ControlAudioVolume controlAudioVolume;
+	private ControlAudioVolumeJava controlAudioVolume;
 	
 	public string MusicOn = "music";
 	public string MusicOff = "music_off";
@@ -58,7 +58,7 @@ public class RadioChanger : MonoBehaviour
 	{
 		sprite = GetComponentInChildren<UISprite>();
 		texture = GetComponentInChildren<UITextureDynamic>();
-		controlAudioVolume = GetComponent<ControlAudioVolume>();
+		controlAudioVolume = GetComponent<ControlAudioVolumeJava>();
 		// The saved track index and mute flag decide what plays first. An out-of-range index plays
 		// nothing.
 		selected = PlayerPrefsWrapper.GetInt(key,defaultTrack);

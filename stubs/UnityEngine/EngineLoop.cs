@@ -41,6 +41,7 @@ namespace UnityEngine
 		internal static string pendingLevel;
 		internal static AsyncOperation pendingLevelOperation;
 		static bool inFrame;
+		static float fixedLag;
 
 		static readonly Dictionary<string, Action> levelBuilders = new Dictionary<string, Action>();
 		static readonly Dictionary<string, Func<GameObject>> prefabBuilders = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
@@ -79,8 +80,15 @@ namespace UnityEngine
 			Input.BeginFrame();
 
 			foreach (var mb in Live()) if (!mb.started) { mb.started = true; mb.Call("Start"); }
-			if (Time.timeScale > 0) foreach (var mb in Live()) mb.Call("FixedUpdate");
-			ResumeCoroutines(w => w is WaitForFixedUpdate);
+			// Fixed steps of Time.fixedDeltaTime catch up with the clock, a few at most a frame.
+			fixedLag += Time.deltaTime;
+			for (int step = 0; step < 8 && Time.fixedDeltaTime > 0 && fixedLag >= Time.fixedDeltaTime; step++)
+			{
+				fixedLag -= Time.fixedDeltaTime;
+				foreach (var mb in Live()) mb.Call("FixedUpdate");
+				ResumeCoroutines(w => w is WaitForFixedUpdate);
+			}
+			if (fixedLag > Time.fixedDeltaTime) fixedLag = 0;
 			foreach (var mb in Live()) if (mb.started) mb.Call("Update");
 			foreach (var inv in invokes.ToArray())
 			{
@@ -264,7 +272,7 @@ namespace UnityEngine
 			levelBuilders.Clear(); prefabBuilders.Clear(); levelNames.Clear();
 			Resources.cache.Clear();
 			pendingLevel = null;
-			Time.time = Time.realtimeSinceStartup = 0; Time.frameCount = 0; Time.timeScale = 1; levelLoadTime = 0;
+			Time.time = Time.realtimeSinceStartup = 0; fixedLag = 0; Time.fixedDeltaTime = 0.02f; Time.frameCount = 0; Time.timeScale = 1; levelLoadTime = 0;
 			Application.loadedLevelName = string.Empty;
 			Input.Clear();
 			PlayerPrefs.Reload();

@@ -258,7 +258,17 @@ namespace UnityEngine
 		public int value;
 		public static implicit operator int(LayerMask m) { return m.value; }
 		public static implicit operator LayerMask(int v) { LayerMask m; m.value = v; return m; }
-		public static int NameToLayer(string name) { return -1; }
+		static readonly System.Collections.Generic.List<string> layers = new System.Collections.Generic.List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
+		// Unity's built-in layers, then each other name the game asks for, in turn, up to 32.
+		public static int NameToLayer(string name)
+		{
+			int i = layers.IndexOf(name);
+			if (i >= 0 || string.IsNullOrEmpty(name)) return i;
+			if (layers.Count == 32) return -1;
+			layers.Add(name);
+			return layers.Count - 1;
+		}
+		public static string LayerToName(int layer) { return layer >= 0 && layer < layers.Count ? layers[layer] : string.Empty; }
 	}
 
 	public static class Mathf

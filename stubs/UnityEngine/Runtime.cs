@@ -185,6 +185,7 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 a, Vector3 b, Color c, float duration) { }
 		public static void DrawRay(Vector3 a, Vector3 d) { }
 		public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
+		public static void DrawRay(Vector3 a, Vector3 d, Color c, float duration) { }
 		public static void Break() { }
 	}
 

@@ -1,0 +1,9 @@
+/// <summary>
+/// Which volume setting an audio source follows.
+/// </summary>
+public enum AudioTypeJava
+{
+	Music,
+	SFX,
+	Voice,
+}
