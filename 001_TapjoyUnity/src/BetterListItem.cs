@@ -16,7 +16,7 @@ public class BetterListItem : MonoBehaviour
     /// <summary>
     /// Guarded so a subclass can call it early and Unity's own Awake call does nothing.
     /// </summary>
-    protected void Awake()
+    protected virtual void Awake()
     {
         if (inited == true)
             return;

@@ -14,6 +14,84 @@ public static class Prefabs
 		EngineLoop.RegisterPrefab("Messages/EnterPassword", () => InputMessage("EnterPassword", "Enter the password", "OnPasswordSubmit", "OnPasswordCancel"));
 		EngineLoop.RegisterPrefab("Messages/WrongPassword", () => ClosingMessage("WrongPassword", "Wrong password"));
 		EngineLoop.RegisterPrefab("PrivacyPolicy", PrivacyPolicy);
+
+		Notice("DriftClubIsNotAvailableInOffline", "Drift clubs are not available offline.");
+		Notice("DriftOnlineIsNotAvailableForOffline", "Online drifting is not available offline.\n{0}");
+		Notice("FriendsAreNotAvailableInOffline", "Friends are not available offline.");
+		Notice("ProblemInConnectingServer", "There was a problem connecting to the server.");
+		Notice("ServerNotRespondingTryLater", "The server is not responding, try again later.");
+		Notice("GameIsOldVersion", "This game runs an older version.");
+		Notice("UpdateToJoin", "Update the game to join this game.");
+		Notice("RoomIsFull", "The room is full.");
+		Notice("CannotFindRoom", "Cannot find the room.");
+		Notice("LessThanTwoMinutesLeft", "Less than two minutes are left in this game.");
+		Notice("YouDontHaveSoccerArena", "You don't have the soccer arena: buy it first.");
+		Notice("WrongPasswordLength", "The password needs at least 3 characters.");
+		Notice("TimeLimitExceeded", "Loading took too long.");
+		Notice("NoStateToShow", "There are no stats to show.");
+		Notice("UserIsBlocked", "{0} is blocked.");
+		Notice("Ban", "You are banned ({2}): {0}\nTime left: {1}");
+		Notice("CreateClubError", "{0}");
+		Notice("JoinClubError", "{0}");
+		Notice("ToggleLockClubError", "{0}");
+		Notice("ClubKickError", "{0}");
+		Notice("GetClubInfo", "{0}");
+		Notice("ReportPlayer", "{0}");
+		EngineLoop.RegisterPrefab("Messages/WaitingOtherPlayers", WaitingOtherPlayers);
+
+		Progress("LoadingTopPlayers", "Loading the top players...");
+		Progress("JoiningClub", "Joining the club...");
+		Progress("LeavingClub", "Leaving the club...");
+		Progress("ChangingClubState", "Changing the club's state...");
+		Progress("KickingPlayer", "Kicking the player...");
+		Progress("CreatingEvent", "Creating the event...");
+		Progress("UpgradingEvent", "Upgrading the event...");
+		Progress("ReportingPlayer", "Reporting the player...");
+
+		Question("Report", "Report this message?", "_DoReportOK");
+		Question("Mute", "Mute {0}?", "_DoMuteOK");
+		Question("Invite", "Ask {0} to be your friend?", "_DoInviteOK");
+		Question("Join", "Join the game of {0}?", "_DoJoinOK");
+		Question("DeleteChat", "Delete the chat with {0}?", "_DoDelete");
+		Question("KickPlayerFromClub", "Kick {0} out of the club?", "DoKick");
+		EngineLoop.RegisterPrefab("Messages/UploadImage", UploadImage);
+		EngineLoop.RegisterPrefab("Messages/CreateClub", () => Reply("CreateClub", "{0}", "OnCreateClubOK", true));
+		EngineLoop.RegisterPrefab("Messages/FailedToGetRewards", () => Reply("FailedToGetRewards", "Failed to get the rewards.", "OnOK", true));
+		// The caller closes these itself.
+		EngineLoop.RegisterPrefab("Messages/EnterTextToProceed", () => Reply("EnterTextToProceed", "Enter a text to proceed.", "OnEnterTextToProceedOk", false));
+		EngineLoop.RegisterPrefab("Messages/ReportPlayerText", ReportPlayerText);
+		EngineLoop.RegisterPrefab("Messages/PrivateMessage", () => InputMessage("PrivateMessage", "Message to {0}", "OnOK", "OnCancel", false));
+		EngineLoop.RegisterPrefab("Messages/EditPlayerName", () => InputMessage("EditPlayerName", "Your name", "OnOKEditPlayerName", "OnCancelEditPlayerName"));
+	}
+
+	static void Notice(string name, string text)
+	{
+		EngineLoop.RegisterPrefab("Messages/" + name, () => ClosingMessage(name, text));
+	}
+
+	static void Progress(string name, string text)
+	{
+		EngineLoop.RegisterPrefab("Messages/" + name, () => Message(name, text));
+	}
+
+	// OK sends its reply to the caller; OK and Cancel close the dialog.
+	static void Question(string name, string text, string ok)
+	{
+		EngineLoop.RegisterPrefab("Messages/" + name, () =>
+		{
+			GameObject go = Message(name, text);
+			Button(go, "OK", ok, true);
+			Button(go, "Cancel", null, true);
+			return go;
+		});
+	}
+
+	// One OK button with the caller's reply.
+	static GameObject Reply(string name, string text, string ok, bool closes)
+	{
+		GameObject go = Message(name, text);
+		Button(go, "OK", ok, closes);
+		return go;
 	}
 
 	public static GameObject Child(GameObject parent, string name)
@@ -57,8 +135,9 @@ public static class Prefabs
 		return go;
 	}
 
-	// The OK button submits the input, whose text goes to the caller's ok reply.
-	static GameObject InputMessage(string name, string text, string ok, string cancel)
+	// The OK button submits the input, whose text goes to the caller's ok reply; the buttons close
+	// the dialog unless the caller closes it itself.
+	static GameObject InputMessage(string name, string text, string ok, string cancel, bool closes = true)
 	{
 		GameObject go = Message(name, text);
 		UIInput input = Child(go, "Input").AddComponent<UIInput>();
@@ -67,8 +146,36 @@ public static class Prefabs
 		UIButtonMessageParam submit = button.AddComponent<UIButtonMessageParam>();
 		submit.target = input.gameObject;
 		submit.functionName = "Submit";
-		button.AddComponent<PopGuiButton>();
-		Button(go, "Cancel", cancel, true);
+		if (closes)
+			button.AddComponent<PopGuiButton>();
+		Button(go, "Cancel", cancel, closes);
+		return go;
+	}
+
+	// Shown for a second.
+	static GameObject WaitingOtherPlayers()
+	{
+		GameObject go = Message("WaitingOtherPlayers", "Waiting for the other players...");
+		go.AddComponent<DestroyAfter>().sec = 1f;
+		return go;
+	}
+
+	// Shows the picture to upload.
+	static GameObject UploadImage()
+	{
+		GameObject go = Message("UploadImage", "Upload this picture?");
+		Child(go, "Image").AddComponent<UITexture>();
+		Button(go, "OK", "_DoUploadOK", true);
+		Button(go, "Cancel", "_DoUploadCancel", true);
+		return go;
+	}
+
+	// Asks why the player is reported; the caller closes it.
+	static GameObject ReportPlayerText()
+	{
+		GameObject go = Message("ReportPlayerText", "Why do you report this player?");
+		Button(go, "OK", "OnReportTextOk", false);
+		Button(go, "Cancel", "OnReportTextCancel", false);
 		return go;
 	}
 

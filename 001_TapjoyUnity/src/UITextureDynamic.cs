@@ -6,6 +6,8 @@ using UnityEngine;
 public class UITextureDynamic : UITexture
 {
 	string file = string.Empty;
+	// Shown while no file is set.
+	public string defaultFile = string.Empty;
 
 	public Color TextureColor
 	{
@@ -28,7 +30,13 @@ public class UITextureDynamic : UITexture
 		set
 		{
 			file = value;
-			mainTexture = Resources.Load(value, typeof(Texture2D)) as Texture2D;
+			string shown = string.IsNullOrEmpty(value) ? defaultFile : value;
+			mainTexture = string.IsNullOrEmpty(shown) ? null : Resources.Load(shown, typeof(Texture2D)) as Texture2D;
 		}
+	}
+
+	public void SetEnabled(bool value)
+	{
+		enabled = value;
 	}
 }

@@ -92,7 +92,7 @@ namespace UnityEngine
 	public class PhysicMaterial : Object { public float dynamicFriction, staticFriction, bounciness; }
 
 	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-	public enum RigidbodyConstraints { None = 0, FreezeAll = 126 }
+	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126 }
 	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
 	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
 
@@ -115,7 +115,8 @@ namespace UnityEngine
 			velocity += mode == ForceMode.VelocityChange ? f : mode == ForceMode.Impulse ? f / mass : f / mass * Time.fixedDeltaTime;
 		}
 		public void AddRelativeForce(Vector3 f) { AddForce(transform.TransformDirection(f)); }
-		public void AddTorque(Vector3 t) { }
+		public void AddTorque(Vector3 t) { AddTorque(t, ForceMode.Force); }
+		public void AddTorque(Vector3 t, ForceMode mode) { if (!isKinematic) angularVelocity += mode == ForceMode.VelocityChange ? t : mode == ForceMode.Impulse ? t / mass : t / mass * Time.fixedDeltaTime; }
 		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
 		public Vector3 GetPointVelocity(Vector3 worldPoint) { return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass); }
 		public void MovePosition(Vector3 p) { position = p; }
@@ -415,11 +416,14 @@ namespace UnityEngine
 	public class ParticleEmitter : Component
 	{
 		public bool emit = true;
-		public Vector3 rndVelocity, rndRotation, angularVelocity;
-		public float rndAngularVelocity, emitterVelocityScale;
+		public Vector3 rndVelocity;
+		public bool rndRotation;
+		public float angularVelocity, rndAngularVelocity, emitterVelocityScale;
 		public float minEmission, maxEmission, minSize, maxSize, minEnergy, maxEnergy;
 		public Vector3 localVelocity, worldVelocity;
-		public void Emit() { }
+		public int particleCount;
+		public void Emit() { particleCount++; }
+		public void Emit(Vector3 pos, Vector3 velocity, float size, float energy, Color color, float rotation, float angularVelocity) { particleCount++; }
 		public void ClearParticles() { }
 	}
 
@@ -504,4 +508,9 @@ namespace UnityScript.Lang
 	{
 		public static System.Type GetTypeOf(object o) { return o == null ? null : o.GetType(); }
 	}
+}
+
+namespace UnityEngine
+{
+	public class Cubemap : Texture { }
 }

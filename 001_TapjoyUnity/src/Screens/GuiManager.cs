@@ -154,4 +154,240 @@ public class GuiManager : MonoBehaviour
 	{
 		return ShowMessage("WrongPassword", null);
 	}
+
+	// Sets the text the dialog's input starts with.
+	static GameObject WithInputText(GameObject go, string text)
+	{
+		if (go != null)
+			go.GetComponentInChildren<UIInput>().text = text;
+		return go;
+	}
+
+	// Notices: OK closes them.
+	public static GameObject ShowDriftClubIsNotAvailableInOffline()
+	{
+		return ShowMessage("DriftClubIsNotAvailableInOffline", null);
+	}
+
+	public static GameObject ShowDriftOnlineIsNotAvailableForOffline(string error)
+	{
+		return ShowMessage("DriftOnlineIsNotAvailableForOffline", null, error);
+	}
+
+	public static GameObject ShowFriendsAreNotAvailableInOffline()
+	{
+		return ShowMessage("FriendsAreNotAvailableInOffline", null);
+	}
+
+	public static GameObject ShowProblemInConnectingServer()
+	{
+		return ShowMessage("ProblemInConnectingServer", null);
+	}
+
+	public static GameObject ShowServerNotRespondingTryLater(GameObject caller)
+	{
+		return ShowMessage("ServerNotRespondingTryLater", caller);
+	}
+
+	public static GameObject ShowGameIsOldVersion()
+	{
+		return ShowMessage("GameIsOldVersion", null);
+	}
+
+	public static GameObject ShowUpdateToJoin()
+	{
+		return ShowMessage("UpdateToJoin", null);
+	}
+
+	public static GameObject ShowRoomIsFull()
+	{
+		return ShowMessage("RoomIsFull", null);
+	}
+
+	public static GameObject CannotFindRoom()
+	{
+		return ShowMessage("CannotFindRoom", null);
+	}
+
+	public static GameObject ShowLessThanTwoMinutesLeft()
+	{
+		return ShowMessage("LessThanTwoMinutesLeft", null);
+	}
+
+	public static GameObject ShowYouDontHaveSoccerArena()
+	{
+		return ShowMessage("YouDontHaveSoccerArena", null);
+	}
+
+	public static GameObject ShowWrongPasswordLength()
+	{
+		return ShowMessage("WrongPasswordLength", null);
+	}
+
+	public static GameObject ShowTimeLimitExceeded()
+	{
+		return ShowMessage("TimeLimitExceeded", null);
+	}
+
+	public static GameObject ShowNoStateToShow(GameObject caller)
+	{
+		return ShowMessage("NoStateToShow", caller);
+	}
+
+	public static GameObject ShowUserIsBlockedMessage(GameObject caller, string name)
+	{
+		return ShowMessage("UserIsBlocked", caller, name);
+	}
+
+	public static GameObject ShowBanMessage(GameObject caller, string message, string timeLeft, int banType)
+	{
+		return ShowMessage("Ban", caller, message, timeLeft, banType.ToString());
+	}
+
+	public static GameObject ShowCreateClubError(string error)
+	{
+		return ShowMessage("CreateClubError", null, error);
+	}
+
+	public static GameObject ShowJoinClubError(string error)
+	{
+		return ShowMessage("JoinClubError", null, error);
+	}
+
+	public static GameObject ShowToggleLockClubError(string error)
+	{
+		return ShowMessage("ToggleLockClubError", null, error);
+	}
+
+	public static GameObject ShowClubKickError(string message)
+	{
+		return ShowMessage("ClubKickError", null, message);
+	}
+
+	public static GameObject ShowGetClubInfoMessage(string message)
+	{
+		return ShowMessage("GetClubInfo", null, message);
+	}
+
+	public static GameObject ShowReportPlayerMessage(string message)
+	{
+		return ShowMessage("ReportPlayer", null, message);
+	}
+
+	// Shown once a second while players are missing; each goes after a second by itself.
+	public static GameObject ShowWaitingOtherPlayers()
+	{
+		return ShowMessage("WaitingOtherPlayers", null);
+	}
+
+	// Progress dialogs: they stay until DestroyLastProgress.
+	public static GameObject ShowLoadingTopPlayers(GameObject caller)
+	{
+		return ShowProgress("LoadingTopPlayers", caller);
+	}
+
+	public static GameObject ShowJoiningClub(GameObject caller)
+	{
+		return ShowProgress("JoiningClub", caller);
+	}
+
+	public static GameObject ShowLeavingClub(GameObject caller)
+	{
+		return ShowProgress("LeavingClub", caller);
+	}
+
+	public static GameObject ShowChangingClubState(GameObject caller)
+	{
+		return ShowProgress("ChangingClubState", caller);
+	}
+
+	public static GameObject ShowKickingPlayer(GameObject caller)
+	{
+		return ShowProgress("KickingPlayer", caller);
+	}
+
+	public static GameObject ShowCreatingEvent(GameObject caller)
+	{
+		return ShowProgress("CreatingEvent", caller);
+	}
+
+	public static GameObject ShowUpgradingEvent(GameObject caller)
+	{
+		return ShowProgress("UpgradingEvent", caller);
+	}
+
+	public static GameObject ShowReportingPlayer(GameObject caller)
+	{
+		return ShowProgress("ReportingPlayer", caller);
+	}
+
+	// Questions: their buttons reply to the caller.
+	public static GameObject ShowReportMessage(GameObject caller)
+	{
+		return ShowMessage("Report", caller);
+	}
+
+	public static GameObject ShowMuteMessage(GameObject caller, string name)
+	{
+		return ShowMessage("Mute", caller, name);
+	}
+
+	public static GameObject ShowInviteMessage(GameObject caller, string name)
+	{
+		return ShowMessage("Invite", caller, name);
+	}
+
+	public static GameObject ShowJoinMessage(GameObject caller, string name)
+	{
+		return ShowMessage("Join", caller, name);
+	}
+
+	public static GameObject ShowDeleteChatMessage(GameObject caller, string name)
+	{
+		return ShowMessage("DeleteChat", caller, name);
+	}
+
+	public static GameObject ShowKickPlayerFromClubConfirmation(GameObject caller, string name)
+	{
+		return ShowMessage("KickPlayerFromClub", caller, name);
+	}
+
+	public static GameObject ShowCreateClubMessage(GameObject caller, string info)
+	{
+		return ShowMessage("CreateClub", caller, info);
+	}
+
+	public static GameObject ShowFailedToGetRewards(GameObject caller)
+	{
+		return ShowMessage("FailedToGetRewards", caller);
+	}
+
+	public static GameObject ShowEnterTextToProceed(GameObject caller)
+	{
+		return ShowMessage("EnterTextToProceed", caller);
+	}
+
+	public static GameObject ShowReportPlayerText(GameObject caller)
+	{
+		return ShowMessage("ReportPlayerText", caller);
+	}
+
+	public static GameObject ShowUploadImageMessage(GameObject caller, Texture2D image)
+	{
+		GameObject go = ShowMessage("UploadImage", caller);
+		if (go != null)
+			utiles.findChildByName<UITexture>(go, "Image").mainTexture = image;
+		return go;
+	}
+
+	// The message typed goes to the caller's OnOK.
+	public static GameObject ShowPrivateMessage(GameObject caller, string text, string name)
+	{
+		return WithInputText(ShowMessage("PrivateMessage", caller, name), text);
+	}
+
+	public static GameObject ShowEditPlayerName(GameObject caller, string name)
+	{
+		return WithInputText(ShowMessage("EditPlayerName", caller), name);
+	}
 }

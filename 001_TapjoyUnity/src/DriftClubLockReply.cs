@@ -1,0 +1,7 @@
+/// <summary>
+/// Reply of club_lock.jsp.
+/// </summary>
+public class DriftClubLockReply
+{
+	public string error;
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// One row of a club event's scores, as get_score_event.jsp lists them (GetScoreResult.scores).
+/// </summary>
+public class GetScorePlayer3
+{
+}

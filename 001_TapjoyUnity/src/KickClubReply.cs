@@ -1,0 +1,8 @@
+/// <summary>
+/// Reply of club_kick.jsp.
+/// </summary>
+public class KickClubReply
+{
+	public string error;
+	public string message;
+}
