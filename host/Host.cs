@@ -36,7 +36,7 @@ public static class Host
 				EngineLoop.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
 				break;
 			case "load":
-				Application.LoadLevel(arg);
+				Application.LoadLevel(line.Trim().Substring(4).Trim());
 				EngineLoop.Frame();
 				break;
 			case "key":
@@ -47,7 +47,7 @@ public static class Host
 				EngineLoop.Frame();
 				break;
 			case "click":
-				var clicked = Target(arg);
+				var clicked = Target(line.Trim().Substring(5).Trim());
 				if (clicked == null) break;
 				UICamera.selectedObject = clicked;
 				clicked.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);

@@ -9,6 +9,8 @@ public static class Prefabs
 {
 	public static void Register()
 	{
+		EngineLoop.RegisterAsset("XInput", XInputAsset);
+		EngineLoop.RegisterPrefab("LandCruiser", () => Car("LandCruiser"));
 		EngineLoop.RegisterPrefab("Messages/PleaseWait", () => Message("PleaseWait", "Please wait..."));
 		EngineLoop.RegisterPrefab("Messages/Quit", Quit);
 		EngineLoop.RegisterPrefab("Messages/EnterPassword", () => InputMessage("EnterPassword", "Enter the password", "OnPasswordSubmit", "OnPasswordCancel"));
@@ -92,6 +94,42 @@ public static class Prefabs
 		GameObject go = Message(name, text);
 		Button(go, "OK", ok, closes);
 		return go;
+	}
+
+	/// <summary>
+	/// A car as InitializeFreeMode spawns it: its controls, settings and the "nostank" that holds
+	/// the NOS kit.
+	/// </summary>
+	static GameObject Car(string name)
+	{
+		GameObject car = new GameObject(name);
+		car.AddComponent<Rigidbody>();
+		car.AddComponent<CarControl>();
+		car.AddComponent<CarSettings>();
+		Child(car, "nostank");
+		return car;
+	}
+
+	// The keyboard's actions with their default keys, and the two presets.
+	static Object XInputAsset()
+	{
+		XInput asset = ScriptableObject.CreateInstance<XInput>();
+		Keys(asset.defaultMapping, "Forward", KeyCode.UpArrow, "Reverse", KeyCode.DownArrow, "Left", KeyCode.LeftArrow, "Right", KeyCode.RightArrow,
+			"Brake", KeyCode.B, "Handbrake", KeyCode.Space, "Horn", KeyCode.H, "Light", KeyCode.L, "Flag", KeyCode.F, "Special", KeyCode.E);
+		Keys(asset.presetA, "Forward", KeyCode.W, "Reverse", KeyCode.S, "Left", KeyCode.A, "Right", KeyCode.D);
+		Keys(asset.presetB, "Forward", KeyCode.Keypad8, "Reverse", KeyCode.Keypad5, "Left", KeyCode.Keypad4, "Right", KeyCode.Keypad6, "Handbrake", KeyCode.Keypad0);
+		return asset;
+	}
+
+	static void Keys(System.Collections.Generic.List<XInput.ActionKey> mapping, params object[] pairs)
+	{
+		for (int i = 0; i < pairs.Length; i += 2)
+		{
+			XInput.ActionKey key = new XInput.ActionKey();
+			key.name = (string)pairs[i];
+			key.keycode = (KeyCode)pairs[i + 1];
+			mapping.Add(key);
+		}
 	}
 
 	public static GameObject Child(GameObject parent, string name)

@@ -57,6 +57,18 @@ namespace UnityEngine
 		/// <summary>Registers the builder of the prefab that Resources.Load finds at this path.</summary>
 		public static void RegisterPrefab(string path, Func<GameObject> build) { prefabBuilders[path] = build; }
 
+		/// <summary>Registers the builder of a data asset (a ScriptableObject, ...) that Resources.Load finds at this path.</summary>
+		public static void RegisterAsset(string path, Func<Object> build) { assetBuilders[path] = build; }
+		static readonly Dictionary<string, Func<Object>> assetBuilders = new Dictionary<string, Func<Object>>(StringComparer.OrdinalIgnoreCase);
+
+		internal static Object BuildAsset(string path, Type type)
+		{
+			Func<Object> build;
+			if (!assetBuilders.TryGetValue(path, out build)) return null;
+			Object asset = build();
+			return type.IsInstanceOfType(asset) ? asset : null;
+		}
+
 		internal static GameObject BuildPrefab(string path)
 		{
 			Func<GameObject> build;
@@ -225,6 +237,27 @@ namespace UnityEngine
 			return null;
 		}
 
+		// As the inspector leaves them: serialized strings, arrays, lists and serializable classes
+		// that a new script leaves null start empty.
+		internal static void Serialize(object c)
+		{
+			if (!(c is MonoBehaviour)) return;
+			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (var f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+				{
+					if (f.GetValue(c) != null || f.IsInitOnly || f.IsNotSerialized) continue;
+					if (!f.IsPublic && f.GetCustomAttributes(typeof(SerializeField), true).Length == 0) continue;
+					Type ft = f.FieldType;
+					if (ft == typeof(string)) f.SetValue(c, string.Empty);
+					else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+					else if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+						f.SetValue(c, Activator.CreateInstance(ft));
+				}
+			}
+		}
+
 		// Points the fields of a cloned component at the clones of the objects they referred to.
 		internal static void Remap(Component c, Dictionary<Object, Object> map)
 		{
@@ -269,7 +302,7 @@ namespace UnityEngine
 			foreach (var go in GameObject.sceneObjects.ToArray()) if (go.transform.parent == null) go.DestroyNow();
 			GameObject.sceneObjects.Clear();
 			behaviours.Clear(); invokes.Clear(); coroutines.Clear(); destroyQueue.Clear(); delayedDestroys.Clear(); requests.Clear();
-			levelBuilders.Clear(); prefabBuilders.Clear(); levelNames.Clear();
+			levelBuilders.Clear(); prefabBuilders.Clear(); assetBuilders.Clear(); levelNames.Clear();
 			Resources.cache.Clear();
 			pendingLevel = null;
 			Time.time = Time.realtimeSinceStartup = 0; fixedLag = 0; Time.fixedDeltaTime = 0.02f; Time.frameCount = 0; Time.timeScale = 1; levelLoadTime = 0;

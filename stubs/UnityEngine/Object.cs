@@ -205,6 +205,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			var c = (Component)Activator.CreateInstance(type, true);
+			EngineLoop.Serialize(c);
 			AddComponentInternal(c);
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (var t in new[] { rc.m_Type0, rc.m_Type1 })

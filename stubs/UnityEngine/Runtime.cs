@@ -135,7 +135,7 @@ namespace UnityEngine
 			var prefab = typeof(GameObject).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type) || type == typeof(Object)
 				? EngineLoop.BuildPrefab(path) : null;
 			if (prefab != null) o = typeof(Component).IsAssignableFrom(type) ? (Object)prefab.GetComponent(type) : prefab;
-			else o = Placeholder(path, type);
+			else o = EngineLoop.BuildAsset(path, type) ?? Placeholder(path, type);
 			if (o != null) o.name = Path.GetFileName(path);
 			cache[key] = o;
 			return o;
