@@ -18,6 +18,14 @@ public static class Host
 		boot.AddComponent<Manager>();
 		boot.AddComponent<GuiManager>();
 		Object.DontDestroyOnLoad(boot);
+		var services = new GameObject("_Services");
+		services.AddComponent<AdManager>();
+		services.AddComponent<InitializeAdColony>();
+		services.AddComponent<TapjoyUnity.Internal.TapjoyUnityInit>();
+		services.AddComponent<RecorderControl>();
+		services.AddComponent<MoreGames>();
+		Object.DontDestroyOnLoad(services);
+		new GameObject("CrashLog").AddComponent<CrashLog>();
 		Application.LoadLevel(NetworkChecker.sceneToLoad);
 		EngineLoop.Frame();
 	}

@@ -24,6 +24,7 @@ public class ConfigFile
 	public static string defaultFlag = "ae";
 	public static bool underDebugging = false;
 	public static bool IOSUnderReview = false;
-	public static string AdColonyAppId = string.Empty;
-	public static string AdColonyZoneId = string.Empty;
+	// AdColony's ids come from the ADCOLONY_APP_ID and ADCOLONY_ZONE_ID settings (none by default).
+	public static string AdColonyAppId = Environment.GetEnvironmentVariable("ADCOLONY_APP_ID") ?? string.Empty;
+	public static string AdColonyZoneId = Environment.GetEnvironmentVariable("ADCOLONY_ZONE_ID") ?? string.Empty;
 }

@@ -161,5 +161,10 @@ public static class Levels
 		scene.AddComponent<CameraRotate>().cameraObject = camera;
 		Prefabs.Button(scene, "Exit", null, false).AddComponent<PopGuiButton>();
 		Prefabs.Button(scene, "PrivacyPolicyButton", null, false).AddComponent<PrivacyPolicyButton>();
+		// The ad countdown: StartTimer(car id) counts down, then the ad playlist plays.
+		AdsPlaylist ads = Add<AdsPlaylist>(scene, "AdsPlaylist");
+		ads.textLabel = Prefabs.Label(ads.gameObject, "Label", string.Empty);
+		ads.progressBar = Meter(ads.gameObject, "Progress");
+		ads.carButton = Add<CarButton>(ads.gameObject, "CarButton");
 	}
 }

@@ -1,4 +1,4 @@
-// Tapjoy stand-in (Tapjoy Unity plugin): the runtime callbacks base and the binding installer; nothing is installed or contacted.
+// Tapjoy stand-in (Tapjoy Unity plugin): the runtime callbacks base and the binding installer, which only counts its calls; nothing is bound or contacted.
 namespace TapjoyUnity
 {
 	public abstract class TapjoyRuntimeCallbacks
@@ -11,9 +11,12 @@ namespace TapjoyUnity.Internal
 {
 	public static class ApiBindingAndroid
 	{
-		// There is no native plugin to bind to: installing does nothing.
+		public static int installCount;
+
+		// There is no native plugin to bind to: installing is only counted.
 		public static void Install()
 		{
+			installCount++;
 		}
 	}
 }

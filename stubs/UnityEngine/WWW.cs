@@ -1,7 +1,9 @@
 // Engine stand-in (UnityEngine): WWW and WWWForm over real HTTP, to loopback addresses only; a
-// request to any other host fails at once and sends nothing. Ping sends nothing.
+// request to any other host fails at once and sends nothing. A file:// URL reads the local file
+// at once. Ping sends nothing.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -57,6 +59,7 @@ namespace UnityEngine
 		readonly Task task;
 		byte[] body = new byte[0];
 		string failure;
+		AssetBundle bundle;
 		public string url { get; private set; }
 		public Dictionary<string, string> responseHeaders = new Dictionary<string, string>();
 
@@ -67,6 +70,12 @@ namespace UnityEngine
 		{
 			this.url = url;
 			Uri uri;
+			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) && Uri.TryCreate(url, UriKind.Absolute, out uri))
+			{
+				if (File.Exists(uri.LocalPath)) body = File.ReadAllBytes(uri.LocalPath);
+				else failure = "Couldn't open file " + uri.LocalPath;
+				return;
+			}
 			if (!Uri.TryCreate(url, UriKind.Absolute, out uri) || (uri.Scheme != "http" && uri.Scheme != "https"))
 			{
 				failure = "Couldn't resolve url: " + url;
@@ -111,7 +120,7 @@ namespace UnityEngine
 		public bool isDone { get { return task == null || task.IsCompleted; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
 		public int bytesDownloaded { get { return bytes.Length; } }
-		public AssetBundle assetBundle { get { return isDone && failure == null ? new AssetBundle { name = url } : null; } }
+		public AssetBundle assetBundle { get { return isDone && failure == null ? bundle ?? (bundle = new AssetBundle { name = url }) : null; } }
 		public float uploadProgress { get { return isDone ? 1f : 0f; } }
 		public string error { get { return isDone ? failure : null; } }
 		public byte[] bytes { get { return isDone ? body : new byte[0]; } }
