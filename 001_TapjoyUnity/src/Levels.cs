@@ -50,6 +50,11 @@ public static class Levels
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
 		camera.AddComponent<LookAtTheTarget>();
+		// Renders the text of the cars' name decals.
+		GameObject decalLabel = new GameObject("DecalLabelRenderer");
+		decalLabel.AddComponent<Camera>().enabled = false;
+		decalLabel.AddComponent<DecalLabelRenderer>().Label = Prefabs.Label(decalLabel, "Label", string.Empty);
+		decalLabel.transform.Find("Label").localScale = new Vector3(40f, 40f, 1f);
 
 		GameObject main = new GameObject("MAIN");
 		main.SetActive(false);

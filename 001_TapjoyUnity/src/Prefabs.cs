@@ -107,7 +107,22 @@ public static class Prefabs
 		car.AddComponent<CarControl>();
 		car.AddComponent<CarSettings>();
 		Child(car, "nostank");
+		NameDecal(car);
 		return car;
+	}
+
+	// The player's name on the car: a decal of the text that the level's DecalLabelRenderer renders.
+	static void NameDecal(GameObject car)
+	{
+		GameObject decal = Child(car, "NameDecal");
+		decal.AddComponent<MeshFilter>();
+		decal.AddComponent<MeshRenderer>();
+		DecalLabelDynamic label = decal.AddComponent<DecalLabelDynamic>();
+		label.Color = new Color32(255, 255, 255, 255);
+		label.Position = Child(decal, "Position").transform;
+		label.decalsPrefab = new GameObject("Decals");
+		label.decalsPrefab.AddComponent<Edelweiss.DecalSystem.DS_Decals>().CurrentMaterial = new Material(Shader.Find("Decal/Transparent Diffuse"));
+		decal.AddComponent<DecalPlayerName>();
 	}
 
 	// The keyboard's actions with their default keys, and the two presets.

@@ -28,12 +28,14 @@ namespace UnityEngine
 		public void SetPixels32(Color32[] colors) { pixels = colors; }
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
+		public void Apply(bool updateMipmaps) { }
 	}
 
 	public class RenderTexture : Texture
 	{
 		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
+		public static RenderTexture active;
 	}
 
 	public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf }
@@ -87,7 +89,7 @@ namespace UnityEngine
 	}
 	public class BoxCollider : Collider { public Vector3 center, size = Vector3.one; }
 	public class SphereCollider : Collider { public Vector3 center; public float radius = 0.5f; }
-	public class MeshCollider : Collider { }
+	public class MeshCollider : Collider { public Mesh sharedMesh; }
 	public class CapsuleCollider : Collider { public float radius = 0.5f, height = 2f; }
 	public class PhysicMaterial : Object { public float dynamicFriction, staticFriction, bounciness; }
 
@@ -186,7 +188,11 @@ namespace UnityEngine
 		public CameraClearFlags clearFlags;
 		public RenderTexture targetTexture;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
+		public Rect pixelRect
+		{
+			get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
+			set { rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
+		}
 		public static Camera main { get { var go = GameObject.FindWithTag("MainCamera"); return go == null ? null : go.GetComponent<Camera>(); } }
 		public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
 		public Vector3 WorldToScreenPoint(Vector3 p) { return transform.InverseTransformPoint(p); }
@@ -203,6 +209,8 @@ namespace UnityEngine
 		public float intensity = 1, range = 10, spotAngle = 30;
 		public LightType type = LightType.Point;
 	}
+
+	public class LensFlare : Behaviour { }
 
 	public class AudioClip : Object
 	{
