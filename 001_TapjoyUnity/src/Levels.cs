@@ -166,6 +166,18 @@ public static class Levels
 		scene.AddComponent<CameraRotate>().cameraObject = camera;
 		Prefabs.Button(scene, "Exit", null, false).AddComponent<PopGuiButton>();
 		Prefabs.Button(scene, "PrivacyPolicyButton", null, false).AddComponent<PrivacyPolicyButton>();
+		Prefabs.Button(scene, "SettingsButton", null, false).AddComponent<SettingsButton>();
+
+		// The music radio: its volume follows the saved music volume, loaded first.
+		scene.AddComponent<AdjustAudioOnStart>();
+		GameObject radio = Prefabs.Child(scene, "Radio");
+		radio.SetActive(false);
+		radio.AddComponent<BoxCollider>();
+		radio.AddComponent<AudioSource>();
+		radio.AddComponent<ControlAudioVolumeJava>();
+		Add<UISprite>(radio, "Icon");
+		radio.AddComponent<RadioChanger>().audios = new string[] { "Radio/Track1", "Radio/Track2", "Radio/Track3" };
+		radio.SetActive(true);
 		// The ad countdown: StartTimer(car id) counts down, then the ad playlist plays.
 		AdsPlaylist ads = Add<AdsPlaylist>(scene, "AdsPlaylist");
 		ads.textLabel = Prefabs.Label(ads.gameObject, "Label", string.Empty);

@@ -16,6 +16,7 @@ public static class Prefabs
 		EngineLoop.RegisterPrefab("Messages/EnterPassword", () => InputMessage("EnterPassword", "Enter the password", "OnPasswordSubmit", "OnPasswordCancel"));
 		EngineLoop.RegisterPrefab("Messages/WrongPassword", () => ClosingMessage("WrongPassword", "Wrong password"));
 		EngineLoop.RegisterPrefab("PrivacyPolicy", PrivacyPolicy);
+		EngineLoop.RegisterPrefab("UI Root (2D)(settings)", SettingsScreen);
 
 		Notice("DriftClubIsNotAvailableInOffline", "Drift clubs are not available offline.");
 		Notice("DriftOnlineIsNotAvailableForOffline", "Online drifting is not available offline.\n{0}");
@@ -255,6 +256,94 @@ public static class Prefabs
 	{
 		GameObject go = Message("PrivacyPolicy", "Privacy policy");
 		Child(go, "Back").AddComponent<BoxCollider>().gameObject.AddComponent<BackWhenClicked>();
+		return go;
+	}
+
+	/// <summary>
+	/// The settings screen: the volumes and graphics toggles, the control schemes with the keyboard's
+	/// key mapping, the push-notification choice, and Back.
+	/// </summary>
+	static GameObject SettingsScreen()
+	{
+		GameObject go = Message("Settings", "Settings");
+		MobileSettings mobile = go.AddComponent<MobileSettings>();
+		mobile.musicVolume = Child(go, "MusicVolume").AddComponent<UISlider>();
+		mobile.sfxVolume = Child(go, "SFXVolume").AddComponent<UISlider>();
+		mobile.motionBlur = Checkbox(go, "MotionBlur", "MotionBlur", "OnMotionBlur");
+		mobile.bloom = Checkbox(go, "Bloom", "BloomBokeh", "OnBloom");
+		mobile.weather = Checkbox(go, "Weather", "OnWeather", "OnWeather");
+		mobile.reflections = Checkbox(go, "Reflections", "Reflections", "OnReflections");
+
+		// Each scheme's button shows its panel only; the keyboard's panel maps the keys.
+		GameObject controls = Child(go, "Controls");
+		ActivateControl schemes = controls.AddComponent<ActivateControl>();
+		schemes.keyboard = KeyMapping(controls);
+		schemes.joypad = Child(controls, "Joypad");
+		schemes.joystick = Child(controls, "Joystick");
+		schemes.accelerometer = Child(controls, "Accelerometer");
+		foreach (GameObject scheme in new[] { schemes.joypad, schemes.joystick, schemes.accelerometer })
+			scheme.SetActive(false);
+		foreach (string scheme in new[] { "Keyboard", "Joypad", "Joystick", "Accelerometer" })
+			Send(Button(controls, scheme + "Button", null, false), controls, "activate" + scheme, null);
+
+		// A click selects an item of the grid, which tells PushNotificationSettings.
+		GameObject push = Child(go, "PushNotifications");
+		PushNotificationSettings pushSettings = push.AddComponent<PushNotificationSettings>();
+		pushSettings.gridCamera = Child(push, "Grid").AddComponent<UIGridSelected>();
+		pushSettings.gridCamera.targets = new GameObject[] { push };
+		pushSettings.offset = Child(push, "Table").AddComponent<UITable>();
+		foreach (PushNotificationState state in new[] { PushNotificationState.On, PushNotificationState.Off })
+		{
+			GameObject item = Button(pushSettings.offset.gameObject, state.ToString(), null, false);
+			item.AddComponent<PushState>().state = state;
+			UIButtonMessageObject select = item.AddComponent<UIButtonMessageObject>();
+			select.target = pushSettings.gridCamera.gameObject;
+			select.functionName = "ForceSelected";
+			select.parameter = item;
+		}
+
+		Child(go, "Back").AddComponent<BoxCollider>().gameObject.AddComponent<BackWhenClicked>();
+		return go;
+	}
+
+	// A graphics toggle saved under key, which tells the screen's handler.
+	static UICheckboxDynamic Checkbox(GameObject screen, string name, string key, string handler)
+	{
+		UICheckboxDynamic box = Button(screen, name, null, false).AddComponent<UICheckboxDynamic>();
+		box.checkKey = key;
+		box.target = screen;
+		box.functionName = handler;
+		return box;
+	}
+
+	// A click sends message with parameter to target.
+	static void Send(GameObject button, GameObject target, string message, string parameter)
+	{
+		UIButtonMessageParam send = button.AddComponent<UIButtonMessageParam>();
+		send.target = target;
+		send.functionName = message;
+		send.parameter = parameter;
+	}
+
+	// The keyboard's key mapping: a row per action of the XInput asset (a click waits for the next
+	// key), the presets, and the notices XKeyboard shows.
+	static GameObject KeyMapping(GameObject parent)
+	{
+		GameObject go = Child(parent, "Keyboard");
+		XKeyboard keyboard = go.AddComponent<XKeyboard>();
+		keyboard.info = Label(go, "Info", "Press a key").gameObject;
+		keyboard.ThurstMasterConnected = Label(go, "ThurstMasterConnected", "Wheel connected").gameObject;
+		keyboard.NoThurstMaster = Label(go, "NoThurstMaster", "No wheel").gameObject;
+		foreach (XInput.ActionKey action in ((XInput)XInputAsset()).defaultMapping)
+		{
+			GameObject row = Button(go, action.name, null, false);
+			XInputKey key = row.AddComponent<XInputKey>();
+			key.action = action.name;
+			key.label = Label(row, "Key", string.Empty);
+			Send(row, go, "GetKeyForAction", action.name);
+		}
+		foreach (string preset in new[] { "Default", "PresetA", "PresetB" })
+			Send(Button(go, preset, null, false), go, "SetPreset", preset);
 		return go;
 	}
 }

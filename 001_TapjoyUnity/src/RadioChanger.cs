@@ -165,6 +165,7 @@ public class RadioChanger : MonoBehaviour
 		// When a track ends, the next one is chosen, wrapping around, and saved.
 		if(shouldRepeat && !audio.isPlaying)
 		{
+			shouldRepeat = false;
 			if(selected < audios.Length - 1)
 				selected ++;
 			else 

@@ -303,6 +303,8 @@ namespace UnityEngine
 			GameObject.sceneObjects.Clear();
 			behaviours.Clear(); invokes.Clear(); coroutines.Clear(); destroyQueue.Clear(); delayedDestroys.Clear(); requests.Clear();
 			levelBuilders.Clear(); prefabBuilders.Clear(); assetBuilders.Clear(); levelNames.Clear();
+			// Assets loaded before are gone, as in a new run: what the game kept of them reads as null.
+			foreach (var asset in Resources.cache.Values) if ((object)asset != null) asset.destroyed = true;
 			Resources.cache.Clear();
 			pendingLevel = null;
 			Time.time = Time.realtimeSinceStartup = 0; fixedLag = 0; Time.fixedDeltaTime = 0.02f; Time.frameCount = 0; Time.timeScale = 1; levelLoadTime = 0;
