@@ -17,6 +17,7 @@ public static class Host
 		boot.AddComponent<AudioSource>();
 		boot.AddComponent<Manager>();
 		boot.AddComponent<GuiManager>();
+		boot.AddComponent<NetworkLobby>();
 		boot.AddComponent<InboxManager>();
 		Object.DontDestroyOnLoad(boot);
 		var services = new GameObject("_Services");

@@ -10,6 +10,8 @@ public static class Levels
 	{
 		EngineLoop.RegisterLevel(NetworkChecker.sceneToLoad, Garage);
 		EngineLoop.RegisterLevel(FreeRoamLevel, FreeRoam);
+		// Passed through while loading, so the old level goes before the new one comes.
+		EngineLoop.RegisterLevel("EmptyScene", () => { });
 	}
 
 	public const string FreeRoamLevel = "DesertDrift";
@@ -78,6 +80,8 @@ public static class Levels
 		UIButtonMessageParam pauseMessage = pause.AddComponent<UIButtonMessageParam>();
 		pauseMessage.target = main;
 		pauseMessage.functionName = "PauseGame";
+		// Leaves the race (the back key presses it while paused).
+		Prefabs.Button(ui, "Main Menu Button", null, false).AddComponent<GoToFirstScene>();
 		gui.pauseMenuObject = Prefabs.Child(ui, "Anchor - Pause Menu");
 		gui.pauseMenuObject.SetActive(false);
 		gui.restoreObjects = new GameObject[] { hud };
@@ -166,6 +170,7 @@ public static class Levels
 		scene.AddComponent<CameraRotate>().cameraObject = camera;
 		Prefabs.Button(scene, "Exit", null, false).AddComponent<PopGuiButton>();
 		Prefabs.Button(scene, "PrivacyPolicyButton", null, false).AddComponent<PrivacyPolicyButton>();
+		Prefabs.Button(scene, "SinglePlayer", null, false).AddComponent<SinglePlayerButton>();
 		Prefabs.Button(scene, "SettingsButton", null, false).AddComponent<SettingsButton>();
 
 		// The music radio: its volume follows the saved music volume, loaded first.

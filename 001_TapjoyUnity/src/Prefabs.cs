@@ -16,6 +16,15 @@ public static class Prefabs
 		EngineLoop.RegisterPrefab("Messages/EnterPassword", () => InputMessage("EnterPassword", "Enter the password", "OnPasswordSubmit", "OnPasswordCancel"));
 		EngineLoop.RegisterPrefab("Messages/WrongPassword", () => ClosingMessage("WrongPassword", "Wrong password"));
 		EngineLoop.RegisterPrefab("PrivacyPolicy", PrivacyPolicy);
+		EngineLoop.RegisterAsset("TrackListData", TrackList);
+		EngineLoop.RegisterAsset("ModeListData", ModeList);
+		EngineLoop.RegisterAsset("DifficultyListData", DifficultyList);
+		EngineLoop.RegisterPrefab("single_player_gui", () => new GameObject("single_player_gui"));
+		EngineLoop.RegisterPrefab("select_mode_gui", ModeScreen);
+		EngineLoop.RegisterPrefab("select_track_gui", TrackScreen);
+		EngineLoop.RegisterPrefab("select_difficulty_gui", DifficultyScreen);
+		EngineLoop.RegisterPrefab("prefs/progressBarMeshed", ProgressBar);
+		EngineLoop.RegisterPrefab("prefs/UI Root (2D) (Shutter2)", Shutter);
 		EngineLoop.RegisterPrefab("UI Root (2D)(settings)", SettingsScreen);
 
 		Notice("DriftClubIsNotAvailableInOffline", "Drift clubs are not available offline.");
@@ -249,6 +258,99 @@ public static class Prefabs
 		save.functionName = "Save";
 		ok.AddComponent<UIButtonMessageParam>().functionName = "OnQuitOK";
 		Button(go, "Cancel", "OnQuitCancel", false);
+		return go;
+	}
+
+	// The tracks: each is a level of Levels.
+	static Object TrackList()
+	{
+		TrackListData list = ScriptableObject.CreateInstance<TrackListData>();
+		TrackData desert = new TrackData();
+		desert.name = Levels.FreeRoamLevel;
+		desert.readableName = "Desert Drift";
+		desert.icon = "track_" + Levels.FreeRoamLevel;
+		desert.maxPlayers = 8;
+		list.tracks = new TrackData[] { desert };
+		return list;
+	}
+
+	static Object ModeList()
+	{
+		ModeListData list = ScriptableObject.CreateInstance<ModeListData>();
+		list.modes = new ModeData[] { Mode("Free Mode", "Free Roam", "free"), Mode("Time Trial", "Time Trial", "time") };
+		return list;
+	}
+
+	static ModeData Mode(string name, string readableName, string logicType)
+	{
+		ModeData mode = new ModeData();
+		mode.name = name;
+		mode.readableName = readableName;
+		mode.logicType = logicType;
+		return mode;
+	}
+
+	static Object DifficultyList()
+	{
+		DifficultyListData list = ScriptableObject.CreateInstance<DifficultyListData>();
+		list.difficulties = new DifficultyData[3];
+		string[] names = { "Easy", "Medium", "Hard" };
+		for (int i = 0; i < names.Length; i++)
+		{
+			list.difficulties[i] = new DifficultyData();
+			list.difficulties[i].name = list.difficulties[i].readableName = names[i];
+		}
+		return list;
+	}
+
+	// A picker screen: its items, named after their entries, are dragged by the camera whose grid
+	// holds the selected one.
+	static GameObject Picker(string name, string[] items, System.Action<GameObject, int> addButton)
+	{
+		GameObject go = new GameObject(name);
+		GameObject camera = Child(go, "Camera");
+		UIDraggableCamera draggable = camera.AddComponent<UIDraggableCamera>();
+		camera.AddComponent<UIGridSelected>();
+		for (int i = 0; i < items.Length; i++)
+		{
+			GameObject item = Button(go, items[i], null, false);
+			item.AddComponent<UIDragCamera>().draggableCamera = draggable;
+			addButton(item, i);
+		}
+		return go;
+	}
+
+	static GameObject ModeScreen()
+	{
+		return Picker("select_mode_gui", System.Array.ConvertAll(ModeListData.Get().modes, m => m.name),
+			(item, i) => item.AddComponent<ModeButton>().index = i);
+	}
+
+	static GameObject TrackScreen()
+	{
+		return Picker("select_track_gui", System.Array.ConvertAll(TrackListData.Get().tracks, t => t.name),
+			(item, i) => item.AddComponent<TrackButton>().index = i);
+	}
+
+	static GameObject DifficultyScreen()
+	{
+		return Picker("select_difficulty_gui", System.Array.ConvertAll(DifficultyListData.Get().difficulties, d => d.name),
+			(item, i) => item.AddComponent<DifficultyButton>().index = i);
+	}
+
+	// The loading screen: its tip shows once the shutter has closed.
+	static GameObject ProgressBar()
+	{
+		GameObject go = new GameObject("progressBarMeshed");
+		go.AddComponent<ProgressLoadingLevel>();
+		Label(go, "Tip", "Loading...");
+		return go;
+	}
+
+	static GameObject Shutter()
+	{
+		GameObject go = new GameObject("UI Root (2D) (Shutter2)");
+		Child(go, "Shutter").AddComponent<ShutterClass>();
 		return go;
 	}
 

@@ -170,7 +170,7 @@ public class ProgressLoadingLevel : MonoBehaviour {
     /// <summary>
     /// Always returns null; the actual load happens later in Update, after the shutter closes.
     /// </summary>
-    public static AsyncOperation loadLevel(string levelName, bool sync) {
+    public static AsyncOperation loadLevel(string levelName, bool sync = false) {
         if (progressBar == null) {
             GameObject obj = Resources.Load("prefs/progressBarMeshed", typeof(GameObject)) as GameObject;
             progressBar = GameObject.Instantiate(obj) as GameObject;

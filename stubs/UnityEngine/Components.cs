@@ -26,7 +26,7 @@ namespace UnityEngine
 		Color32[] pixels;
 		public Color32[] GetPixels32() { return pixels ?? (pixels = new Color32[width * height]); }
 		public void SetPixels32(Color32[] colors) { pixels = colors; }
-		public void ReadPixels(Rect source, int destX, int destY) { }
+		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 	}
@@ -68,8 +68,13 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public Material material = new Material((Shader)null);
-		public Material[] materials = new Material[0];
+		// material is the first of materials, as in Unity.
+		public Material[] materials = { new Material((Shader)null) };
+		public Material material
+		{
+			get { return materials.Length > 0 ? materials[0] : null; }
+			set { if (materials.Length == 0) materials = new Material[1]; materials[0] = value; }
+		}
 		public Material sharedMaterial { get { return material; } set { material = value; } }
 		public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
 		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }

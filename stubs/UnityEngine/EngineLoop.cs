@@ -40,6 +40,8 @@ namespace UnityEngine
 		internal static float levelLoadTime;
 		internal static string pendingLevel;
 		internal static AsyncOperation pendingLevelOperation;
+		static string nextLevel;
+		static AsyncOperation nextLevelOperation;
 		static bool inFrame;
 		static float fixedLag;
 
@@ -140,6 +142,8 @@ namespace UnityEngine
 
 		internal static void RequestLevel(string name, AsyncOperation op)
 		{
+			// An async load asked while a level is pending starts once that one has loaded.
+			if (op != null && pendingLevel != null && pendingLevelOperation == null) { nextLevel = name; nextLevelOperation = op; return; }
 			pendingLevel = name;
 			pendingLevelOperation = op;
 			if (!inFrame) LoadLevelNow();
@@ -162,6 +166,10 @@ namespace UnityEngine
 			foreach (var mb in behaviours.ToArray())
 				if (!mb.destroyed && mb.gameObject.activeInHierarchy) mb.Call("OnLevelWasLoaded", Application.loadedLevel);
 			if (op != null) op.finished = true;
+			if (nextLevel == null) return;
+			pendingLevel = nextLevel;
+			pendingLevelOperation = nextLevelOperation;
+			nextLevel = null;
 		}
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
@@ -306,7 +314,7 @@ namespace UnityEngine
 			// Assets loaded before are gone, as in a new run: what the game kept of them reads as null.
 			foreach (var asset in Resources.cache.Values) if ((object)asset != null) asset.destroyed = true;
 			Resources.cache.Clear();
-			pendingLevel = null;
+			pendingLevel = nextLevel = null;
 			Time.time = Time.realtimeSinceStartup = 0; fixedLag = 0; Time.fixedDeltaTime = 0.02f; Time.frameCount = 0; Time.timeScale = 1; levelLoadTime = 0;
 			Application.loadedLevelName = string.Empty;
 			Input.Clear();

@@ -9,10 +9,12 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, OSXDashboardPlayer, WindowsWebPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, MetroPlayerARM, MetroPlayerX86, MetroPlayerX64, WP8Player }
+	public enum SystemLanguage { Arabic, Chinese, English, French, German, Italian, Japanese, Portuguese, Russian, Spanish, Turkish, Unknown }
 
 	public static class Application
 	{
 		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
+		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		public static string loadedLevelName { get; internal set; }
 		public static int loadedLevel { get; internal set; }
 		public static bool isPlaying { get { return true; } }

@@ -1,0 +1,274 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Area A4: the garage and the menus that lead to a race.</summary>
+public class GarageTests : GameTest
+{
+	static void Click(string name)
+	{
+		Assert.True(Host.Execute("click " + name));
+	}
+
+	// Runs frames until the level is loaded, noting each level passed through.
+	static List<string> RunUntilLoaded(string level)
+	{
+		var passed = new List<string>();
+		for (int i = 0; i < 100 && Application.loadedLevelName != level; i++)
+		{
+			EngineLoop.Frame();
+			if (passed.Count == 0 || passed[passed.Count - 1] != Application.loadedLevelName)
+				passed.Add(Application.loadedLevelName);
+		}
+		return passed;
+	}
+
+	// Whether a screen of this name is up.
+	static bool Shown(string name)
+	{
+		return System.Array.Exists(Object.FindObjectsOfType<Transform>(), t => t.name == name);
+	}
+
+	// A grid item that the grid selects by name, and a grid whose targets hear its selection.
+	static UIGridSelected Grid(string name, params GameObject[] targets)
+	{
+		var grid = new GameObject(name).AddComponent<UIGridSelected>();
+		grid.targets = targets;
+		return grid;
+	}
+
+	static T Item<T>(UIGridSelected grid, string name) where T : Component
+	{
+		var go = new GameObject(name);
+		go.transform.parent = grid.transform;
+		return go.AddComponent<T>();
+	}
+
+	[Fact]
+	public void SinglePlayerMenusStoreTheChoicesAndLoadTheTrackBehindTheShutter()
+	{
+		Host.Boot();
+		Click("SinglePlayer");
+		Assert.Equal("single player", PlayerPrefsWrapper.GetString("gameType"));
+		Assert.NotNull(GameObject.Find("single_player_gui"));
+
+		Click("select_mode_gui/Time Trial");
+		Assert.Null(GameObject.Find("select_track_gui"));
+		Click("select_mode_gui/Time Trial");
+		Assert.Equal("Time Trial", PlayerPrefsWrapper.GetString("gameMode"));
+		Assert.Equal("time", PlayerPrefsWrapper.GetString("gameLogicType"));
+
+		Click("select_track_gui/" + Levels.FreeRoamLevel);
+		Click("select_track_gui/" + Levels.FreeRoamLevel);
+		Assert.Equal(Levels.FreeRoamLevel, PlayerPrefsWrapper.GetString("gameTrack"));
+
+		Click("select_difficulty_gui/Medium");
+		Click("select_difficulty_gui/Medium");
+		Assert.Equal("Medium", PlayerPrefsWrapper.GetString("gameDifficulty"));
+		Assert.False(GameObject.Find("select_difficulty_gui/Easy") != null);
+		var shutter = Object.FindObjectOfType<ShutterClass>();
+		Assert.NotNull(shutter);
+
+		Assert.Equal(new[] { "Garage", "EmptyScene", Levels.FreeRoamLevel }, RunUntilLoaded(Levels.FreeRoamLevel).ToArray());
+		EngineLoop.Frame();
+		Assert.Equal(SetGameMode.GameMode.TimetrialMode, SetGameMode.instance.currentGameMode);
+		EngineLoop.Run(1f);
+		Assert.True(shutter == null);
+		Assert.False(ProgressLoadingLevel.progressBar.activeSelf);
+	}
+
+	[Fact]
+	public void LoadPrevLevelGoesBackOneLevel()
+	{
+		Host.Boot();
+		ProgressLoadingLevel.loadLevel(Levels.FreeRoamLevel, false);
+		RunUntilLoaded(Levels.FreeRoamLevel);
+		EngineLoop.Run(1f);
+		ProgressLoadingLevel.loadLevel(NetworkChecker.sceneToLoad, false);
+		RunUntilLoaded(NetworkChecker.sceneToLoad);
+		EngineLoop.Run(1f);
+
+		ProgressLoadingLevel.loadPrevLevel();
+		Assert.Equal(new[] { "Garage", "EmptyScene", Levels.FreeRoamLevel }, RunUntilLoaded(Levels.FreeRoamLevel).ToArray());
+		var levels = ProgressLoadingLevel.progressBar.GetComponent<ProgressLoadingLevel>().levelList;
+		Assert.Equal(Levels.FreeRoamLevel, Assert.Single(levels).name);
+	}
+
+	[Fact]
+	public void ArenaTimeAndFlagChoicesAreStored()
+	{
+		var setters = new GameObject("setters");
+		setters.AddComponent<telvabex_arenaSetter>();
+		setters.AddComponent<telvabex_TimeSetter>();
+		var arenas = Grid("arenaGrid", setters);
+		var desert = Item<LevelInformation>(arenas, "DesertDrift");
+		var soccer = Item<LevelInformation>(arenas, "SoccerDrift");
+		soccer.isLocked = true;
+		var next = new GameObject("next").AddComponent<telvabex_arena_nextButton>();
+		next.type = telvabex_arena_nextButton.NextType.Right;
+		next.boarderShift = 5f;
+		EngineLoop.Frame();
+
+		arenas.Selected = desert.gameObject;
+		Assert.Equal("DesertDrift", PlayerPrefsWrapper.GetString("scene"));
+		Assert.Equal("DesertDrift", PlayerPrefsWrapper.GetString("TimeTrialDifficult"));
+		next.SendMessage("OnClick");
+		Assert.Same(soccer.gameObject, arenas.Selected);
+		Assert.Equal("DesertDrift", PlayerPrefsWrapper.GetString("scene"));
+		Assert.Equal("SoccerDrift", PlayerPrefsWrapper.GetString("TimeTrialDifficult"));
+		next.SendMessage("OnClick");
+		Assert.Same(soccer.gameObject, arenas.Selected);
+		Assert.Equal(-5f, arenas.transform.position.x);
+
+		var flags = Grid("flags", new GameObject("flagSetter", typeof(telvabex_flagSetter)));
+		var flag = Item<flagInformation>(flags, "Jordan");
+		flag.fileName = "flag_jo";
+		flags.Selected = flag.gameObject;
+		Assert.Equal("flag_jo", PlayerPrefsWrapper.GetString("driver_flag_texture"));
+
+		var label = new GameObject("time").AddComponent<UILabel>();
+		var time = label.gameObject.AddComponent<telvabex_changeTimeButton>();
+		time.enabled = false;
+		time.times = new[] { 5, 10, 15 };
+		time.timeLabel = label;
+		time.enabled = true;
+		Assert.Equal("5", label.text);
+		time.SendMessage("OnClick");
+		time.SendMessage("OnClick");
+		Assert.Equal(15 * 60, PlayerPrefsWrapper.GetInt("gameTime"));
+		time.SendMessage("OnClick");
+		Assert.Equal("5", label.text);
+		Assert.Equal(5 * 60, PlayerPrefsWrapper.GetInt("gameTime"));
+	}
+
+	[Fact]
+	public void ChosenEffectIsStoredAndOffered()
+	{
+		Host.Boot();
+		var buy = new GameObject("BuyEffect").AddComponent<BuyEffect>();
+		var effects = Grid("effects");
+		var tnt = Item<EffectButton>(effects, "TNT");
+		tnt.effect = "TNT";
+		var lightning = Item<EffectButton>(effects, "Lightning");
+		lightning.effect = "Lightning";
+		EngineLoop.Frame();
+
+		effects.Selected = lightning.gameObject;
+		Assert.Equal("Lightning", EncryptedPlayerPrefs.GetString("EffectPrefab", "TNT"));
+		Assert.Equal("Lightning", buy.effect);
+		lightning.SendMessage("OnPress", true);
+		Assert.True(CameraRotate.instance.DisableRotating >= 0.2f);
+	}
+
+	[Fact]
+	public void LeavingARaceRegistersItsStatsAndGoesBackToTheGarage()
+	{
+		PlayerPrefsWrapper.SetInt("NOS", 5);
+		Host.Boot();
+		PlayerPrefsWrapper.SetString("gameLogicType", "free");
+		Assert.True(Host.Execute("load " + Levels.FreeRoamLevel));
+		EngineLoop.Run(12f);
+		GameObject.Find("MAIN").GetComponent<RelayGUIInput>().consumedNos = 2;
+
+		Click("UI Root/Pause Button");
+		Click("UI Root/Main Menu Button");
+		Assert.Equal(2, PlayerPrefsWrapper.GetInt("ConsumedNos"));
+		Assert.Equal(new[] { Levels.FreeRoamLevel, "EmptyScene", NetworkChecker.sceneToLoad }, RunUntilLoaded(NetworkChecker.sceneToLoad).ToArray());
+		Assert.Equal(1f, Time.timeScale);
+		Assert.NotNull(GameObject.Find("_Inst_GarageScene/SinglePlayer"));
+	}
+
+	[Fact]
+	public void CarIsPaintedFromTheSavedColourOrTexture()
+	{
+		var car = new GameObject("car");
+		var body = car.AddComponent<OnBodyTextureChanged>();
+		var paint = Prefabs.Child(car, "body");
+		paint.SetActive(false);
+		var renderer = paint.AddComponent<MeshRenderer>();
+		paint.AddComponent<SetTextureFromPlayerPref>().key = "car_body_texture";
+
+		PlayerPrefsWrapper.SetString("car_body_texture", "color_F0A000");
+		paint.SetActive(true);
+		Assert.Equal(new Color(15 / 16f, 10 / 16f, 0f), renderer.material.color);
+		Assert.Equal("color_F0A000", body.currentBody);
+
+		PlayerPrefsWrapper.SetString("car_body_texture", "body_stripes");
+		EngineLoop.Frame();
+		Assert.Equal("body_stripes", renderer.material.mainTexture.name);
+		Assert.Equal("body_stripes", body.currentBody);
+	}
+
+	[Fact]
+	public void FreeModeSkipsTheDifficultyAndMissingEntriesHideTheirButtons()
+	{
+		Host.Boot();
+		Click("SinglePlayer");
+		Click("select_mode_gui/Free Mode");
+		Click("select_mode_gui/Free Mode");
+		Assert.Equal("free", PlayerPrefsWrapper.GetString("gameLogicType"));
+		Click("select_track_gui/" + Levels.FreeRoamLevel);
+		Click("select_track_gui/" + Levels.FreeRoamLevel);
+		Assert.Equal("Easy", PlayerPrefsWrapper.GetString("gameDifficulty"));
+		RunUntilLoaded(Levels.FreeRoamLevel);
+		EngineLoop.Frame();
+		Assert.True(GameObject.Find("MAIN").GetComponent<InitializeFreeMode>().enabled);
+
+		var track = Object.Instantiate(Resources.Load<GameObject>("select_track_gui")).GetComponentInChildren<TrackButton>();
+		track.index = 1;
+		EngineLoop.Frame();
+		Assert.False(track.gameObject.activeSelf);
+		Assert.NotNull(track.GetComponent<PageInfo>());
+	}
+
+	[Fact]
+	public void OnlineDifficultyGivesUpWhenTheServerDoesNotAnswer()
+	{
+		Host.Boot();
+		PlayerPrefsWrapper.SetString("gameType", "multiplayer");
+		Object.Instantiate(Resources.Load<GameObject>("select_difficulty_gui"));
+		EngineLoop.Frame();
+		Assert.Equal("Easy", PlayerPrefsWrapper.GetString("gameDifficulty"));
+		EngineLoop.Run(4f);
+		Assert.True(Shown("Messages/PleaseWait"));
+		EngineLoop.Run(3f);
+		Assert.False(Shown("Messages/PleaseWait"));
+		Assert.False(PhotonNetwork.inRoom);
+		Assert.Equal(0, PlayerPrefsWrapper.GetInt("gameTime"));
+	}
+
+	[Fact]
+	public void ProfileChangeRerunsTheGarageChecksAndSelectsTheStoredCar()
+	{
+		Host.Boot();
+		var garage = GameObject.Find("_Inst_GarageScene");
+		var cars = Prefabs.Child(garage, "camera").AddComponent<UIGridSelected>();
+		var cruiser = Item<CarInformations>(cars, "LandCruiser");
+		cruiser.carName = "LandCruiser";
+		var patrol = Item<CarInformations>(cars, "Patrol");
+		patrol.carName = "Patrol";
+		cars.Selected = cruiser.gameObject;
+		var menu = new GameObject("menu").AddComponent<telvabex_mainMenu_init>();
+		menu.playerName = new GameObject("name").AddComponent<UILabel>();
+		var checks = new GameObject("checks");
+		checks.AddComponent<DetectLanguageOnStart>();
+		checks.AddComponent<EnterNameChecker>();
+		var profile = garage.AddComponent<GarageOnProfileChanged>();
+		PlayerPrefsWrapper.SetString("playerName", "Sami");
+		PlayerPrefsWrapper.SetString("language", "Arabic");
+		EngineLoop.Frame();
+		Assert.Equal("Sami", menu.playerName.text);
+
+		PlayerPrefsWrapper.SetString("playerName", string.Empty);
+		PlayerPrefsWrapper.SetString("language", string.Empty);
+		PlayerPrefsWrapper.SetString("car_body_model", "Patrol");
+		garage.SendMessage("OnUserDataChanged");
+		Assert.Same(patrol.gameObject, CarInformations.garageCar);
+		Assert.Same(patrol.gameObject, cars.Selected);
+		Assert.Equal("English", PlayerPrefsWrapper.GetString("language"));
+		Assert.Equal(string.Empty, menu.playerName.text);
+		Object.FindObjectOfType<UIInput>().text = "Rami";
+		Click("Messages/EditPlayerName/OK");
+		Assert.Equal("Rami", PlayerPrefsWrapper.GetString("playerName"));
+	}
+}
