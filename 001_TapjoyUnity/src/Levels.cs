@@ -10,11 +10,16 @@ public static class Levels
 	{
 		EngineLoop.RegisterLevel(NetworkChecker.sceneToLoad, Garage);
 		EngineLoop.RegisterLevel(FreeRoamLevel, FreeRoam);
+		EngineLoop.RegisterLevel(PathLevel, PathMode);
+		EngineLoop.RegisterLevel(RaceLevel, Race);
 		// Passed through while loading, so the old level goes before the new one comes.
 		EngineLoop.RegisterLevel("EmptyScene", () => { });
 	}
 
 	public const string FreeRoamLevel = "DesertDrift";
+	public const string PathLevel = "DesertPath";
+	// RacingSystem's Restart loads it by this name.
+	public const string RaceLevel = "track1";
 
 	static T Add<T>(GameObject parent, string name) where T : Component
 	{
@@ -46,7 +51,13 @@ public static class Levels
 	static void FreeRoam()
 	{
 		new GameObject("carSpawnPoint");
-		GameObject rig = new GameObject("CameraRig");
+		// Lands on a car that stands still (EagleCall).
+		GameObject eagle = new GameObject("Eagle");
+		eagle.transform.position = new Vector3(0f, 40f, 100f);
+		eagle.AddComponent<SphereCollider>();
+		eagle.AddComponent<Eagle>();
+		// The director moves the camera's grandparent.
+		GameObject rig = Prefabs.Child(new GameObject("Main Camera"), "CameraRig");
 		rig.AddComponent<CameraControl>();
 		GameObject camera = Prefabs.Child(rig, "MainCamera");
 		camera.tag = "MainCamera";
@@ -64,6 +75,9 @@ public static class Levels
 		PlayMakerProxy intro = main.AddComponent<PlayMakerProxy>();
 		intro.MAIN = main;
 		intro.MainCamera = rig;
+		// The intro flies the camera from here to the car.
+		intro.camStartPosition = new GameObject("CamStartPosition").transform;
+		intro.camStartPosition.position = new Vector3(0f, 30f, -80f);
 		RelayGUIInput input = main.AddComponent<RelayGUIInput>();
 		main.AddComponent<RelayMoga>();
 		InitializeFreeMode free = main.AddComponent<InitializeFreeMode>();
@@ -84,7 +98,7 @@ public static class Levels
 		Prefabs.Button(ui, "Main Menu Button", null, false).AddComponent<GoToFirstScene>();
 		gui.pauseMenuObject = Prefabs.Child(ui, "Anchor - Pause Menu");
 		gui.pauseMenuObject.SetActive(false);
-		gui.restoreObjects = new GameObject[] { hud };
+		gui.restoreObjects = new GameObject[] { Prefabs.Child(ui, "Anchor - Bottom Left - CarControls"), hud };
 		gui.xpAnimation = Prefabs.Child(ui, "XpAnimation");
 		Prefabs.Label(gui.xpAnimation, "Xpcount", string.Empty);
 		gui.xpAnimation.SetActive(false);
@@ -93,10 +107,12 @@ public static class Levels
 		gui.raceTimerButton = input.raceTimerButton = Prefabs.Child(ui, "Race Timer");
 		gui.ChangeTargetButton = Add<ChangeTarget>(ui, "ChangeTarget");
 		gui.directorButton = intro.directorButton = Prefabs.Button(ui, "Director Button", null, false);
+		Calls(gui.directorButton, main, "ToggleDirectorMode");
 		intro.pauseButton = pause;
 		intro.CameraButton = Prefabs.Button(ui, "Camera Button", null, false);
 		Prefabs.Button(ui, "ProMode Button", null, false);
 		intro.SkipIntroButton = Prefabs.Button(ui, "Skip Intro Button", null, false);
+		Calls(intro.SkipIntroButton, main, "StopFlyBy");
 		intro.sprite3 = Prefabs.Label(ui, "3", "3").gameObject;
 		intro.sprite2 = Prefabs.Label(ui, "2", "2").gameObject;
 		intro.sprite1 = Prefabs.Label(ui, "1", "1").gameObject;
@@ -151,6 +167,150 @@ public static class Levels
 		main.SetActive(true);
 	}
 
+	// Clicking the button calls function on target.
+	static void Calls(GameObject button, GameObject target, string function)
+	{
+		UIButtonMessageParam message = button.AddComponent<UIButtonMessageParam>();
+		message.target = target;
+		message.functionName = function;
+	}
+
+	/// <summary>
+	/// The path-mode level: the free-roam scene, whose MAIN runs InitializeSystem when
+	/// "gameLogicType" is "path", with PathGame holding the paths (each with its waypoints named
+	/// after it, SpawnPoint and StartMarker), the path HUD and the board the camera shows a good
+	/// score on.
+	/// </summary>
+	static void PathMode()
+	{
+		FreeRoam();
+		GameObject main = GameObject.Find("MAIN");
+		InitializeSystem system = main.GetComponent<InitializeSystem>();
+		GameObject rig = GameObject.Find("CameraRig");
+		system.camLookAt = rig.GetComponent<CameraControl>().m_scrSmoothLookAtFromPos = rig.AddComponent<CamSmoothLookAtFromPos>();
+		system.smLookAt = GameObject.Find("MainCamera").GetComponent<LookAtTheTarget>();
+		system.targetBoard = new GameObject("TargetBoard");
+
+		GameObject game = new GameObject("PathGame");
+		GameObject scoring = Prefabs.Child(game, "carPathScroringObj");
+		scoring.SetActive(false);
+		playerFollowPath follow = scoring.AddComponent<playerFollowPath>();
+		follow.paths = new GameObject[]
+		{
+			Path(game, "Curve", new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 30f), new Vector3(15f, 0f, 50f), new Vector3(40f, 0f, 60f)),
+			Path(game, "Snake", new Vector3(100f, 0f, 0f), new Vector3(110f, 0f, 25f), new Vector3(90f, 0f, 50f), new Vector3(110f, 0f, 75f))
+		};
+
+		GameObject ui = GameObject.Find("UI Root");
+		system.highScoreLabel = Prefabs.Label(ui, "PathHighScore", string.Empty);
+		system.finalScoreLabel = Prefabs.Label(ui, "FinalScore", string.Empty);
+		system.currentScoreLabel = Prefabs.Label(ui, "CurrentScore", string.Empty);
+		system.currentTimeLabel = Prefabs.Label(ui, "CurrentTime", string.Empty);
+		system.isInsidePathLabel = Prefabs.Label(ui, "InsidePath", string.Empty);
+		system.pathSprite = Add<UISprite>(ui, "PathSprite");
+		system.continueButton = Prefabs.Button(ui, "Continue", null, false).AddComponent<UIImageButton>();
+		Calls(system.continueButton.gameObject, main, "enableNextPath");
+		system.restartButton = Prefabs.Button(ui, "Restart", null, false).AddComponent<UIImageButton>();
+		Calls(system.restartButton.gameObject, main, "resetCarToMarker");
+	}
+
+	// A path: the waypoints under an object named after the path, where the car spawns a little
+	// before the first one, and the marker of its start.
+	static GameObject Path(GameObject game, string name, params Vector3[] points)
+	{
+		GameObject path = Prefabs.Child(game, name);
+		GameObject line = Prefabs.Child(path, name);
+		line.AddComponent<wayPointsPath>();
+		for (int i = 0; i < points.Length; i++)
+			Prefabs.Child(line, "WP" + i).transform.position = points[i];
+		Prefabs.Child(path, "SpawnPoint").transform.position = points[0] + (points[0] - points[1]).normalized * 10f;
+		Prefabs.Child(path, "StartMarker").transform.position = points[0];
+		return path;
+	}
+
+	/// <summary>
+	/// The race against AI cars: RacingSystem with its HUD (racingHUD, whose UI Root (3D) shows
+	/// the race and UI Root (2D) the result), the player's car and two AI cars, and the racing line
+	/// they follow round the loop.
+	/// </summary>
+	static void Race()
+	{
+		GameObject line = new GameObject("RacingLine");
+		line.AddComponent<RacingLine>();
+		for (int i = 0; i < 8; i++)
+		{
+			float angle = i * Mathf.PI / 4f;
+			Prefabs.Child(line, "Point" + i).transform.position = new Vector3(Mathf.Sin(angle), 0f, -Mathf.Cos(angle)) * 50f;
+		}
+		GameObject player = RaceCar("PlayerCar", new Vector3(0f, 0f, -50f), false);
+		player.AddComponent<OutOfRoadChecking>();
+		player.AddComponent<CarSpeedFines>();
+		GameObject camera = Prefabs.Child(player, "MainCamera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		camera.transform.localPosition = new Vector3(0f, 2f, -6f);
+
+		GameObject system = new GameObject("RacingSystem");
+		system.SetActive(false);
+		system.AddComponent<AudioSource>();
+		RacingSystem racing = system.AddComponent<RacingSystem>();
+		racing.carObject = player;
+		racing.requiredLapNumber = 2;
+		racing.exitLevelName = NetworkChecker.sceneToLoad;
+		RacingHUD hud = Add<RacingHUD>(system, "racingHUD");
+		hud.racingSystem = racing;
+		hud.car = player;
+		hud.cameraObject = camera;
+		hud.speedoMaxAngle = 270;
+		hud.speedoMaxSpeed = 200;
+		GameObject ui3d = Prefabs.Child(hud.gameObject, "UI Root (3D)");
+		hud.speedoNeedle = Prefabs.Child(ui3d, "SpeedoNeedle");
+		hud.speedLabel = Prefabs.Label(ui3d, "Speed", string.Empty);
+		hud.wrongWayCountLabel = Prefabs.Label(ui3d, "WrongWayCount", string.Empty);
+		hud.outOfTrackCountLabel = Prefabs.Label(ui3d, "OutOfTrackCount", string.Empty);
+		hud.speedFinesLabel = Prefabs.Label(ui3d, "SpeedFines", string.Empty);
+		hud.lapCounter = Prefabs.Label(ui3d, "Lap", string.Empty);
+		hud.order = Prefabs.Label(ui3d, "Place", string.Empty);
+		hud.trackPercentage = Prefabs.Label(ui3d, "TrackPercentage", string.Empty);
+		hud.time = Prefabs.Label(ui3d, "Time", string.Empty);
+		hud.wrongWayStop = Add<UISprite>(ui3d, "WrongWayStop");
+		hud.steering = Add<UISprite>(ui3d, "Steering");
+		hud.steering_h = Add<UISprite>(ui3d, "Steering_h");
+		hud.wrongWay = Add<UISprite>(ui3d, "WrongWay");
+		hud.wrongWay_h = Add<UISprite>(ui3d, "WrongWay_h");
+		hud.outOfTrack = Add<UISprite>(ui3d, "OutOfTrack");
+		hud.outOfTrack_h = Add<UISprite>(ui3d, "OutOfTrack_h");
+		hud.brake = Add<UISprite>(ui3d, "Brake");
+		hud.brake_h = Add<UISprite>(ui3d, "Brake_h");
+		GameObject ui2d = Prefabs.Child(hud.gameObject, "UI Root (2D)");
+		hud.finalResultHud = Prefabs.Child(ui2d, "Result");
+		hud.finalPosLabel = Prefabs.Label(hud.finalResultHud, "Place", string.Empty);
+		hud.finalTimeLabel = Prefabs.Label(hud.finalResultHud, "Time", string.Empty);
+		hud.finalWrongWayLabel = Prefabs.Label(hud.finalResultHud, "WrongWay", string.Empty);
+		hud.finalOutOfTrackLabel = Prefabs.Label(hud.finalResultHud, "OutOfTrack", string.Empty);
+		hud.finalSpeedFinesLabel = Prefabs.Label(hud.finalResultHud, "SpeedFines", string.Empty);
+		hud.finalScoreValue = Prefabs.Label(hud.finalResultHud, "Score", string.Empty);
+		system.SetActive(true);
+		racing.aiCars.Add(RaceCar("AICar1", new Vector3(-4f, 0f, -48f), true));
+		racing.aiCars.Add(RaceCar("AICar2", new Vector3(4f, 0f, -52f), true));
+	}
+
+	// A car that ProRacingAI follows round the racing line with; only the AI cars take its input.
+	static GameObject RaceCar(string name, Vector3 position, bool ai)
+	{
+		GameObject car = new GameObject(name);
+		car.SetActive(false);
+		car.transform.position = position;
+		car.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		car.AddComponent<Rigidbody>();
+		car.AddComponent<CarControl>();
+		AI4EdyVehiclePhysics physics = car.AddComponent<AI4EdyVehiclePhysics>();
+		physics.AI = car.AddComponent<ProRacingAI>();
+		physics.applyInput = ai;
+		car.SetActive(true);
+		return car;
+	}
+
 	// A notice that shows a text and an icon for a while.
 	static TimedObject Notice(GameObject parent, string name)
 	{
@@ -170,6 +330,11 @@ public static class Levels
 		scene.AddComponent<CameraRotate>().cameraObject = camera;
 		Prefabs.Button(scene, "Exit", null, false).AddComponent<PopGuiButton>();
 		Prefabs.Button(scene, "PrivacyPolicyButton", null, false).AddComponent<PrivacyPolicyButton>();
+		// The garage's photo mode: its buttons open and close it and zoom the camera in steps.
+		GameObject photo = Prefabs.Child(scene, "PhotoMode");
+		photo.AddComponent<DirectorGarage>();
+		foreach (string function in new string[] { "Open", "ZoomIn", "ZoomOut", "Close" })
+			Calls(Prefabs.Button(photo, function, null, false), photo, function);
 		Prefabs.Button(scene, "SinglePlayer", null, false).AddComponent<SinglePlayerButton>();
 		Prefabs.Button(scene, "SettingsButton", null, false).AddComponent<SettingsButton>();
 

@@ -16,6 +16,7 @@ public static class Prefabs
 		EngineLoop.RegisterPrefab("Messages/EnterPassword", () => InputMessage("EnterPassword", "Enter the password", "OnPasswordSubmit", "OnPasswordCancel"));
 		EngineLoop.RegisterPrefab("Messages/WrongPassword", () => ClosingMessage("WrongPassword", "Wrong password"));
 		EngineLoop.RegisterPrefab("PrivacyPolicy", PrivacyPolicy);
+		EngineLoop.RegisterPrefab("Director", DirectorPanel);
 		EngineLoop.RegisterAsset("TrackListData", TrackList);
 		EngineLoop.RegisterAsset("ModeListData", ModeList);
 		EngineLoop.RegisterAsset("DifficultyListData", DifficultyList);
@@ -116,6 +117,12 @@ public static class Prefabs
 		car.AddComponent<Rigidbody>();
 		car.AddComponent<CarControl>();
 		car.AddComponent<CarSettings>();
+		// The director and the style events find the car by it; it seats the driver.
+		car.AddComponent<NetworkRigidbody>();
+		Child(car, "RacerSeatPosition");
+		// The eagle lands on Falconsit when the car stands still.
+		car.AddComponent<EagleCall>();
+		Child(car, "Falconsit");
 		Child(car, "nostank");
 		NameDecal(car);
 		return car;
@@ -352,6 +359,65 @@ public static class Prefabs
 		GameObject go = new GameObject("UI Root (2D) (Shutter2)");
 		Child(go, "Shutter").AddComponent<ShutterClass>();
 		return go;
+	}
+
+	/// <summary>
+	/// The photo mode's panel: Director with its buttons (each calls its function on the panel),
+	/// the icons they switch, the effect buttons, the DOF slider and the gesture tips.
+	/// </summary>
+	static GameObject DirectorPanel()
+	{
+		GameObject go = new GameObject("Director");
+		Director director = go.AddComponent<Director>();
+		director.playpauseButton = DirectorButton(go, "PlayPause", "TogglePlayPause");
+		Child(director.playpauseButton, "icon").AddComponent<UISlicedSprite>();
+		director.pauseButton = DirectorButton(go, "Pause", "PauseClicked");
+		director.stepButton = DirectorButton(go, "Step", "PlayStep");
+		director.timeXGui = DirectorButton(go, "TimeX", "ToggleTimeX");
+		Child(director.timeXGui, "label").AddComponent<UILabelDynamic>().text = "1x";
+		director.followButton = Icons(DirectorButton(go, "Follow", "ToggleFollow"));
+		director.lookatButton = Icons(DirectorButton(go, "LookAt", "ToggleLookAt"));
+		director.linkButton = Icons(DirectorButton(go, "Link", "ToggleLink"));
+		director.targetButton = DirectorButton(go, "Target", "ChangeTarget");
+		director.gestureButton = DirectorButton(go, "Gesture", "GestureToggle");
+		director.toggleGestureIcon = Child(director.gestureButton, "icon").AddComponent<UITextureDynamic>();
+		director.targetName = Label(go, "TargetName", string.Empty);
+		director.effectsPanel = Child(go, "Effects");
+		director.defaultEffects = new GameObject[] { Icons(Child(director.effectsPanel, "Focus")), Icons(Child(director.effectsPanel, "Blur")), Icons(Child(director.effectsPanel, "DOF")) };
+		director.DOFslider = Child(go, "DOFSlider").AddComponent<UISlider>();
+		director.DOFsliderObject = director.DOFslider.gameObject;
+		director.dofValueLabel = Label(director.DOFsliderObject, "Value", string.Empty);
+		director.moveLeftButton = Child(go, "MoveLeft");
+		director.moveRightButton = Child(go, "MoveRight");
+		director.moveUpButton = Child(go, "MoveUp");
+		director.moveDownButton = Child(go, "MoveDown");
+		director.rotateLeftButton = Child(go, "RotateLeft");
+		director.rotateRightButton = Child(go, "RotateRight");
+		director.rotateUpButton = Child(go, "RotateUp");
+		director.rotateDownButton = Child(go, "RotateDown");
+		director.zoomInButton = Child(go, "ZoomIn");
+		director.zoomOutButton = Child(go, "ZoomOut");
+		director.pcTips = Child(go, "PcTips");
+		director.mobileTips = Child(go, "MobileTips");
+		director.panTip = Child(director.mobileTips, "swipe");
+		director.rotateTip = Child(director.mobileTips, "rotate");
+		director.pinchTip = Child(director.mobileTips, "zoom");
+		return go;
+	}
+
+	static GameObject DirectorButton(GameObject director, string name, string function)
+	{
+		GameObject button = Button(director, name, function, false);
+		button.GetComponent<UIButtonMessageParam>().target = director;
+		return button;
+	}
+
+	// The icon shown while the button is off, and icon_d while it is on.
+	static GameObject Icons(GameObject button)
+	{
+		Child(button, "icon");
+		Child(button, "icon_d");
+		return button;
 	}
 
 	static GameObject PrivacyPolicy()

@@ -111,6 +111,7 @@ public class RacingHUD : MonoBehaviour
 		speedoAngles = Vector3.zero;
 		speedoStartAngles = speedoNeedle.transform.localEulerAngles;
 		hudMoveVec = Vector3.zero;
+		if(cameraObject != null) orginalCameraPosition = cameraObject.transform.localPosition;
 		if(shakingObjects.Length > 0)
 		{
 			originalShakingPositions = new Vector3[shakingObjects.Length];
