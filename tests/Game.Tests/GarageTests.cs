@@ -271,4 +271,29 @@ public class GarageTests : GameTest
 		Click("Messages/EditPlayerName/OK");
 		Assert.Equal("Rami", PlayerPrefsWrapper.GetString("playerName"));
 	}
+
+	[Fact]
+	public void ProfileButtonOpensTheProfileMenuOnlyOutsideATrack()
+	{
+		Host.Boot();
+		var button = new GameObject("ProfileButton");
+		button.AddComponent<SettingsProfileButton>();
+		button.SendMessage("OnPress", true);
+		Assert.NotNull(GameObject.Find("profile_menu"));
+		Assert.Equal(1, Manager.Instance.GetStackCommandsCount());
+
+		var controls = new GameObject("controls");
+		var other = Prefabs.Child(controls, "otherButton").AddComponent<UIRadioButton>();
+		other.isActive = true;
+		var target = Prefabs.Child(controls, "controlsButton").AddComponent<UIRadioButton>();
+		button.SendMessage("onOK");
+		Assert.True(target.isActive);
+		Assert.False(other.isActive);
+
+		Host.Execute("load " + Levels.FreeRoamLevel);
+		button = new GameObject("ProfileButton");
+		button.AddComponent<SettingsProfileButton>();
+		button.SendMessage("OnPress", true);
+		Assert.Null(GameObject.Find("profile_menu"));
+	}
 }
