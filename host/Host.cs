@@ -10,6 +10,7 @@ public static class Host
 {
 	public static void Boot()
 	{
+		GameServer.Start(ConfigFile.SERVER_URL);
 		Levels.Register();
 		Prefabs.Register();
 		var boot = new GameObject("_Boot");
@@ -19,6 +20,9 @@ public static class Host
 		boot.AddComponent<GuiManager>();
 		boot.AddComponent<NetworkLobby>();
 		boot.AddComponent<InboxManager>();
+		boot.AddComponent<ChatManager>();
+		boot.AddComponent<RamadanManager>();
+		new GameObject("DownloadManager").AddComponent<DownloadManager>();
 		Object.DontDestroyOnLoad(boot);
 		var services = new GameObject("_Services");
 		services.AddComponent<AdManager>();
@@ -28,6 +32,14 @@ public static class Host
 		services.AddComponent<MoreGames>();
 		Object.DontDestroyOnLoad(services);
 		new GameObject("CrashLog").AddComponent<CrashLog>();
+		// The boot scene's requests are answered before the garage loads: the sign-in (a frame for
+		// the request, one for the reply), which the heartbeat and the game data's upload wait for,
+		// and the event schedule that follows the Ramadan flag.
+		EngineLoop.Frame();
+		EngineLoop.Frame();
+		boot.AddComponent<PlayerHeartbeat>();
+		boot.AddComponent<ValidateScores>();
+		EngineLoop.Frame();
 		Application.LoadLevel(NetworkChecker.sceneToLoad);
 		EngineLoop.Frame();
 	}

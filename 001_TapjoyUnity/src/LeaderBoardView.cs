@@ -292,8 +292,8 @@ public class LeaderBoardView : MonoBehaviour
                         {
                             downloadedScoresText = www.text;
 							PlayerPrefsWrapper.SetString("DownloadedScoresText", downloadedScoresText);
-							PlayerPrefsWrapper.SetString("DownloadedDifficultyText", downloadedDifficultyText);
                             downloadedDifficultyText = difficulty;
+							PlayerPrefsWrapper.SetString("DownloadedDifficultyText", downloadedDifficultyText);
                             DoFilling();
                             yield return new WaitForEndOfFrame();
                         }

@@ -154,7 +154,10 @@ public static class Levels
 		input.slowmoButtonPC = Boost(hud, "SlowMoPC");
 		input.ppGuiPC = Meter(hud, "SlowMoPCMeter");
 		input.sirenButton = Boost(hud, "Siren");
-		input.droneButton = Boost(hud, "Drone").gameObject;
+		input.droneButton = Add<BoxCollider>(hud, "Drone").gameObject;
+		Add<UILabelDynamic>(input.droneButton, "Label");
+		Prefabs.Child(input.droneButton, "icon");
+		new GameObject("DroneCamera").AddComponent<HoverCem>().gameObject.AddComponent<Camera>().enabled = false;
 		input.ppGuiDrone = Meter(hud, "DroneMeter");
 		input.axleButton = Prefabs.Button(hud, "Axle", null, false);
 		input.supplyButton = Boost(hud, "Supply").gameObject;
@@ -163,6 +166,13 @@ public static class Levels
 		input.portalButton = Boost(hud, "Portal").gameObject;
 		input.portalProgress = Meter(hud, "PortalMeter");
 		input.portalLabel = input.portalButton.GetComponentInChildren<UILabel>();
+		Calls(input.nosButton.gameObject, main, "NosOn");
+		Calls(input.smokeButton.gameObject, main, "SmokeOn");
+		Calls(input.effectsButton.gameObject, main, "EffectOn");
+		Calls(input.slowmoButton.gameObject, main, "ToggleSlowMo");
+		Calls(input.sirenButton.gameObject, main, "ToggleSiren");
+		Calls(input.droneButton, main, "ToggleDroneMode");
+		Calls(input.axleButton, main, "ToggleAxle");
 
 		main.SetActive(true);
 	}
@@ -353,5 +363,42 @@ public static class Levels
 		ads.textLabel = Prefabs.Label(ads.gameObject, "Label", string.Empty);
 		ads.progressBar = Meter(ads.gameObject, "Progress");
 		ads.carButton = Add<CarButton>(ads.gameObject, "CarButton");
+
+		Prefabs.Label(scene, "PlayerName", string.Empty).gameObject.AddComponent<GarageName>();
+		Opens(scene, "Profile", "ProfilePage");
+		Opens(scene, "Stats", "StatsPage");
+		Opens(scene, "Rewards", "RewardsPage");
+		Prefabs.Button(scene, "Leaderboard", null, false).AddComponent<MultiplayerLeaderboard2>();
+		Prefabs.Button(scene, "ConeBoard", null, false).AddComponent<MultiplayerLeaderboard>();
+		// Today's login XP, shown once a day; Close hides it.
+		GameObject dailyXP = Prefabs.Child(scene, "DailyXP");
+		GameObject dailyView = Prefabs.Child(dailyXP, "Camera");
+		Add<UITextureDynamic>(dailyView, "background");
+		UILabelDynamic dailyLabel = Add<UILabelDynamic>(dailyView, "Label");
+		Calls(Prefabs.Button(dailyView, "Close", null, false), dailyXP, "Close");
+		dailyXP.AddComponent<DailyXPReward>().Label = dailyLabel;
+		// Decorations shown during Ramadan, and during the scheduled national day.
+		Decoration(scene, "RamadanLights", string.Empty);
+		Decoration(scene, "NationalDayFlags", "NationalDay");
+	}
+
+	// A button that opens a screen of the main menu.
+	static void Opens(GameObject parent, string name, string screen)
+	{
+		CreatePrefabCommand command = Prefabs.Button(parent, name, "Do", false).AddComponent<CreatePrefabCommand>();
+		command.create = new[] { screen };
+		command.addToPoolProperty.poolName = "MainMenuView";
+		command.addToPoolProperty.addType = AddToPoolProperty.AddType.ReplaceLast;
+	}
+
+	// Shown while the event runs (Ramadan when no event is named); set up before it wakes.
+	static void Decoration(GameObject parent, string name, string onEvent)
+	{
+		GameObject go = Prefabs.Child(parent, name);
+		go.SetActive(false);
+		RamadanEnabled decoration = go.AddComponent<RamadanEnabled>();
+		decoration.Enable = true;
+		decoration.OnEvent = onEvent;
+		go.SetActive(true);
 	}
 }

@@ -12,6 +12,7 @@ public class PlayerHeartbeat : MonoBehaviour
     void Start()
     {
         DontDestroyOnLoad(this.gameObject);
+        StartCoroutine(wwwHeartBeat());
     }
     public class PlayerHeartReply { public int refresh; public string error;}
 

@@ -75,6 +75,15 @@ public static class Prefabs
 		EngineLoop.RegisterPrefab("Messages/ReportPlayerText", ReportPlayerText);
 		EngineLoop.RegisterPrefab("Messages/PrivateMessage", () => InputMessage("PrivateMessage", "Message to {0}", "OnOK", "OnCancel", false));
 		EngineLoop.RegisterPrefab("Messages/EditPlayerName", () => InputMessage("EditPlayerName", "Your name", "OnOKEditPlayerName", "OnCancelEditPlayerName"));
+
+		EngineLoop.RegisterPrefab("ProfilePage", () => Profile("ProfilePage", true));
+		EngineLoop.RegisterPrefab("FriendsProfile", () => Profile("FriendsProfile", false));
+		EngineLoop.RegisterPrefab("StatsPage", StatsPage);
+		EngineLoop.RegisterPrefab("DriftKingBoard", () => DriftKingBoard("DriftKingBoard", false));
+		EngineLoop.RegisterPrefab("DriftKingBoard_ingame", () => DriftKingBoard("DriftKingBoard_ingame", true));
+		EngineLoop.RegisterPrefab("leaderboard_Label", ConeBoard);
+		EngineLoop.RegisterPrefab("RewardsPage", RewardsPage);
+		EngineLoop.RegisterPrefab("RewardClaim", RewardClaim);
 	}
 
 	static void Notice(string name, string text)
@@ -108,15 +117,20 @@ public static class Prefabs
 	}
 
 	/// <summary>
-	/// A car as InitializeFreeMode spawns it: its controls, settings and the "nostank" that holds
-	/// the NOS kit.
+	/// A car as InitializeFreeMode spawns it: its controls with the four wheels, settings, the
+	/// physics state that NOS changes and the "nostank" that holds the NOS kit.
 	/// </summary>
 	static GameObject Car(string name)
 	{
 		GameObject car = new GameObject(name);
 		car.AddComponent<Rigidbody>();
-		car.AddComponent<CarControl>();
+		CarControl control = car.AddComponent<CarControl>();
+		control.WheelFL = Wheel(car, "WheelFL");
+		control.WheelFR = Wheel(car, "WheelFR");
+		control.WheelRL = Wheel(car, "WheelRL");
+		control.WheelRR = Wheel(car, "WheelRR");
 		car.AddComponent<CarSettings>();
+		car.AddComponent<CarPhysicsController>();
 		// The director and the style events find the car by it; it seats the driver.
 		car.AddComponent<NetworkRigidbody>();
 		Child(car, "RacerSeatPosition");
@@ -126,6 +140,13 @@ public static class Prefabs
 		Child(car, "nostank");
 		NameDecal(car);
 		return car;
+	}
+
+	static CarWheel Wheel(GameObject car, string name)
+	{
+		GameObject wheel = Child(car, name);
+		wheel.AddComponent<WheelCollider>();
+		return wheel.AddComponent<CarWheel>();
 	}
 
 	// The player's name on the car: a decal of the text that the level's DecalLabelRenderer renders.
@@ -240,10 +261,14 @@ public static class Prefabs
 		return go;
 	}
 
-	// Asks why the player is reported; the caller closes it.
+	// Asks why the player is reported (the text typed goes to the caller's OnReportText); the caller
+	// closes it.
 	static GameObject ReportPlayerText()
 	{
 		GameObject go = Message("ReportPlayerText", "Why do you report this player?");
+		UIInput input = Child(go, "Input").AddComponent<UIInput>();
+		input.eventReceiver = input.gameObject;
+		input.gameObject.AddComponent<MessageInput>().functionName = "OnReportText";
 		Button(go, "OK", "OnReportTextOk", false);
 		Button(go, "Cancel", "OnReportTextCancel", false);
 		return go;
@@ -512,6 +537,234 @@ public static class Prefabs
 		}
 		foreach (string preset in new[] { "Default", "PresetA", "PresetB" })
 			Send(Button(go, preset, null, false), go, "SetPreset", preset);
+		return go;
+	}
+
+	// A button that sends reply (with parameter) to target.
+	static GameObject SendsTo(GameObject parent, string name, GameObject target, string reply, string parameter = null)
+	{
+		GameObject button = Button(parent, name, null, false);
+		Send(button, target, reply, parameter);
+		return button;
+	}
+
+	static void Back(GameObject parent)
+	{
+		Child(parent, "Back").AddComponent<BoxCollider>().gameObject.AddComponent<BackWhenClicked>();
+	}
+
+	// A label whose text the game types in (at once here).
+	static UILabel Typed(GameObject parent, string name)
+	{
+		UILabel label = Label(parent, name, string.Empty);
+		label.gameObject.AddComponent<UILabelAnimated>().CPS = 1000;
+		return label;
+	}
+
+	// A meter of ten pieces.
+	static progressBarGUI Meter(GameObject parent, string name)
+	{
+		progressBarGUI meter = Child(parent, name).AddComponent<progressBarGUI>();
+		for (int i = 0; i < 10; i++)
+			Child(meter.gameObject, "piece" + i).AddComponent<UISprite>();
+		return meter;
+	}
+
+	// A button marked while it is the one chosen.
+	static T Marked<T>(GameObject button, out GameObject mark) where T : Component
+	{
+		mark = Child(button, "Selected");
+		return button.AddComponent<T>();
+	}
+
+	/// <summary>
+	/// A player's profile: the player's own (me: rename, new picture) or another's (report, rate).
+	/// </summary>
+	static GameObject Profile(string name, bool me)
+	{
+		GameObject go = new GameObject(name);
+		UserInfo info = go.AddComponent<UserInfo>();
+		info.me = me;
+		info.avatar = Child(go, "Avatar").AddComponent<UITexture>();
+		info.flag = Child(go, "Flag").AddComponent<UITextureDynamic>();
+		info.favCarIcon = Child(go, "FavouriteCar").AddComponent<UITextureDynamic>();
+		info.favAreaIcon = Child(go, "FavouriteArea").AddComponent<UITextureDynamic>();
+		info.PlayerName = Label(go, "PlayerName", string.Empty);
+		info.overallRank = Typed(go, "OverallRank");
+		info.overallRank.gameObject.AddComponent<UILabelRankScale>();
+		info.countryRank = Typed(go, "CountryRank");
+		info.currentXP = Typed(go, "XP");
+		info.likesCount = Typed(go, "Likes");
+		info.conesCount = Typed(go, "Cones");
+		info.joinDate = Label(go, "JoinDate", string.Empty);
+		info.lastOnline = Label(go, "LastOnline", string.Empty);
+		info.isOnline = Label(go, "Online", "Online");
+		info.winloseRatio = Label(go, "WinLoseRatio", string.Empty);
+		info.winlooseProgress = Meter(go, "WinLoseBar");
+		info.ratedGames = Label(go, "RatedGames", string.Empty);
+		info.averageRatings = Label(go, "Rating", string.Empty);
+		info.ratingsProgress = Meter(go, "RatingBar");
+		info.totalRatingCounts = Label(go, "RatingCount", string.Empty);
+		info.carsCount = Label(go, "Cars", string.Empty);
+		info.daysPlayed = Label(go, "DaysPlayed", string.Empty);
+		info.friendsCount = Label(go, "Friends", string.Empty);
+		info.noClub = Child(go, "NoClub");
+		Label(info.noClub, "Label", "No club");
+		info.club = Child(go, "Club");
+		info.clubImage = Child(info.club, "ClubImage").AddComponent<UITexture>();
+		info.clubName = Label(info.club, "ClubName", string.Empty);
+		info.clubRank = Label(info.club, "ClubRank", string.Empty);
+		info.clubMembersCount = Label(info.club, "ClubMembers", string.Empty);
+		if (me)
+		{
+			SendsTo(go, "EditName", go, "EditPlayerName");
+			SendsTo(go, "UploadImage", go, "OnUploadImage");
+		}
+		else
+		{
+			SendsTo(go, "Report", go, "DoReport");
+			SendsTo(go, "Reviews", go, "LoadReviews");
+			GameObject reviews = Child(go, "ReviewsPanel");
+			ReviewSystem review = reviews.AddComponent<ReviewSystem>();
+			review.gui = Child(reviews, "Stars");
+			for (int i = 1; i <= 5; i++)
+				SendsTo(review.gui, "Star" + i, reviews, "PostReview", i.ToString());
+			review.gui.SetActive(false);
+		}
+		Back(go);
+		return go;
+	}
+
+	// The stats page: a row (name and value) for each stat of the player's game data.
+	static GameObject StatsPage()
+	{
+		GameObject go = new GameObject("StatsPage");
+		StatsView view = go.AddComponent<StatsView>();
+		GameObject list = Child(go, "List");
+		view._CreditScrollUp = list.AddComponent<CreditScrollUp>();
+		view._CreditScrollUp.enabled = false;
+		string[] stats = { "MYXP", "XP", "GamesPlayed", "Games played", "GamesWon", "Games won", "ConeEasyCount", "Cones (easy)",
+			"ConeMediumCount", "Cones (medium)", "ConeHardCount", "Cones (hard)", "DonutCount", "Donuts", "TimePlayed", "Seconds played" };
+		view.allStats = new StatsView.Stat[stats.Length / 2];
+		for (int i = 0; i < view.allStats.Length; i++)
+		{
+			StatsView.Stat stat = new StatsView.Stat();
+			stat.key = stats[2 * i];
+			stat.name = stats[2 * i + 1];
+			stat.type = stat.key == "TimePlayed" ? PlayerPrefsWrapper.DataType.FloatType : PlayerPrefsWrapper.DataType.IntType;
+			stat.statObject = Child(list, stat.key);
+			Child(stat.statObject, "nameLabel").AddComponent<UILabelDynamic>();
+			Child(stat.statObject, "valueLabel").AddComponent<UILabelDynamic>();
+			Child(stat.statObject, "flag");
+			view.allStats[i] = stat;
+		}
+		Back(go);
+		return go;
+	}
+
+	// A row of the tabbed leaderboard: place, name, score, flag and picture.
+	static void BoardRow(GameObject page, string name)
+	{
+		GameObject row = Child(page, name);
+		Label(row, "idLabel", "-");
+		Label(row, "playerlabel", "-");
+		Label(row, "scoreLabel", "-");
+		Child(row, "flag").AddComponent<UITexture>();
+		LeaderBoardItemIcon icon = row.AddComponent<LeaderBoardItemIcon>();
+		icon.avatar = Child(row, "avatar");
+		icon.avatar.AddComponent<UITexture>();
+	}
+
+	/// <summary>
+	/// The tabbed leaderboard: a page of ten rows for each board (the grid's items) and its tab, the
+	/// player's rank and XP, the competition's time left, and a button for each build's boards.
+	/// </summary>
+	static GameObject DriftKingBoard(string name, bool ingame)
+	{
+		GameObject go = new GameObject(name);
+		LeaderBoardView2 view = go.AddComponent<LeaderBoardView2>();
+		view.ingame = ingame;
+		view.rankLabel = Child(go, "Rank").AddComponent<UILabelDynamic>();
+		view.xpLabel = Child(go, "XP").AddComponent<UILabelDynamic>();
+		view.competitionTimeLabel = Label(go, "CompetitionTime", string.Empty);
+		GameObject mark;
+		view.ddButton = Marked<leaderBoardChange>(SendsTo(go, "DD", go, "ChangeToDD"), out mark);
+		view.ddButton.selectedMark = mark;
+		view.ddgButton = Marked<leaderBoardChange>(SendsTo(go, "DDG", go, "ChangeToDDG"), out mark);
+		view.ddgButton.selectedMark = mark;
+		view.ddPCButton = Marked<leaderBoardChange>(SendsTo(go, "DDPC", go, "ChangeToDDPC"), out mark);
+		view.ddPCButton.selectedMark = mark;
+		view.grid = Child(go, "Pages").AddComponent<UIGridSelected>();
+		view.grid.targets = new[] { go };
+		GameObject tabs = Child(go, "Tabs");
+		var types = (LeaderBoardView2.LeaderboardType[])System.Enum.GetValues(typeof(LeaderBoardView2.LeaderboardType));
+		view.difficultyButtons = new leaderBoardDifficultyButton2[types.Length];
+		for (int i = 0; i < types.Length; i++)
+		{
+			GameObject page = Child(view.grid.gameObject, types[i].ToString());
+			for (int r = 0; r < 10; r++)
+				BoardRow(page, "player_" + r);
+			leaderBoardDifficultyButton2 tab = Marked<leaderBoardDifficultyButton2>(Button(tabs, types[i].ToString(), null, false), out mark);
+			tab.selectedMark = mark;
+			tab.offset = page;
+			tab.lType = types[i];
+			tab.view = view;
+			view.difficultyButtons[i] = tab;
+		}
+		Back(go);
+		return go;
+	}
+
+	/// <summary>
+	/// The cone board: its rows (made from a row of its own), the player's rank and a button for
+	/// each difficulty.
+	/// </summary>
+	static GameObject ConeBoard()
+	{
+		GameObject go = new GameObject("leaderboard_Label");
+		LeaderBoardView view = Child(go, "Rows").AddComponent<LeaderBoardView>();
+		GameObject row = new GameObject("row");
+		Label(row, "idLabel", "-");
+		Label(row, "playerlabel", "-");
+		Label(row, "scoreLabel", "-");
+		Child(row, "flag").AddComponent<UITextureDynamic>();
+		view.leaderBoardItemIcon = row;
+		view.rankLabel = Label(go, "Rank", string.Empty);
+		view.cellSize = new Vector2(0f, 40f);
+		foreach (string difficulty in new[] { "Easy", "Medium", "Hard" })
+		{
+			GameObject mark;
+			leaderBoardDifficultyButton button = Marked<leaderBoardDifficultyButton>(Button(go, difficulty, null, false), out mark);
+			button.selectedMark = mark;
+			button.difficulty = difficulty;
+			button.view = view;
+		}
+		Back(go);
+		return go;
+	}
+
+	// The rewards page: the login streak, and the check for rewards won (it opens the claim screen).
+	static GameObject RewardsPage()
+	{
+		GameObject go = new GameObject("RewardsPage");
+		RewardsChecker checker = go.AddComponent<RewardsChecker>();
+		checker.checkRewardsButton = SendsTo(go, "CheckRewards", go, "CheckMyRewards");
+		RewardMeter meter = Child(go, "Streak").AddComponent<RewardMeter>();
+		meter.label = Label(meter.gameObject, "Days", string.Empty);
+		meter.bar = Meter(meter.gameObject, "Bar");
+		Back(go);
+		return go;
+	}
+
+	// The claim screen: the rewards won, OK claims them, Close leaves them for later.
+	static GameObject RewardClaim()
+	{
+		GameObject go = new GameObject("RewardClaim");
+		RewardClaimGui gui = go.AddComponent<RewardClaimGui>();
+		gui.CompetitionImage = Child(go, "CompetitionImage").AddComponent<UITexture>();
+		gui.rewardsLabel = Label(go, "Rewards", string.Empty);
+		SendsTo(go, "OK", go, "OnClaim");
+		Button(go, "Close", null, true);
 		return go;
 	}
 }

@@ -23,7 +23,13 @@ public class RamadanEnabled : MonoBehaviour
 	
 	void Awake()
 	{
+		All[GetInstanceID()] = this;
 		StartEventLogic();
+	}
+
+	void OnDestroy()
+	{
+		All.Remove(GetInstanceID());
 	}
 
 	public void StartEventLogic()

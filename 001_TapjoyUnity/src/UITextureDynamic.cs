@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -8,6 +9,8 @@ public class UITextureDynamic : UITexture
 	string file = string.Empty;
 	// Shown while no file is set.
 	public string defaultFile = string.Empty;
+	// The texture corners drawn (a part of an atlas), when set.
+	public List<Vector2> uv = new List<Vector2>();
 
 	public Color TextureColor
 	{

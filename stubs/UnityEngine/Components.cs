@@ -53,6 +53,8 @@ namespace UnityEngine
 		public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
 		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
 		public Material(Shader shader) { this.shader = shader; }
+		// The blank material Resources.Load gives for art it doesn't have.
+		internal Material() { }
 		public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; }
 		public void SetColor(string property, Color c) { properties[property] = c; if (property == "_Color") color = c; }
 		public Color GetColor(string property) { object v; return properties.TryGetValue(property, out v) ? (Color)v : property == "_Color" ? color : Color.white; }

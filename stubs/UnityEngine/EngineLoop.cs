@@ -300,14 +300,43 @@ namespace UnityEngine
 						}
 						f.SetValue(c, list);
 					}
+					else if (v != null && OwnSerializable(v.GetType()))
+						f.SetValue(c, CopySerializable(v, map));
+					else if (v is Array && OwnSerializable(v.GetType().GetElementType()))
+					{
+						var arr = (Array)((Array)v).Clone();
+						for (int i = 0; i < arr.Length; i++)
+							if (arr.GetValue(i) != null) arr.SetValue(CopySerializable(arr.GetValue(i), map), i);
+						f.SetValue(c, arr);
+					}
 				}
 			}
+		}
+
+		// A serializable class of the game's own (an inspector entry): each copy of a component gets
+		// its own, whose references point at the clones.
+		static bool OwnSerializable(Type t)
+		{
+			return t.IsClass && !t.IsArray && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
+		}
+
+		static object CopySerializable(object v, Dictionary<Object, Object> map)
+		{
+			object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(v, null);
+			foreach (var f in v.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+			{
+				Object o = f.GetValue(copy) as Object, mapped;
+				if ((object)o != null && map.TryGetValue(o, out mapped)) f.SetValue(copy, mapped);
+			}
+			return copy;
 		}
 
 		/// <summary>Ends the world: every object, pending call and coroutine is gone, the clock is at zero.</summary>
 		public static void Reset()
 		{
-			foreach (var go in GameObject.sceneObjects.ToArray()) if (go.transform.parent == null) go.DestroyNow();
+			// An object made while the others go (by an OnDestroy) goes too.
+			for (int pass = 0; pass < 8 && GameObject.sceneObjects.Count > 0; pass++)
+				foreach (var go in GameObject.sceneObjects.ToArray()) if (go.transform.parent == null) go.DestroyNow();
 			GameObject.sceneObjects.Clear();
 			behaviours.Clear(); invokes.Clear(); coroutines.Clear(); destroyQueue.Clear(); delayedDestroys.Clear(); requests.Clear();
 			levelBuilders.Clear(); prefabBuilders.Clear(); assetBuilders.Clear(); levelNames.Clear();

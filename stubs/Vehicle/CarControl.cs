@@ -16,7 +16,8 @@ public class CarControl : MonoBehaviour
 	public CarWheel WheelFL, WheelFR, WheelRL, WheelRR;
 
 	public float steerInput, motorInput, brakeInput, handbrakeInput;
-	public int gearInput;
+	// 1 forward, 0 neutral, -1 reverse: a car starts in forward gear.
+	public int gearInput = 1;
 	public float steerMax = 45f;
 
 	public bool honkHorn, flagOut, lightsOn, sirenOn, hazardsOn;

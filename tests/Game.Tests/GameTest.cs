@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -13,8 +15,27 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+		ServeGame();
 		EngineLoop.Reset();
 		PhotonCloud.Reset();
+	}
+
+	static string serverUrl;
+
+	// The game server stand-in serves the tests of this process on a free loopback port, named
+	// through GAME_SERVER_URL before ConfigFile first reads it; each test starts it empty.
+	static void ServeGame()
+	{
+		if (serverUrl == null)
+		{
+			var free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			serverUrl = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+			free.Stop();
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl);
+			GameServer.Start(serverUrl);
+		}
+		GameServer.Reset();
 	}
 
 	public virtual void Dispose()

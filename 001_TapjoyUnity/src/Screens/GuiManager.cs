@@ -124,6 +124,9 @@ public class GuiManager : MonoBehaviour
 		foreach (UIInput input in go.GetComponentsInChildren<UIInput>(true))
 			if (input.eventReceiver == null)
 				input.eventReceiver = caller;
+		foreach (MessageInput input in go.GetComponentsInChildren<MessageInput>(true))
+			if (input.target == null)
+				input.target = caller;
 		return go;
 	}
 
@@ -360,6 +363,17 @@ public class GuiManager : MonoBehaviour
 	public static GameObject ShowFailedToGetRewards(GameObject caller)
 	{
 		return ShowMessage("FailedToGetRewards", caller);
+	}
+
+	// The claim screen for the rewards won.
+	public static RewardClaimGui ShowRewardClaim(List<RewardsChecker.MergedReward> rewards)
+	{
+		GameObject go = PushGui("RewardClaim", string.Empty);
+		if (go == null)
+			return null;
+		RewardClaimGui gui = go.GetComponentInChildren<RewardClaimGui>();
+		gui.rewards = rewards;
+		return gui;
 	}
 
 	public static GameObject ShowEnterTextToProceed(GameObject caller)

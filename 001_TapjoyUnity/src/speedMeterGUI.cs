@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// The car's own gauge: AttachSpeedo writes into it the speed in km/h and the engine's rpm in
+/// hundreds, which its dials show.
+/// </summary>
+public class speedMeterGUI : MonoBehaviour
+{
+	public int speedValue;
+	public int rpmValue;
+}

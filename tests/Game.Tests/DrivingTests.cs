@@ -1,0 +1,868 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Area A5: the player's input reaches the car, the boosts spend their stock, the car's scripts react.</summary>
+public class DrivingTests : GameTest
+{
+	public override void Dispose()
+	{
+		CarVisuals.tyreBurstable = false;
+		base.Dispose();
+	}
+
+	// The free-roam level after its intro, when the controls are on.
+	static GameObject Drive(string controlType = null)
+	{
+		Host.Boot();
+		PlayerPrefsWrapper.SetString("gameLogicType", "free");
+		if (controlType != null)
+			PlayerPrefsWrapper.SetString("ControlType", controlType);
+		Assert.True(Host.Execute("load " + Levels.FreeRoamLevel));
+		EngineLoop.Run(13f);
+		GameObject main = GameObject.Find("MAIN");
+		Assert.True(main.GetComponent<RelayGUIInput>().enableControls);
+		return main;
+	}
+
+	static CarControl PlayerCar(GameObject main)
+	{
+		return main.GetComponent<InitializeFreeMode>().playerCar.GetComponent<CarControl>();
+	}
+
+	// A car spawned as InitializeFreeMode spawns it (in the garage, after Host.Boot).
+	static GameObject Car()
+	{
+		return (GameObject)Object.Instantiate(Resources.Load("LandCruiser"));
+	}
+
+	// Plays the physics' part: the car yaws at this rate each physics step.
+	class Spin : MonoBehaviour
+	{
+		public float degreesPerSecond;
+
+		void FixedUpdate()
+		{
+			rigidbody.angularVelocity = new Vector3(0f, degreesPerSecond * Mathf.Deg2Rad, 0f);
+			transform.Rotate(0f, degreesPerSecond * Time.fixedDeltaTime, 0f);
+		}
+	}
+
+	static void Hold(KeyCode key, float seconds)
+	{
+		Input.Press(key);
+		EngineLoop.Run(seconds);
+	}
+
+	// ---- A5.1 drive ----
+
+	[Fact]
+	public void KeyboardActionsSetReverseGearHandbrakeAndBrake()
+	{
+		var car = PlayerCar(Drive());
+		Hold(KeyCode.DownArrow, 1f);
+		Assert.Equal(-1, car.gearInput);
+		Assert.Equal(1f, car.motorInput, 3);
+		Assert.Equal(0f, car.brakeInput);
+		Hold(KeyCode.Space, 0.1f);
+		Assert.Equal(1f, car.handbrakeInput);
+		Hold(KeyCode.B, 0.1f);
+		Assert.Equal(1f, car.brakeInput);
+		Input.Release(KeyCode.DownArrow);
+		Input.Release(KeyCode.Space);
+		Input.Release(KeyCode.B);
+		EngineLoop.Frame();
+		Assert.Equal(0f, car.motorInput);
+		Assert.Equal(0f, car.handbrakeInput);
+	}
+
+	[Fact]
+	public void JoystickSteersAndDrivesForwardOrBack()
+	{
+		var main = Drive("Joystick");
+		var car = PlayerCar(main);
+		var stick = main.GetComponent<RelayGUIInput>().nguiStick;
+		Assert.True(stick.gameObject.activeInHierarchy);
+		stick.SendMessage("OnDrag", new Vector2(30f, 60f));
+		EngineLoop.Frame();
+		Assert.Equal(1, car.gearInput);
+		Assert.Equal(1f, car.motorInput);
+		Assert.Equal(0.447f, car.steerInput, 3);
+
+		stick.SendMessage("OnPress", false);
+		stick.SendMessage("OnDrag", new Vector2(0f, -60f));
+		EngineLoop.Frame();
+		Assert.Equal(-1, car.gearInput);
+		Assert.Equal(1f, car.motorInput);
+		Assert.Equal(0f, car.steerInput);
+	}
+
+	[Fact]
+	public void SteeringWheelTurnsTheCarAndAutoAccelerateDrivesUntilTheHandbrake()
+	{
+		PlayerPrefsWrapper.SetString("AutoAccelerate", "true");
+		var main = Drive("Steering");
+		var car = PlayerCar(main);
+		var wheel = main.GetComponent<RelayGUIInput>().nguiSteering;
+		Assert.True(wheel.gameObject.activeInHierarchy);
+		Assert.False(main.GetComponent<RelayGUIInput>().accelerateButton.gameObject.activeInHierarchy);
+		wheel.SendMessage("OnDrag", new Vector2(-45f, 0f));
+		EngineLoop.Run(1f);
+		Assert.Equal(-0.5f, car.steerInput, 2);
+		Assert.Equal(1f, car.motorInput);
+
+		main.SendMessage("doHandbrake", true);
+		EngineLoop.Frame();
+		Assert.Equal(1f, car.handbrakeInput);
+		Assert.Equal(0f, car.motorInput);
+	}
+
+	[Fact]
+	public void TiltSteersWithTheAccelerometer()
+	{
+		PlayerPrefsWrapper.SetFloat("AccelerometerSensitivity", 1f);
+		var main = Drive("Accelerometer");
+		var car = PlayerCar(main);
+		var input = main.GetComponent<RelayGUIInput>();
+		Assert.True(input.tilthandbrakeButton.gameObject.activeInHierarchy);
+		Assert.False(input.handbrakeButton.gameObject.activeInHierarchy);
+		Input.acceleration = new Vector3(0.25f, -0.9f, 0f);
+		EngineLoop.Frame();
+		Assert.Equal(0.5f, car.steerInput, 3);
+		Input.acceleration = new Vector3(-0.8f, -0.5f, 0f);
+		EngineLoop.Frame();
+		Assert.Equal(-1f, car.steerInput);
+	}
+
+	[Fact]
+	public void PadButtonsTurnAndAccelerate()
+	{
+		var main = Drive("Joypad");
+		var car = PlayerCar(main);
+		Assert.True(main.GetComponent<RelayGUIInput>().leftButton.gameObject.activeInHierarchy);
+		main.SendMessage("doTurnLeft", true);
+		main.SendMessage("doAccelerate", true);
+		EngineLoop.Run(1f);
+		Assert.Equal(-1f, car.steerInput, 2);
+		Assert.Equal(1f, car.motorInput);
+		Assert.Equal(1, car.gearInput);
+		main.SendMessage("doTurnLeft", false);
+		main.SendMessage("doReverse", true);
+		EngineLoop.Run(1f);
+		Assert.Equal(0f, car.steerInput, 2);
+		Assert.Equal(1f, car.brakeInput);
+	}
+
+	// ---- A5.2 boosts ----
+
+	[Fact]
+	public void NosSpendsOneOfTheStockOnlyWithAFullTank()
+	{
+		PlayerPrefsWrapper.SetInt("NOS", 3);
+		PlayerPrefsWrapper.SetInt("ConsumedNos", 1);
+		var main = Drive();
+		var input = main.GetComponent<RelayGUIInput>();
+		var car = PlayerCar(main);
+		Assert.Equal("2", input.nosButton.GetComponentInChildren<UILabel>().text);
+
+		Assert.True(Host.Execute("click Nos"));
+		Assert.Equal(1, input.consumedNos);
+		Assert.Equal("1", input.nosButton.GetComponentInChildren<UILabel>().text);
+		Assert.Equal(1, GameData.Current.NosUsedCount);
+		EngineLoop.Run(1f);
+		Assert.True(Vector3.Dot(car.rigidbody.velocity, car.transform.forward) > 5f);
+		Assert.True(Host.Execute("click Nos"));
+		Assert.Equal(1, input.consumedNos);
+
+		EngineLoop.Run(3.8f);
+		Assert.InRange(input.ppGuiNos.progress, 1, 5);
+		EngineLoop.Run(0.4f);
+		float speed = car.rigidbody.velocity.magnitude;
+		EngineLoop.Run(1f);
+		Assert.Equal(speed, car.rigidbody.velocity.magnitude);
+		Assert.True(Host.Execute("click Nos"));
+		Assert.Equal(1, input.consumedNos);
+
+		EngineLoop.Run(4f);
+		Assert.Equal(100, input.ppGuiNos.progress);
+		Assert.True(Host.Execute("click Nos"));
+		Assert.Equal(2, input.consumedNos);
+		Assert.Equal("0", input.nosButton.GetComponentInChildren<UILabel>().text);
+		EngineLoop.Run(6f);
+		Assert.False(input.nosButton.collider.enabled);
+	}
+
+	[Fact]
+	public void SmokeSpendsOneAndSmokesTheRearWheelsForATank()
+	{
+		PlayerPrefsWrapper.SetInt("SMOKE", 1);
+		var main = Drive();
+		var input = main.GetComponent<RelayGUIInput>();
+		var car = PlayerCar(main);
+		Assert.True(Host.Execute("click Smoke"));
+		Assert.Equal(1, input.consumedSmoke);
+		Assert.Equal("0", input.smokeButton.GetComponentInChildren<UILabel>().text);
+		EngineLoop.Frame();
+		var emitter = car.WheelRL.GetComponentInChildren<ParticleSystem>();
+		Assert.True(emitter.isPlaying);
+		EngineLoop.Run(5.1f);
+		Assert.False(emitter.isPlaying);
+		Assert.False(input.smokeButton.collider.enabled);
+		Assert.True(Host.Execute("click Smoke"));
+		Assert.Equal(1, input.consumedSmoke);
+	}
+
+	[Fact]
+	public void EffectSpendsTheLastChargeAndRunsOneAtATime()
+	{
+		PlayerPrefsWrapper.SetInt("EFFECT", 1);
+		var main = Drive();
+		var input = main.GetComponent<RelayGUIInput>();
+		main.SendMessage("EffectOn");
+		Assert.Equal(1, input.consumedEffect);
+		Assert.Equal("TNT", input.effectToUse);
+		Assert.Equal(1, GameData.Current.EffectUsedCount);
+		EngineLoop.Frame();
+		Assert.Equal(0, input.ppGuiEffect.progress);
+		main.SendMessage("EffectOff");
+		EngineLoop.Run(6f);
+		Assert.False(input.effectsButton.collider.enabled);
+		main.SendMessage("EffectOn");
+		Assert.Equal(1, input.consumedEffect);
+	}
+
+	[Fact]
+	public void SlowMotionDrainsItsMeterAndIsRefusedOnline()
+	{
+		var main = Drive();
+		var carMain = main.GetComponent<CarMain>();
+		Assert.True(Host.Execute("click SlowMo"));
+		Assert.True(carMain.isSlowMo);
+		Assert.Equal(carMain.slowTime, Time.timeScale);
+		EngineLoop.Run(2f);
+		Assert.InRange(main.GetComponent<RelayGUIInput>().ppGui.progress, 55, 65);
+		EngineLoop.Run(3.2f);
+		Assert.False(carMain.isSlowMo);
+		Assert.Equal(1f, Time.timeScale);
+		EngineLoop.Run(5.1f);
+
+		PhotonNetwork.ConnectUsingSettings("1");
+		EngineLoop.Run(0.2f);
+		Assert.True(PhotonNetwork.connected);
+		Assert.True(Host.Execute("click SlowMo"));
+		Assert.False(carMain.isSlowMo);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void DroneDrainsLandsEmptyAndKeepsItsBattery()
+	{
+		PlayerPrefsWrapper.SetFloat("DroneBatteryLeft", 40f);
+		var main = Drive();
+		var input = main.GetComponent<RelayGUIInput>();
+		var drone = Object.FindObjectOfType<HoverCem>();
+		var label = GameObject.Find("Drone/Label").GetComponent<UILabel>();
+		Assert.Equal(41f, PlayerPrefsWrapper.GetFloat("DroneBatteryLeft"));
+
+		Assert.True(Host.Execute("click Drone"));
+		Assert.True(drone.GetComponent<Camera>().enabled);
+		Assert.False(input.mainCamera.activeSelf);
+		Assert.Same(PlayerCar(main).transform, drone.targetCar);
+		Assert.Equal("41", label.text);
+		EngineLoop.Run(10f);
+		Assert.InRange(input.ppGuiDrone.progress, 30, 32);
+
+		Assert.True(Host.Execute("click Drone"));
+		Assert.False(drone.GetComponent<Camera>().enabled);
+		Assert.True(input.mainCamera.activeSelf);
+		Assert.Equal(31f, PlayerPrefsWrapper.GetFloat("DroneBatteryLeft"), 0);
+
+		input.droneDepleteSpeed = 20f;
+		Assert.True(Host.Execute("click Drone"));
+		EngineLoop.Run(2f);
+		Assert.False(drone.GetComponent<Camera>().enabled);
+		Assert.Equal(0f, PlayerPrefsWrapper.GetFloat("DroneBatteryLeft"));
+	}
+
+	// ---- A5.3 gauges ----
+
+	[Fact]
+	public void SpeedoAndNeedleReadTheCarsGroundSpeed()
+	{
+		Host.Boot();
+		var car = Car();
+		var gauge = Prefabs.Child(car, "Speedo").AddComponent<speedMeterGUI>();
+		car.AddComponent<CarSound>().engineRPM = 6500f;
+		var speedo = car.AddComponent<AttachSpeedo>();
+		var needle = new GameObject("Needle").AddComponent<SpeedoMeter>();
+		needle.transform.localEulerAngles = new Vector3(0f, 0f, 10f);
+		needle.car = car;
+		needle.maxAngle = 270;
+		needle.maxSpeed = 200;
+		needle.axis = SpeedoMeter.Axis.Z;
+		car.rigidbody.velocity = car.transform.forward * 20f + Vector3.up * 9f;
+		EngineLoop.Frame();
+		Assert.Equal(72f, speedo.speed, 3);
+		Assert.Equal(72, gauge.speedValue);
+		Assert.Equal(65, gauge.rpmValue);
+		Assert.Equal(10f + 97.2f, needle.transform.localEulerAngles.z, 2);
+	}
+
+	// ---- A5.4 the car's scripts ----
+
+	// The wheel meshes and pivots CarVisuals moves, one of each per wheel.
+	static CarVisuals Visuals(GameObject car)
+	{
+		var visuals = car.AddComponent<CarVisuals>();
+		visuals.PivotFL = Prefabs.Child(car, "PivotFL").transform;
+		visuals.PivotFR = Prefabs.Child(car, "PivotFR").transform;
+		visuals.PivotRL = Prefabs.Child(car, "PivotRL").transform;
+		visuals.PivotRR = Prefabs.Child(car, "PivotRR").transform;
+		visuals.MeshFL = Prefabs.Child(car, "MeshFL").transform;
+		visuals.MeshFR = Prefabs.Child(car, "MeshFR").transform;
+		visuals.MeshRL = Prefabs.Child(car, "MeshRL").transform;
+		visuals.MeshRR = Prefabs.Child(car, "MeshRR").transform;
+		return visuals;
+	}
+
+	[Fact]
+	public void TyresBurstOnceTheirHealthRunsOut()
+	{
+		Host.Boot();
+		var car = Car();
+		var control = car.GetComponent<CarControl>();
+		var visuals = Visuals(car);
+		visuals.puncheredTyre = new GameObject("Burst");
+		var skidmarks = new GameObject("Skidmarks").AddComponent<Skidmarks>();
+		Prefabs.Child(skidmarks.gameObject, "Smoke").AddComponent<ParticleEmitter>().gameObject.AddComponent<ParticleAnimator>();
+		var wheels = new[] { control.WheelFL, control.WheelFR, control.WheelRL, control.WheelRR };
+		foreach (var wheel in wheels)
+		{
+			var collider = wheel.getWheelCollider();
+			collider.suspensionSpring = new JointSpring { spring = 5000f };
+			collider.groundHit = new WheelHit { force = 5000f, normal = Vector3.up };
+		}
+		CarVisuals.tyreBurstable = true;
+		car.rigidbody.velocity = car.transform.right * 5f;
+
+		EngineLoop.Run(3f);
+		Assert.True(wheels.All(w => w.health < 100f && w.health > 0f));
+		Assert.Equal(0, visuals.explodedTyres);
+		EngineLoop.Run(6f);
+		Assert.Equal(4, visuals.explodedTyres);
+		Assert.True(wheels.All(w => w.getWheelCollider().radius == 0.375f));
+		Assert.NotNull(control.WheelRR.transform.Find("Burst(Clone)"));
+		Assert.Null(car.GetComponent<carTyrePuncher>());
+	}
+
+	[Fact]
+	public void FuelRunsOutAndStopsTheThrottle()
+	{
+		Host.Boot();
+		var car = Car();
+		var control = car.GetComponent<CarControl>();
+		var fuel = car.AddComponent<CarFuel>();
+		fuel.currentLiter = 0.05f;
+		fuel.spendRate = 0.5f;
+		control.motorInput = 1f;
+		car.rigidbody.velocity = car.transform.forward * 20f;
+		EngineLoop.Run(4f);
+		Assert.Equal(0.01f, fuel.currentLiter, 3);
+		Assert.Equal(1f, control.motorInput);
+		EngineLoop.Run(1.5f);
+		Assert.Equal(0f, fuel.currentLiter);
+		Assert.Equal(0f, control.motorInput);
+		Assert.Equal(1f, control.brakeInput);
+		Assert.False(control.readUserInput);
+		Assert.Equal(0.11f, fuel.distantPassed, 2);
+	}
+
+	[Fact]
+	public void AntiRollShiftsTheCentreOfMassAgainstTheRoll()
+	{
+		Host.Boot();
+		var car = Car();
+		var centre = Prefabs.Child(car, "CenterOfMass").transform;
+		var bar = car.AddComponent<CarAntiRollBar2>();
+		bar.centerOffMass = centre;
+		bar.rollThreshold = 10f;
+		bar.maxRoll = 30f;
+		bar.sideRange = 1f;
+		bar.downRange = 0.5f;
+		car.transform.rotation = Quaternion.Euler(0f, 0f, 20f);
+		EngineLoop.Frame();
+		Assert.Equal(20f, bar.currentAngleZ, 2);
+		Assert.Equal(new Vector3(0.5f, -0.25f, 0f), centre.localPosition);
+		Assert.Equal(1f, car.rigidbody.maxAngularVelocity);
+
+		car.transform.rotation = Quaternion.identity;
+		EngineLoop.Frame();
+		Assert.Equal(Vector3.zero, centre.localPosition);
+		Assert.Equal(10f, car.rigidbody.maxAngularVelocity);
+
+		float drag = car.rigidbody.angularDrag;
+		car.SendMessage("OnCarRespawned");
+		EngineLoop.Frame();
+		Assert.Equal(1000f, car.rigidbody.angularDrag);
+		for (int i = 0; i < 29; i++) EngineLoop.Frame();
+		Assert.Equal(drag, car.rigidbody.angularDrag);
+	}
+
+	[Fact]
+	public void DetailFadesWithTheCamerasDistance()
+	{
+		var main = Drive();
+		var car = main.GetComponent<InitializeFreeMode>().playerCar;
+		var camera = main.GetComponent<RelayGUIInput>().mainCamera.transform;
+		var shadow = Prefabs.Child(car, "Projector_Shadow").AddComponent<Projector>();
+		var lod = car.AddComponent<CarLOD>();
+		lod.visual = Visuals(car);
+		lod.projectors.Add(shadow);
+		lod.projectorDisableDistance = 100f;
+		lod.playerName = Prefabs.Label(car, "PlayerName", "me");
+
+		car.transform.position = camera.position + Vector3.forward * 25f;
+		EngineLoop.Frame();
+		Assert.Equal(4.5f, shadow.farClipPlane, 2);
+		Assert.Equal(1f - 10f / 35f, lod.visual.smokeFactor, 3);
+		Assert.Equal(717, lod.SparksLODCount);
+		Assert.Equal(0.882f, lod.playerName.alpha, 3);
+
+		car.transform.position = camera.position + Vector3.forward * 150f;
+		EngineLoop.Frame();
+		Assert.False(shadow.gameObject.activeSelf);
+		Assert.False(lod.playerName.gameObject.activeSelf);
+		Assert.Equal(0f, lod.visual.smokeFactor);
+		Assert.Equal(10, lod.SparksLODCount);
+
+		car.transform.position = camera.position + Vector3.forward * 10f;
+		EngineLoop.Frame();
+		Assert.True(shadow.gameObject.activeSelf);
+		Assert.True(lod.playerName.gameObject.activeSelf);
+		Assert.Equal(1f, lod.visual.smokeFactor);
+	}
+
+	[Fact]
+	public void SandAtFullThrottleAndWaterBySpeed()
+	{
+		Host.Boot();
+		var car = Car();
+		var control = car.GetComponent<CarControl>();
+		var sand = Prefabs.Child(Prefabs.Child(car, "Sand"), "Dust").AddComponent<ParticleEmitter>();
+		sand.transform.parent.gameObject.AddComponent<CarSand>();
+		var water = Prefabs.Child(Prefabs.Child(car, "Water"), "Spray").AddComponent<ParticleSystem>();
+		water.transform.parent.gameObject.AddComponent<CarWater>();
+
+		control.motorInput = 1f;
+		car.rigidbody.velocity = Vector3.forward * 25f;
+		EngineLoop.Frame();
+		Assert.True(sand.emit);
+		Assert.Equal(50, water.maxParticles);
+		Assert.Equal(2.2f, water.startSize);
+
+		control.motorInput = 0.5f;
+		car.rigidbody.velocity = Vector3.forward * 10f;
+		EngineLoop.Frame();
+		Assert.False(sand.emit);
+		Assert.Equal(30, water.maxParticles);
+		Assert.Equal(1.2f, water.startSize);
+
+		control.motorInput = 1f;
+		control.grounded = false;
+		EngineLoop.Frame();
+		Assert.False(sand.emit);
+		Assert.Equal(0, water.maxParticles);
+	}
+
+	[Fact]
+	public void KeysAndHudSwitchBrakeLightLightsFlagSirenAndAxle()
+	{
+		var main = Drive();
+		var input = main.GetComponent<RelayGUIInput>();
+		var car = PlayerCar(main);
+		var body = Prefabs.Child(car.gameObject, "Body").AddComponent<MeshRenderer>();
+		Material paint = new Material((Shader)null), off = new Material((Shader)null), on = new Material((Shader)null);
+		body.materials = new[] { paint, off };
+		var brakeLight = car.gameObject.AddComponent<BrakeLight>();
+		brakeLight.carBody = body.gameObject;
+		brakeLight.brakeMaterials = new[] { off, on };
+		brakeLight.brakeMaterialIndex = 1;
+		Hold(KeyCode.B, 0.1f);
+		Assert.Same(on, body.materials[1]);
+		Input.Release(KeyCode.B);
+		EngineLoop.Frame();
+		Assert.Same(off, body.materials[1]);
+		Assert.Same(paint, body.materials[0]);
+
+		Assert.True(Host.Execute("key L"));
+		Assert.True(car.lightsOn);
+		Assert.True(Host.Execute("key F"));
+		Assert.True(car.flagOut);
+		Assert.True(Host.Execute("key F"));
+		Assert.False(car.flagOut);
+
+		Prefabs.Child(input.sirenButton.gameObject, "active").SetActive(false);
+		main.SendMessage("ToggleSiren");
+		Assert.True(car.sirenOn);
+		Assert.True(input.sirenButton.transform.Find("active").gameObject.activeSelf);
+
+		var axle = car.gameObject.AddComponent<AxleSupport>();
+		GameObject rear = new GameObject("RearBadge"), four = new GameObject("FourBadge");
+		axle.ActivateOnRearWheel = new[] { rear };
+		axle.ActivateOnFourWheel = new[] { four };
+		GameObject icon = Prefabs.Child(input.axleButton, "icon"), iconD = Prefabs.Child(input.axleButton, "icon_d");
+		main.SendMessage("ToggleAxle");
+		Assert.Equal(2, car.GetComponent<CarSettings>().tractionAxle);
+		Assert.True(four.activeSelf && !rear.activeSelf);
+		Assert.True(icon.activeSelf && !iconD.activeSelf);
+		Assert.False(car.hazardsOn);
+		main.SendMessage("ToggleAxle");
+		Assert.Equal(1, car.GetComponent<CarSettings>().tractionAxle);
+		Assert.True(rear.activeSelf && !four.activeSelf);
+		Assert.True(iconD.activeSelf && !icon.activeSelf);
+	}
+
+	[Fact]
+	public void FlagAndGhutraWaveWithSpeed()
+	{
+		Host.Boot();
+		var car = Car();
+		var flag = Prefabs.Child(car, "Flag");
+		flag.AddComponent<Animation>();
+		flag.AddComponent<FlagAnimation>();
+		var ghutra = Prefabs.Child(car, "Ghutra").AddComponent<GhutraAnimation>();
+		ghutra.anim = ghutra.gameObject.AddComponent<Animation>();
+		ghutra.specialCars.Add("cruiser");
+		EngineLoop.Frame();
+
+		for (int i = 0; i < 5; i++)
+		{
+			car.transform.position += Vector3.forward * 0.1f;
+			EngineLoop.Frame();
+		}
+		var wave = flag.animation["wave2"];
+		Assert.Equal(0.3f, wave.weight, 3);
+		Assert.Equal(0.7f, flag.animation["idle"].weight, 3);
+		Assert.Equal(0.3f, ghutra.anim["Animated01"].weight, 3);
+		Assert.Equal(0.7f, ghutra.anim["GhuthraIdle"].weight, 3);
+		Assert.Equal(0f, ghutra.anim["Animated"].weight);
+
+		EngineLoop.Frame();
+		Assert.Equal(0f, wave.weight);
+		Assert.Equal(1f, flag.animation["idle"].weight);
+	}
+
+	// ---- A5.5 drift, donut, wheelie ----
+
+	[Fact]
+	public void HandbrakeDriftDropsSideGripUntilReleased()
+	{
+		PlayerPrefsWrapper.SetString("DriftBehaviour", "true");
+		var main = Drive();
+		var car = PlayerCar(main);
+		var settings = car.GetComponent<CarSettings>();
+		Assert.NotNull(car.GetComponent<DriftBehaviour>());
+		Hold(KeyCode.UpArrow, 0.5f);
+		Hold(KeyCode.Space, 0.5f);
+		Assert.Equal(0.25f, car.SidewaysWheelFriction.grip);
+		Assert.False(settings.tc);
+		Assert.True(Vector3.Dot(car.rigidbody.velocity, car.transform.forward) > 1f);
+
+		Input.Release(KeyCode.Space);
+		EngineLoop.Run(0.1f);
+		Assert.Equal(1f, car.SidewaysWheelFriction.grip);
+		Assert.True(settings.tc);
+		Input.Release(KeyCode.UpArrow);
+	}
+
+	[Fact]
+	public void EachFullTurnOfYawIsADonut()
+	{
+		var main = Drive();
+		var car = PlayerCar(main);
+		int donuts = GameData.Current.DonutCount;
+		var spin = car.gameObject.AddComponent<Spin>();
+		spin.degreesPerSecond = 180f;
+		EngineLoop.Run(2.1f);
+		Assert.Equal(donuts + 1, GameData.Current.DonutCount);
+		Assert.Equal(1, car.GetComponent<DetectDonut>().totalRotation);
+		var notice = main.GetComponent<InitializeFreeMode>().styleGui;
+		Assert.Equal("x1", notice.label.text);
+		Assert.Equal("car360", notice.texture.File);
+
+		Object.DestroyImmediate(spin);
+		car.rigidbody.angularVelocity = Vector3.zero;
+		EngineLoop.Frame();
+		Assert.False(car.GetComponent<DetectDonut>().rotating);
+	}
+
+	[Fact]
+	public void FrontRearAndSideWheeliesAreTimedPastTheirFirstHalfSecond()
+	{
+		var main = Drive();
+		var car = PlayerCar(main);
+		car.rigidbody.velocity = car.transform.forward * 5f;
+		car.wheelFlOnGround = car.wheelFrOnGround = false;
+		EngineLoop.Run(2f);
+		car.wheelFlOnGround = car.wheelFrOnGround = true;
+		EngineLoop.Frame();
+		car.wheelRlOnGround = car.wheelRrOnGround = false;
+		EngineLoop.Run(1.5f);
+		car.wheelRlOnGround = car.wheelRrOnGround = true;
+		EngineLoop.Frame();
+		car.wheelFrOnGround = car.wheelRrOnGround = false;
+		EngineLoop.Run(1.5f);
+		car.wheelFrOnGround = car.wheelRrOnGround = true;
+		EngineLoop.Frame();
+
+		Assert.Equal(1.5f, GameData.Current.WheelieFrontTime, 2);
+		Assert.Equal(1f, GameData.Current.WheelieRearTime, 2);
+		Assert.Equal(1f, GameData.Current.WheelieSideTime, 2);
+		Assert.Equal(3.5f, car.GetComponent<WheelieTime>().getFinalScore(), 2);
+
+		car.rigidbody.velocity = Vector3.zero;
+		car.wheelFlOnGround = car.wheelFrOnGround = false;
+		EngineLoop.Run(2f);
+		Assert.Equal(0f, car.GetComponent<WheelieTime>().currentFrontWheelieTime);
+	}
+
+	// ---- A5.6 shatter ----
+
+	[Fact]
+	public void TntBreaksOnceAndPushesTheCarsInItsRadius()
+	{
+		Host.Boot();
+		var car = Car();
+		var tnt = Prefabs.Child(car, "TNT");
+		tnt.SetActive(false);
+		tnt.AddComponent<BoxCollider>();
+		tnt.AddComponent<AudioSource>().clip = new AudioClip();
+		var shatter = tnt.AddComponent<ShatterScreen>();
+		shatter.shatter = Prefabs.Child(tnt, "Whole");
+		shatter.breakableShatter = Prefabs.Child(tnt, "Pieces");
+		shatter.breakableShatter.SetActive(false);
+		shatter.pieces = new[] { Prefabs.Child(shatter.breakableShatter, "Piece").AddComponent<MeshRenderer>() };
+		shatter.tntEfeect = true;
+		var near = Car();
+		near.transform.position = new Vector3(0f, 0f, 15f);
+		var far = Car();
+		far.transform.position = new Vector3(0f, 0f, 30f);
+		car.AddComponent<PreloadEffects>();
+
+		EngineLoop.Frame();
+		var blast = Object.FindObjectsOfType<ShatterScreen>().Single(s => s.destroyed);
+		Assert.False(blast.shatter.activeSelf);
+		Assert.True(blast.breakableShatter.activeSelf);
+		Assert.False(blast.collider.enabled);
+		Assert.True(blast.audio.isPlaying);
+		Assert.Equal(0f, blast.audio.volume);
+		EngineLoop.Run(0.2f);
+		Assert.Equal(new Vector3(0f, 0.5f, 0.5f), near.rigidbody.velocity);
+		Assert.Equal(Vector3.zero, far.rigidbody.velocity);
+		Assert.Equal(new Vector3(0f, 2f, 0f), car.rigidbody.velocity);
+
+		blast.OnCarHit(near, null);
+		EngineLoop.Run(0.2f);
+		Assert.Equal(new Vector3(0f, 0.5f, 0.5f), near.rigidbody.velocity);
+		EngineLoop.Run(3f);
+		Assert.Null(Object.FindObjectsOfType<ShatterScreen>().FirstOrDefault(s => s.destroyed));
+	}
+
+	[Fact]
+	public void OnlyABallHittingTheWallSparks()
+	{
+		Host.Boot();
+		var wall = new GameObject("Wall").AddComponent<HitWallEffect>();
+		wall.Effect = new GameObject("Sparks");
+		wall.Period = 1f;
+		var ball = new GameObject("Ball");
+		ball.AddComponent<NetworkBall>();
+		var contact = new ContactPoint { point = new Vector3(1f, 2f, 3f), normal = Vector3.right };
+		wall.SendMessage("OnCollisionEnter", new Collision { collider = ball.AddComponent<SphereCollider>(), contacts = new[] { contact } });
+		var sparks = GameObject.Find("Sparks(Clone)");
+		Assert.Equal(contact.point, sparks.transform.position);
+		Assert.True((sparks.transform.up - Vector3.right).magnitude < 1e-4f);
+
+		var car = new GameObject("Car");
+		wall.SendMessage("OnCollisionEnter", new Collision { collider = car.AddComponent<BoxCollider>(), contacts = new[] { contact } });
+		Assert.Single(Object.FindObjectsOfType<Transform>().Where(t => t.name == "Sparks(Clone)"));
+		EngineLoop.Run(1.1f);
+		Assert.Null(GameObject.Find("Sparks(Clone)"));
+	}
+
+	// ---- A5.7 car speaker ----
+
+	[Fact]
+	public void SlamJamCyclesItsTracksAndPlaysThem()
+	{
+		Host.Boot();
+		var car = Car();
+		var jam = car.AddComponent<SlamJam>();
+		jam.audios = new[] { "dubstep", "house", "rock" };
+		jam.audiosrc = car.AddComponent<AudioSource>();
+		jam.speaker = Prefabs.Child(car, "Speaker");
+		EngineLoop.Frame();
+		Assert.False(jam.speaker.activeSelf);
+		Assert.False(jam.audiosrc.isPlaying);
+
+		car.SendMessage("OnMouseDown");
+		EngineLoop.Frame();
+		Assert.Equal("house", jam.audiosrc.clip.name);
+		Assert.True(jam.audiosrc.isPlaying && jam.audiosrc.loop);
+		Assert.True(jam.speaker.activeSelf);
+		Assert.Equal(1, PlayerPrefsWrapper.GetInt("SelectedSlam"));
+
+		car.SendMessage("OnMouseDown");
+		EngineLoop.Frame();
+		Assert.False(jam.audiosrc.isPlaying);
+		Assert.False(jam.speaker.activeSelf);
+
+		car.SendMessage("OnMouseDown");
+		car.SendMessage("OnMouseDown");
+		car.SendMessage("OnMouseDown");
+		EngineLoop.Frame();
+		Assert.Equal("dubstep", jam.audiosrc.clip.name);
+		Time.timeScale = 0.5f;
+		EngineLoop.Frame();
+		Assert.Equal(0.5f, jam.audiosrc.pitch);
+	}
+
+	// ---- rules the jobs rest on ----
+
+	[Fact]
+	public void AConnectedMogaPadTakesOverTheSavedSchemeUntilItIsGone()
+	{
+		var main = Drive("Joystick");
+		var input = main.GetComponent<RelayGUIInput>();
+		var car = PlayerCar(main);
+		var moga = main.GetComponent<RelayMoga>();
+		moga.connected = moga.mogaFound = true;
+		Assert.True(Host.Execute("click UI Root/Pause Button"));
+		Assert.True(Host.Execute("click UI Root/Pause Button"));
+		Assert.Equal(RelayGUIInput.ControlType.Moga, input.currentControl);
+		Assert.Equal("Joystick", PlayerPrefsWrapper.GetString("ControlType"));
+		moga.pressedR2 = moga.pressedL1 = true;
+		moga.leftStickX = 0.6f;
+		EngineLoop.Frame();
+		Assert.Equal(1f, car.motorInput);
+		Assert.Equal(1f, car.handbrakeInput);
+		Assert.Equal(0.6f, car.steerInput);
+
+		moga.connected = false;
+		Assert.True(Host.Execute("click UI Root/Pause Button"));
+		Assert.True(Host.Execute("click UI Root/Pause Button"));
+		Assert.Equal(RelayGUIInput.ControlType.Joystick, input.currentControl);
+		Assert.Equal(0f, car.handbrakeInput);
+	}
+
+	[Fact]
+	public void WithStabilityOnTheCarTakesNoInputInTheAir()
+	{
+		var main = Drive();
+		var car = PlayerCar(main);
+		main.SendMessage("EnableStability", true);
+		car.isOnGround = false;
+		Hold(KeyCode.UpArrow, 0.5f);
+		Assert.Equal(0f, car.motorInput);
+		car.isOnGround = true;
+		EngineLoop.Frame();
+		Assert.True(car.motorInput > 0.5f);
+		Input.Release(KeyCode.UpArrow);
+	}
+
+	[Fact]
+	public void CameraViewsShowTheInteriorOnlyFromTheDashAndTiltTheCrashViewInASpin()
+	{
+		var car = PlayerCar(Drive()).gameObject;
+		var interior = car.AddComponent<CarInterior>();
+		interior.Interior_hi = Prefabs.Child(car, "Interior_hi");
+		interior.Interior_lo = Prefabs.Child(car, "Interior_lo");
+		interior.incarSpeedometer = Prefabs.Child(car, "Speedometer");
+		interior.coneDir = Prefabs.Child(interior.Interior_hi, "ConeArrow").AddComponent<LookAtTheTarget>();
+		var rig = new GameObject("InteriorRig");
+		rig.AddComponent<CamSmoothLookAtFromPos>();
+		rig.AddComponent<CamFixTo>().Pos = car.transform;
+		var cameras = rig.AddComponent<CameraControl>();
+		cameras.Target = car.transform;
+		rig.AddComponent<InteriorSwitch>();
+		var tilt = Prefabs.Child(rig, "MainCamera").AddComponent<DriftCam>();
+		tilt.camCtrl = cameras;
+		tilt.maxSpeed = 200f;
+		EngineLoop.Frame();
+		Assert.False(interior.Interior_hi.activeSelf);
+
+		rig.SendMessage("Next");
+		Assert.Equal(CameraControl.eCam.FST, cameras.m_currCamera);
+		Assert.True(interior.Interior_lo.activeSelf);
+		rig.SendMessage("Next");
+		Assert.Equal(CameraControl.eCam.DASH, cameras.m_currCamera);
+		Assert.True(interior.Interior_hi.activeSelf && interior.incarSpeedometer.activeSelf);
+		Assert.False(interior.Interior_lo.activeSelf);
+		rig.SendMessage("Next");
+		Assert.Equal(CameraControl.eCam.CRASH, cameras.m_currCamera);
+		Assert.False(interior.Interior_hi.activeSelf);
+
+		car.AddComponent<Spin>().degreesPerSecond = -180f;
+		EngineLoop.Run(1.5f);
+		Assert.Equal(340f, tilt.transform.localEulerAngles.y, 0);
+		rig.SendMessage("Next");
+		EngineLoop.Frame();
+		Assert.Equal(0f, tilt.transform.localEulerAngles.y);
+	}
+
+	[Fact]
+	public void BoostWidensTheViewAndItNarrowsBackAfter()
+	{
+		Host.Boot();
+		var rig = new GameObject("CameraRig");
+		var cameras = rig.AddComponent<CameraControl>();
+		var view = Prefabs.Child(Prefabs.Child(rig, "Holder"), "MainCamera");
+		var camera = view.AddComponent<Camera>();
+		camera.fieldOfView = 50f;
+		view.AddComponent<Animator>();
+		view.AddComponent<BoostCamera>();
+
+		view.SendMessage("_BoostCamera", true);
+		EngineLoop.Run(2f);
+		Assert.Equal(52f, camera.fieldOfView, 1);
+		EngineLoop.Run(4f);
+		Assert.Equal(55f, camera.fieldOfView);
+		view.SendMessage("_BoostCamera", false);
+		EngineLoop.Run(2f);
+		Assert.Equal(53f, camera.fieldOfView, 1);
+		cameras.m_currCamera = CameraControl.eCam.DASH;
+		EngineLoop.Frame();
+		Assert.Equal(60f, camera.fieldOfView);
+	}
+
+	[Fact]
+	public void AFilterItemTogglesItsFilterAndAnotherReplacesIt()
+	{
+		Host.Boot();
+		var manager = new GameObject("Filters").AddComponent<EffectsManager>();
+		manager.fects = Enumerable.Range(0, 4).Select(i => (MonoBehaviour)Prefabs.Child(manager.gameObject, "Filter" + i).AddComponent<CC_RadialBlur>()).ToArray();
+		foreach (var filter in manager.fects) filter.enabled = false;
+		EffectsItem Item(int id)
+		{
+			var item = Prefabs.Child(manager.gameObject, "Item" + id).AddComponent<EffectsItem>();
+			item.id = id;
+			item.selectedMark = Prefabs.Child(item.gameObject, "Selected");
+			item.gameObject.AddComponent<BoxCollider>();
+			return item;
+		}
+		var sepia = Item(1);
+		var blur = Item(2);
+
+		Assert.True(Host.Execute("click Item1"));
+		Assert.True(manager.fects[1].enabled);
+		Assert.True(sepia.selectedMark.activeSelf);
+		Assert.True(Host.Execute("click Item2"));
+		Assert.False(manager.fects[1].enabled);
+		Assert.True(manager.fects[2].enabled);
+		Assert.False(sepia.selectedMark.activeSelf);
+		Assert.True(blur.selectedMark.activeSelf);
+		Assert.True(Host.Execute("click Item2"));
+		Assert.False(manager.fects[2].enabled);
+		Assert.False(blur.selectedMark.activeSelf);
+	}
+}
