@@ -42,6 +42,27 @@ public class InitializeTimeTrialMode : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Spawns the saved car at carSpawnPoint for CarMain to drive, and flies the camera in; the
+	/// run starts when the intro sends StartGame.
+	/// </summary>
+	void Start()
+	{
+		if (enabled == false) return;
+		GameObject prefab = Resources.Load(PlayerPrefsWrapper.GetString("car_body_model", "LandCruiser")) as GameObject;
+		Transform spawn = GameObject.Find("carSpawnPoint").transform;
+		playerCar = (GameObject)Instantiate(prefab, spawn.position, spawn.rotation);
+		CarMain carMain = GetComponent<CarMain>();
+		carMain.Cars[0] = playerCar.GetComponent<CarControl>();
+		carMain.DisableCar(carMain.Cars[0]);
+		carMain.SelectCar(carMain.Cars[0]);
+		GetComponent<RelayGUIInput>().callStart();
+		PlayMakerProxy intro = FindObjectOfType(typeof(PlayMakerProxy)) as PlayMakerProxy;
+		if (intro == null) return;
+		intro.storePlayerCar = playerCar;
+		intro.StartFlyBy();
+	}
+
+	/// <summary>
 	/// Starts the run with the car CarMain drives, at the difficulty saved as "gameDifficulty".
 	/// </summary>
 	public void StartTimetrialMode()

@@ -118,4 +118,21 @@ public class FreeRoamTests : GameTest
 		EngineLoop.Run(2f);
 		Assert.Null(laser.target);
 	}
+
+	[Fact]
+	public void TimeTrialSpawnsTheCarAndCollectsCones()
+	{
+		Host.Boot();
+		PlayerPrefsWrapper.SetInt("gameTime", 30);
+		Assert.True(Host.Execute("load " + Levels.FreeRoamLevel));
+		EngineLoop.Run(12f);
+		var trial = GameObject.Find("MAIN").GetComponent<InitializeTimeTrialMode>();
+		Assert.True(trial.enabled);
+		Assert.NotNull(trial.playerCar);
+		Assert.NotNull(trial.nextCone);
+		int cones = GameData.Current.ConeEasyCount + GameData.Current.ConeMediumCount + GameData.Current.ConeHardCount;
+		trial.playerCar.transform.position = trial.nextCone.transform.position;
+		EngineLoop.Frame();
+		Assert.Equal(cones + 1, GameData.Current.ConeEasyCount + GameData.Current.ConeMediumCount + GameData.Current.ConeHardCount);
+	}
 }
