@@ -43,6 +43,23 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 			MutedFriends.AddRange(muted.Split(','));
 	}
 
+	void OnEnable()
+	{
+		GroupsManager.OnGroupAdded += OnGroupAdded;
+	}
+
+	void OnDisable()
+	{
+		GroupsManager.OnGroupAdded -= OnGroupAdded;
+	}
+
+	// A group the player made: its members chat in the channel named after its id.
+	void OnGroupAdded(string groupId)
+	{
+		if (chatClient != null && chatClient.CanChat)
+			chatClient.Subscribe(new string[] { groupId });
+	}
+
 	void OnLevelWasLoaded(int level)
 	{
 		if (NetworkChecker.IsGarage(Application.loadedLevelName))

@@ -40,9 +40,9 @@ public class InboxManager : MonoBehaviour
 	public int totalRequestsCount;
 	public int totalUnreadNewsCount;
 
-	List<IMResponeFriend> friends = new List<IMResponeFriend>();
+	public List<IMResponeFriend> friends = new List<IMResponeFriend>();
 	List<IMMessage> messages = new List<IMMessage>();
-	List<IMNews> news = new List<IMNews>();
+	public List<IMNews> news = new List<IMNews>();
 
 	static long LocalTime()
 	{

@@ -134,7 +134,7 @@ public class InboxUIHandler : MonoBehaviour {
 	void OnTabSelect(GameObject tab) {
 		lastTabSelected = tab;
 		// Resets the global chat view's drag offset whenever the global chat tab is picked.
-		if(tab == globalChatRoom && ChatView.instance != null) {
+		if(tab == globalChatButton && ChatView.instance != null) {
 			ChatView.instance.Drag(Vector2.zero);
 		}
 		Reset();

@@ -347,6 +347,7 @@ public static class Levels
 			Calls(Prefabs.Button(photo, function, null, false), photo, function);
 		Prefabs.Button(scene, "SinglePlayer", null, false).AddComponent<SinglePlayerButton>();
 		Prefabs.Button(scene, "SettingsButton", null, false).AddComponent<SettingsButton>();
+		InboxAndSupport(scene);
 
 		// The music radio: its volume follows the saved music volume, loaded first.
 		scene.AddComponent<AdjustAudioOnStart>();
@@ -400,5 +401,29 @@ public static class Levels
 		decoration.Enable = true;
 		decoration.OnEvent = onEvent;
 		go.SetActive(true);
+	}
+
+	/// <summary>
+	/// The garage's inbox (InboxButton shows it) and support chat: SupportButton opens its window,
+	/// and its badge shows the count of unread answers.
+	/// </summary>
+	static void InboxAndSupport(GameObject scene)
+	{
+		GameObject inbox = (GameObject)Object.Instantiate(Resources.Load("Inbox"));
+		inbox.name = "Inbox";
+		Calls(Prefabs.Button(scene, "InboxButton", null, false), inbox, "Show");
+
+		GameObject support = Prefabs.Child(scene, "SupportButton");
+		support.SetActive(false);
+		support.AddComponent<BoxCollider>();
+		SupportChatChecker checker = support.AddComponent<SupportChatChecker>();
+		checker.guiObject = Prefabs.Child(support, "Badge");
+		checker.chatCountLabel = Prefabs.Label(checker.guiObject, "Count", string.Empty);
+		CreatePrefabCommand open = support.AddComponent<CreatePrefabCommand>();
+		open.create = new string[] { "SupportChat" };
+		open.addToPoolProperty.poolName = "MainMenuView";
+		open.addToPoolProperty.addType = AddToPoolProperty.AddType.ReplaceLast;
+		Calls(support, support, "Do");
+		support.SetActive(true);
 	}
 }

@@ -75,6 +75,9 @@ public static class Prefabs
 		EngineLoop.RegisterPrefab("Messages/ReportPlayerText", ReportPlayerText);
 		EngineLoop.RegisterPrefab("Messages/PrivateMessage", () => InputMessage("PrivateMessage", "Message to {0}", "OnOK", "OnCancel", false));
 		EngineLoop.RegisterPrefab("Messages/EditPlayerName", () => InputMessage("EditPlayerName", "Your name", "OnOKEditPlayerName", "OnCancelEditPlayerName"));
+		EngineLoop.RegisterPrefab("Inbox", Inbox);
+		EngineLoop.RegisterPrefab("CreateGroup", CreateGroupDialog);
+		EngineLoop.RegisterPrefab("SupportChat", SupportChat);
 
 		EngineLoop.RegisterPrefab("ProfilePage", () => Profile("ProfilePage", true));
 		EngineLoop.RegisterPrefab("FriendsProfile", () => Profile("FriendsProfile", false));
@@ -766,5 +769,199 @@ public static class Prefabs
 		SendsTo(go, "OK", go, "OnClaim");
 		Button(go, "Close", null, true);
 		return go;
+	}
+
+	/// <summary>
+	/// The inbox: its tabs (global chat, inbox, friends, news) over their pages, the private chat and
+	/// the news item the pages open, the settings page, Back and Close; the global chat page holds
+	/// the saved friends' and groups' lists.
+	/// </summary>
+	static GameObject Inbox()
+	{
+		GameObject go = new GameObject("Inbox");
+		InboxUIHandler inbox = go.AddComponent<InboxUIHandler>();
+		GameObject view = inbox.guiCamera = Child(go, "Camera");
+		view.SetActive(false);
+		inbox.adBannerBg = Child(view, "AdBannerBg");
+		inbox.bgGarage = Child(view, "BgGarage");
+
+		inbox.globalChatRoom = InboxGlobalChat(view);
+		inbox.inbox = Child(view, "InboxPage").AddComponent<InboxPage>();
+		inbox.inbox.betterList = InboxList(inbox.inbox.gameObject, "List", row =>
+		{
+			InboxFriendRow<InboxItem>(row);
+			InboxButton(row, "Chat", "OnChat");
+			InboxButton(row, "Delete", "OnDelete");
+			InboxButton(row, "ViewProfile", "OnViewProfile");
+		});
+		FriendsPage friends = inbox.friends = Child(view, "FriendsPage").AddComponent<FriendsPage>();
+		friends.requestsList = InboxList(friends.gameObject, "Requests", row =>
+		{
+			InboxFriendRow<FriendRequestInboxItem>(row);
+			InboxButton(row, "Accept", "OnAccept");
+			InboxButton(row, "Delete", "OnDelete");
+		});
+		friends.blockedList = InboxList(friends.gameObject, "Blocked", row =>
+		{
+			InboxFriendRow<BlockInboxItem>(row);
+			InboxButton(row, "Unblock", "OnDelete");
+		});
+		friends.searchInput = Child(friends.gameObject, "SearchInput").AddComponent<UIInput>();
+		InboxButton(friends.gameObject, "Search", "DoSearch");
+		friends.searchList = InboxList(friends.gameObject, "Found", InboxSearchRow);
+		inbox.news = Child(view, "NewsPage").AddComponent<NewsPage>();
+		inbox.news.betterList = InboxList(inbox.news.gameObject, "List", row =>
+		{
+			row.AddComponent<BoxCollider>();
+			UIButtonMessageParam open = row.AddComponent<UIButtonMessageParam>();
+			open.target = inbox.news.gameObject;
+			open.functionName = "OpenNews";
+			Label(row, "label", string.Empty);
+		});
+		inbox.newsDetails = Child(view, "NewsDetails").AddComponent<NewsDetails>();
+		inbox.newsDetails.title = Label(inbox.newsDetails.gameObject, "Title", string.Empty);
+		inbox.newsDetails.message = Label(inbox.newsDetails.gameObject, "Message", string.Empty);
+		inbox.settings = Child(view, "SettingsPage").AddComponent<SettingsPage>();
+		InboxChatRoom chat = inbox.chatRoom = Child(view, "ChatRoom").AddComponent<InboxChatRoom>();
+		chat.friendName = Label(chat.gameObject, "FriendName", string.Empty);
+		chat.messages = Label(chat.gameObject, "Messages", string.Empty);
+		chat.input = Child(chat.gameObject, "Input").AddComponent<UIInput>();
+		chat.input.eventReceiver = chat.gameObject;
+		InboxButton(chat.gameObject, "Send", "Submit").GetComponent<UIButtonMessageParam>().target = chat.input.gameObject;
+		foreach (Transform page in view.transform)
+			page.gameObject.SetActive(false);
+
+		GameObject tabs = Child(view, "Tabs");
+		inbox.tabs = tabs.transform;
+		inbox.globalChatButton = InboxTab(tabs, "GlobalChatTab", inbox.globalChatRoom);
+		inbox.inboxButton = InboxTab(tabs, "InboxTab", inbox.inbox.gameObject);
+		inbox.friendsReqButton = InboxTab(tabs, "FriendsTab", friends.gameObject);
+		inbox.newsButton = InboxTab(tabs, "NewsTab", inbox.news.gameObject);
+		InboxButton(view, "Back", "OnBack").GetComponent<UIButtonMessageParam>().target = go;
+		InboxButton(view, "Close", "OnClose").GetComponent<UIButtonMessageParam>().target = go;
+		return go;
+	}
+
+	// A button that sends reply to the object it is on (a list row, a page).
+	static GameObject InboxButton(GameObject parent, string name, string reply)
+	{
+		GameObject button = Button(parent, name, reply, false);
+		button.GetComponent<UIButtonMessageParam>().target = parent;
+		return button;
+	}
+
+	static GameObject InboxTab(GameObject tabs, string name, GameObject page)
+	{
+		GameObject button = Button(tabs, name, null, false);
+		button.AddComponent<Tab>().page = page;
+		return button;
+	}
+
+	// A list of rows (two more than it shows) that its page fills.
+	static BetterList InboxList(GameObject page, string name, System.Action<GameObject> row)
+	{
+		BetterList list = Child(page, name).AddComponent<BetterList>();
+		list.UpdateItemsTarget = page;
+		list.rowsCount = 5;
+		list.cellSize = new Vector2(0f, 60f);
+		for (int i = 0; i < list.rowsCount + 2; i++)
+			row(Child(list.gameObject, "Row" + i));
+		return list;
+	}
+
+	// A friend's row: name, last message, unread count, picture, flag and online state.
+	static void InboxFriendRow<T>(GameObject row) where T : InboxItem
+	{
+		T item = row.AddComponent<T>();
+		item.backImage = Child(row, "Background");
+		item.name = Label(row, "Name", string.Empty);
+		item.shortMsg = Label(row, "ShortMessage", string.Empty);
+		item.unreadCount = Label(row, "UnreadCount", string.Empty);
+		item.unreadBg = Child(row, "UnreadBg").AddComponent<UITextureDynamic>();
+		item.avatar = Child(row, "Avatar").AddComponent<UITexture>();
+		item.flag = Child(row, "Flag").AddComponent<UITextureDynamic>();
+		item.statusON = Child(row, "Online").AddComponent<UITextureDynamic>();
+		item.statusOff = Child(row, "Offline").AddComponent<UITextureDynamic>();
+		item.statusAway = Child(row, "Away").AddComponent<UITextureDynamic>();
+	}
+
+	static void InboxSearchRow(GameObject row)
+	{
+		SearchItem item = row.AddComponent<SearchItem>();
+		item.backImage = Child(row, "Background");
+		item.name = Label(row, "Name", string.Empty);
+		item.avatar = Child(row, "Avatar").AddComponent<UITexture>();
+		item.flag = Child(row, "Flag").AddComponent<UITextureDynamic>();
+		InboxButton(row, "Message", "OnMessage");
+		InboxButton(row, "ViewProfile", "OnViewProfile");
+	}
+
+	// The global chat page: the chat view, the saved friends and groups (a button each), and a
+	// button that opens the dialog making a group.
+	static GameObject InboxGlobalChat(GameObject view)
+	{
+		GameObject go = Child(view, "GlobalChat");
+		go.AddComponent<ChatView>().anchor = go;
+		GameObject friends = Child(go, "Friends");
+		friends.AddComponent<UITable>();
+		friends.AddComponent<FriendsManager>().FriendPrefab = InboxChatListRow("Friend");
+		GameObject groups = Child(go, "Groups");
+		groups.AddComponent<UITable>();
+		groups.AddComponent<GroupsManager>().GroupPrefab = InboxChatListRow("Group");
+		Button(go, "NewGroup", "Do", false).AddComponent<CreatePrefabCommand>().create = new string[] { "CreateGroup" };
+		return go;
+	}
+
+	static GameObject InboxChatListRow(string name)
+	{
+		GameObject row = new GameObject(name);
+		row.AddComponent<BoxCollider>();
+		Label(row, "label", string.Empty);
+		Child(row, "texture").AddComponent<UITextureDynamic>();
+		return row;
+	}
+
+	// Names a new group (the input's label shows the name typed).
+	static GameObject CreateGroupDialog()
+	{
+		GameObject go = Message("CreateGroup", "Name the group");
+		CreateGroup create = go.AddComponent<CreateGroup>();
+		UIInput input = Child(go, "Input").AddComponent<UIInput>();
+		input.label = create.inputLabel = Child(input.gameObject, "Label").AddComponent<UILabelDynamic>();
+		InboxButton(go, "Create", "DoCreate");
+		InboxButton(go, "Cancel", "DoCancel");
+		return go;
+	}
+
+	/// <summary>
+	/// The support chat: the list of the messages (a bubble each), the input and Send, and Back.
+	/// </summary>
+	static GameObject SupportChat()
+	{
+		GameObject go = new GameObject("SupportChat");
+		SupportChatView view = Child(go, "Messages").AddComponent<SupportChatView>();
+		view.cellSize = new Vector3(0f, 40f, 20f);
+		view.iconPrefab = new GameObject("SupportChatIcon");
+		SupportChatIcon icon = view.iconPrefab.AddComponent<SupportChatIcon>();
+		icon.backImage = Child(view.iconPrefab, "Background");
+		icon.backImage.AddComponent<UISprite>();
+		icon.LeftToRight = SupportBubble(view.iconPrefab, "LeftToRight");
+		icon.RightToLeft = SupportBubble(view.iconPrefab, "RightToLeft");
+		view.userInput = Child(go, "Input").AddComponent<UIInputDynamic>();
+		InboxButton(go, "Send", "DoSend").GetComponent<UIButtonMessageParam>().target = view.gameObject;
+		Child(go, "Back").AddComponent<BoxCollider>().gameObject.AddComponent<BackWhenClicked>();
+		return go;
+	}
+
+	// A bubble's layout: the outgoing and incoming backgrounds, the text and its age.
+	static SupportChatIcon.LangeGuiItems SupportBubble(GameObject icon, string name)
+	{
+		GameObject layout = Child(icon, name);
+		SupportChatIcon.LangeGuiItems items = new SupportChatIcon.LangeGuiItems();
+		items.messageOut = Child(layout, "Out");
+		items.messageIn = Child(layout, "In");
+		items.messageText = Label(layout, "Text", string.Empty);
+		items.messageTime = Child(layout, "Time").AddComponent<UILabelDynamic>();
+		return items;
 	}
 }

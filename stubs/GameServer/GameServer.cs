@@ -73,6 +73,7 @@ public static partial class GameServer
 				return false;
 			}
 			listener = l;
+			AddInboxPages();
 			Url = url;
 			new Thread(Serve) { IsBackground = true, Name = "GameServer" }.Start();
 			return true;
@@ -89,6 +90,7 @@ public static partial class GameServer
 			Log.Clear();
 			nextRewardId = 1;
 			HeartbeatRefresh = 60;
+			ResetInbox();
 		}
 	}
 
