@@ -21,6 +21,7 @@ public static class Host
 		boot.AddComponent<NetworkLobby>();
 		boot.AddComponent<InboxManager>();
 		boot.AddComponent<ChatManager>();
+		boot.AddComponent<DriftClubManager>();
 		boot.AddComponent<RamadanManager>();
 		new GameObject("DownloadManager").AddComponent<DownloadManager>();
 		Object.DontDestroyOnLoad(boot);
@@ -89,8 +90,16 @@ public static class Host
 				var receiver = Target(arg);
 				if (receiver == null || rest == null) break;
 				string[] message = rest.Split(new[] { ' ' }, 2);
-				receiver.SendMessage(message[0], message.Length > 1 ? Argument(message[1]) : null, SendMessageOptions.DontRequireReceiver);
+				object value = message.Length > 1 ? Argument(message[1]) : null;
+				if (message[0].StartsWith("OnCollision") && value is Collider) value = new Collision { collider = (Collider)value };
+				receiver.SendMessage(message[0], value, SendMessageOptions.DontRequireReceiver);
 				EngineLoop.Frame();
+				break;
+			case "online":
+				Online(arg, rest);
+				break;
+			case "player":
+				Player(line.Trim().Substring(6).Trim());
 				break;
 			case "labels":
 				foreach (var label in Object.FindObjectsOfType<UILabel>())
@@ -101,6 +110,45 @@ public static class Host
 				break;
 		}
 		return true;
+	}
+
+	// Joins an online game as the lobby's screens do: connects to the Photon stand-in, opens a room
+	// of the type ("Free" hangout, "Soccer", "watch" to watch a cone race, else a cone race) and
+	// loads the track.
+	static void Online(string track, string type)
+	{
+		if (track == null) return;
+		if (PhotonNetwork.inRoom) { Console.WriteLine("already in a room"); return; }
+		if (!PhotonNetwork.connected) PhotonNetwork.ConnectUsingSettings(NetworkLobby.photonVersion);
+		for (int i = 0; i < 10 && PhotonNetwork.connectionStateDetailed != ClientState.JoinedLobby; i++) EngineLoop.Frame();
+		var watcher = new ExitGames.Client.Photon.Hashtable();
+		watcher["watcher"] = type == "watch";
+		PhotonNetwork.player.SetCustomProperties(watcher);
+		var options = new RoomOptions { maxPlayers = 6, customRoomProperties = new ExitGames.Client.Photon.Hashtable() };
+		options.customRoomProperties["RoomType"] = type == "watch" ? null : type;
+		PhotonNetwork.CreateRoom(null, options, null);
+		for (int i = 0; i < 10 && !PhotonNetwork.inRoom; i++) EngineLoop.Frame();
+		if (!PhotonNetwork.inRoom) { Console.WriteLine("no room"); return; }
+		Application.LoadLevel(track);
+		EngineLoop.Frame();
+		var loaded = new ExitGames.Client.Photon.Hashtable();
+		loaded["levelIsLoaded"] = true;
+		PhotonNetwork.player.SetCustomProperties(loaded);
+	}
+
+	// Another player of the cloud joins the room and drives in with the default car, whose owner and
+	// name its client tells.
+	static void Player(string name)
+	{
+		if (name.Length == 0) return;
+		if (!PhotonNetwork.inRoom) { Console.WriteLine("not in a room"); return; }
+		var player = PhotonCloud.AddPlayer(PhotonNetwork.room, name);
+		var spawn = GameObject.Find("carSpawnPoint");
+		Vector3 beside = Vector3.right * 5f * (PhotonNetwork.room.playerCount - 1);
+		var car = PhotonCloud.Instantiate(player, "LandCruiser", (spawn != null ? spawn.transform.position : Vector3.zero) + beside, Quaternion.identity);
+		car.GetComponent<PhotonView>().RPC("receiveOwner", PhotonTargets.All, player);
+		car.GetComponent<PhotonView>().RPC("receiveName", PhotonTargets.All, name);
+		EngineLoop.Frame();
 	}
 
 	// An object by name or path, as `labels` prints paths (names may hold slashes).

@@ -1,20 +1,15 @@
-using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Creates the online room for the chosen track and tells the caller how it went.
+/// Creates the online room for the chosen track and tells the caller whether Photon took the
+/// request: told at once, the screen the caller opens is up when OnJoinedRoom comes.
 /// </summary>
 public static class ButtonMultiplayerCreate
 {
 	public static void Create(GameObject caller, string onSucceed, string onFailed)
 	{
-		NetworkLobby.Instance.StartCoroutine(CreateRoom(caller, onSucceed, onFailed));
-	}
-
-	static IEnumerator CreateRoom(GameObject caller, string onSucceed, string onFailed)
-	{
-		yield return NetworkLobby.Instance.StartCoroutine(NetworkLobby.Instance.Create_Room(PlayerPrefsWrapper.GetString("gameTrack", string.Empty)));
+		NetworkLobby.Instance.StartCoroutine(NetworkLobby.Instance.Create_Room(PlayerPrefsWrapper.GetString("gameTrack", string.Empty)));
 		if (caller != null)
-			caller.SendMessage(PhotonNetwork.inRoom ? onSucceed : onFailed, SendMessageOptions.DontRequireReceiver);
+			caller.SendMessage(PhotonNetwork.connectionStateDetailed == ClientState.Joining ? onSucceed : onFailed, SendMessageOptions.DontRequireReceiver);
 	}
 }

@@ -884,9 +884,9 @@ public class DriftClubManager : MonoBehaviour
         if (www != null && www.isDone && string.IsNullOrEmpty(www.error))
         {
             KickClubReply reply = JsonMapper.ToObject<KickClubReply>(www.text.Split('\n')[0]);
-            if (string.IsNullOrEmpty(reply.error))
+            if (!string.IsNullOrEmpty(reply.error))
             {
-                GuiManager.ShowClubKickError(reply.message);
+                GuiManager.ShowClubKickError(reply.error);
             }
             
             if (MyClub.instance != null)

@@ -3,4 +3,7 @@
 /// </summary>
 public class GetScorePlayer3
 {
+	public string guid;
+	public string name;
+	public int score;
 }

@@ -56,17 +56,38 @@ public class InitializeMultiplayerTimeTrialMode : MonoBehaviour
 	void Start()
 	{
 		if (enabled == false) return;
-		Room room = PhotonNetwork.room;
-		object value;
-		isFreeMode = room != null && room.customProperties.TryGetValue("RoomType", out value) && "Free".Equals(value);
-		isProMode = room != null && room.customProperties.TryGetValue("proMode", out value) && value.Equals(true);
-		isWatcher = PhotonNetwork.player.customProperties.TryGetValue("watcher", out value) && value.Equals(true);
+		ReadRoom();
 		gameTime = PlayerPrefsWrapper.GetInt("gameTime", 420);
 
 		if (!isWatcher)
 			SpawnCar();
 		if (FootballGameController.Instance != null && rigidPlayer != null)
 			JoinTeam();
+		Intro();
+	}
+
+	// The camera flies to the car, then counts down to the start; a watcher has no car, so its
+	// countdown starts at once.
+	void Intro()
+	{
+		PlayMakerProxy intro = PlayMakerProxy.Instance;
+		if (intro == null) return;
+		intro.isWatcher = isWatcher;
+		intro.isHangout = isFreeMode;
+		if (PlayerCar != null)
+			intro.StartFlyBy();
+		else
+			intro.StopFlyBy();
+	}
+
+	// The game's kind and the player's part, from the room and the player's properties.
+	void ReadRoom()
+	{
+		Room room = PhotonNetwork.room;
+		object value;
+		isFreeMode = room != null && room.customProperties.TryGetValue("RoomType", out value) && "Free".Equals(value);
+		isProMode = room != null && room.customProperties.TryGetValue("proMode", out value) && value.Equals(true);
+		isWatcher = PhotonNetwork.player.customProperties.TryGetValue("watcher", out value) && value.Equals(true);
 	}
 
 	void SpawnCar()
@@ -92,15 +113,41 @@ public class InitializeMultiplayerTimeTrialMode : MonoBehaviour
 		{
 			carMain.Cars[0] = control;
 			carMain.SelectCar(control);
+			// The controls drive the car CarMain selected.
+			RelayGUIInput input = GetComponent<RelayGUIInput>();
+			if (input != null)
+				input.callStart();
 		}
 		if (PlayMakerProxy.Instance != null)
 			PlayMakerProxy.Instance.storePlayerCar = PlayerCar;
+		SendCarInfo();
+	}
+
+	/// <summary>Tells the other clients whose car it is: its kind, owner, name, country and number plate.</summary>
+	void SendCarInfo()
+	{
+		if (rigidPlayer == null) return;
+		PhotonView view = rigidPlayer.photonView;
+		view.RPC("receiveInit", PhotonTargets.Others, (int)(NetworkRigidbody.PlayerType.Player | NetworkRigidbody.PlayerType.MultiPlayer));
+		view.RPC("receiveOwner", PhotonTargets.Others, PhotonNetwork.player);
+		view.RPC("receiveName", PhotonTargets.Others, PlayerCar.name);
+		view.RPC("receiveCountry", PhotonTargets.Others, rigidPlayer.country);
+		view.RPC("receiveNumberPlate", PhotonTargets.Others, NumberPlateSetter.player_Area_plate, NumberPlateSetter.player_code_plate, NumberPlateSetter.player_number_plate);
+	}
+
+	// A player who comes later learns it too.
+	void OnPhotonPlayerConnected(PhotonPlayer player)
+	{
+		if (enabled)
+			SendCarInfo();
 	}
 
 	/// <summary>The master client opens the game: the room shows as playing, and a cone race gets its first cone.</summary>
 	void PreStartMultiplayerMode()
 	{
 		if (!PhotonNetwork.isMasterClient) return;
+		// SetGameMode calls this before this script's Start.
+		ReadRoom();
 		Hashtable playing = new Hashtable();
 		playing["gameIsPlaying"] = true;
 		PhotonNetwork.room.SetCustomProperties(playing);
@@ -118,6 +165,17 @@ public class InitializeMultiplayerTimeTrialMode : MonoBehaviour
 		running = true;
 		if (FootballGameController.Instance != null)
 			SetFootballCarPos(rigidPlayer);
+		if (isWatcher)
+			Watch();
+	}
+
+	// A watcher follows the race through the watcher camera, from the cone on.
+	void Watch()
+	{
+		if (nextCone == null)
+			nextCone = GameObject.Find(conePrefab);
+		if (nextCone != null && GUIManager.instance != null)
+			GUIManager.instance.showWatcherGUI(true);
 	}
 
 	bool IsConeRace()

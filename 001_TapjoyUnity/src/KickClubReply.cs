@@ -4,5 +4,4 @@
 public class KickClubReply
 {
 	public string error;
-	public string message;
 }

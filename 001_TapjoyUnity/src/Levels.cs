@@ -14,12 +14,14 @@ public static class Levels
 		EngineLoop.RegisterLevel(RaceLevel, Race);
 		// Passed through while loading, so the old level goes before the new one comes.
 		EngineLoop.RegisterLevel("EmptyScene", () => { });
+		EngineLoop.RegisterLevel(SoccerLevel, Soccer);
 	}
 
 	public const string FreeRoamLevel = "DesertDrift";
 	public const string PathLevel = "DesertPath";
 	// RacingSystem's Restart loads it by this name.
 	public const string RaceLevel = "track1";
+	public const string SoccerLevel = "SoccerDrift";
 
 	static T Add<T>(GameObject parent, string name) where T : Component
 	{
@@ -50,7 +52,7 @@ public static class Levels
 	/// </summary>
 	static void FreeRoam()
 	{
-		new GameObject("carSpawnPoint");
+		Transform carSpawnPoint = new GameObject("carSpawnPoint").transform;
 		// Lands on a car that stands still (EagleCall).
 		GameObject eagle = new GameObject("Eagle");
 		eagle.transform.position = new Vector3(0f, 40f, 100f);
@@ -82,8 +84,12 @@ public static class Levels
 		main.AddComponent<RelayMoga>();
 		InitializeFreeMode free = main.AddComponent<InitializeFreeMode>();
 		free.enabled = false;
-		main.AddComponent<InitializeTimeTrialMode>().enabled = false;
-		main.AddComponent<InitializeMultiplayerTimeTrialMode>().enabled = false;
+		InitializeTimeTrialMode time = main.AddComponent<InitializeTimeTrialMode>();
+		time.enabled = false;
+		InitializeMultiplayerTimeTrialMode online = main.AddComponent<InitializeMultiplayerTimeTrialMode>();
+		online.enabled = false;
+		online.spawnPosition = carSpawnPoint;
+		time.coneSpawnPoint = online.coneSpawnPoint = new GameObject("coneSpawnPoint").transform;
 		main.AddComponent<InitializeSystem>().enabled = false;
 		SetGameMode mode = main.AddComponent<SetGameMode>();
 
@@ -161,9 +167,13 @@ public static class Levels
 		input.ppGuiDrone = Meter(hud, "DroneMeter");
 		input.axleButton = Prefabs.Button(hud, "Axle", null, false);
 		input.supplyButton = Boost(hud, "Supply").gameObject;
+		Calls(input.supplyButton, main, "ToggleSupply");
+		input.add10NosEffect = Prefabs.Child(hud, "Add10Nos");
+		input.add10NosEffect.SetActive(false);
 		input.supplyProgress = Meter(hud, "SupplyMeter");
 		input.supplyLabel = input.supplyButton.GetComponentInChildren<UILabel>();
 		input.portalButton = Boost(hud, "Portal").gameObject;
+		Calls(input.portalButton, main, "TogglePortal");
 		input.portalProgress = Meter(hud, "PortalMeter");
 		input.portalLabel = input.portalButton.GetComponentInChildren<UILabel>();
 		Calls(input.nosButton.gameObject, main, "NosOn");
@@ -174,6 +184,7 @@ public static class Levels
 		Calls(input.droneButton, main, "ToggleDroneMode");
 		Calls(input.axleButton, main, "ToggleAxle");
 
+		OnlinePieces();
 		main.SetActive(true);
 	}
 
@@ -321,6 +332,63 @@ public static class Levels
 		return car;
 	}
 
+	// What the online pieces use: the number plates, the supply drop point ahead of the start and
+	// the portal spawner.
+	static void OnlinePieces()
+	{
+		NumbersPlatesPrefabs plates = new GameObject("NumbersPlates").AddComponent<NumbersPlatesPrefabs>();
+		plates.plates = new GameObject[] { Resources.Load<GameObject>("Plates/Abu Dhabi") };
+		SupplySpawnPoint supply = new GameObject("SupplySpawnPoint").AddComponent<SupplySpawnPoint>();
+		supply.prefab = "Supply";
+		supply.transform.position = new Vector3(0f, 0f, 20f);
+		PortalSpawner portals = new GameObject("PortalSpawner").AddComponent<PortalSpawner>();
+		portals.layerWall = 1 << LayerMask.NameToLayer("wall");
+		portals.layerGround = 1 << LayerMask.NameToLayer("ground");
+		GameObject room = new GameObject("MysteryRoom");
+		room.AddComponent<MysteryRoom>();
+		Add<RoomTrigger>(room, "Door").gameObject.AddComponent<BoxCollider>().isTrigger = true;
+	}
+
+	/// <summary>
+	/// The football arena: the free-roam level with a pitch. Each goal is defended by its team; the
+	/// ball comes out at the centre (the Ball button), the score card shows the scores, and the area
+	/// turns the camera to the ball.
+	/// </summary>
+	static void Soccer()
+	{
+		FreeRoam();
+		GameObject pitch = new GameObject("Pitch");
+		FootballGameController football = pitch.AddComponent<FootballGameController>();
+		football.CenterSpawn = Prefabs.Child(pitch, "CenterSpawn").transform;
+		football.CenterSpawn.position = new Vector3(0f, 0.5f, 60f);
+		football.redGoal = Goal(pitch, "RedGoal", FootballTeam.Red, new Vector3(0f, 0.5f, 20f));
+		football.blueGoal = Goal(pitch, "BlueGoal", FootballTeam.Blue, new Vector3(0f, 0.5f, 100f));
+		Add<FootballAreaTrigger>(pitch, "Area").gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		BallSpawnPoint ball = Add<BallSpawnPoint>(pitch, "BallSpawnPoint");
+		ball.prefab = "SoccerBall";
+		ball.transform.position = football.CenterSpawn.position;
+		GameObject rig = GameObject.Find("CameraRig");
+		rig.GetComponent<CameraControl>().m_scrSmoothLookAtFromPos = rig.AddComponent<CamSmoothLookAtFromPos>();
+
+		GameObject ui = GameObject.Find("UI Root");
+		football.ScoreCard = Prefabs.Child(ui, "ScoreCard");
+		Prefabs.Label(football.ScoreCard, "RedScore", "0");
+		Prefabs.Label(football.ScoreCard, "BlueScore", "0");
+		Calls(Prefabs.Button(ui, "Ball", null, false), GameObject.Find("MAIN"), "CreateBall");
+	}
+
+	static FootballGoal Goal(GameObject pitch, string name, FootballTeam team, Vector3 position)
+	{
+		FootballGoal goal = Add<FootballGoal>(pitch, name);
+		goal.Team = team;
+		goal.transform.position = position;
+		goal.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		goal.goalEffect = Prefabs.Child(goal.gameObject, "GoalEffect");
+		goal.goalEffect.SetActive(false);
+		goal.disableGoalEffectAfter = 3f;
+		return goal;
+	}
+
 	// A notice that shows a text and an icon for a while.
 	static TimedObject Notice(GameObject parent, string name)
 	{
@@ -347,6 +415,13 @@ public static class Levels
 			Calls(Prefabs.Button(photo, function, null, false), photo, function);
 		Prefabs.Button(scene, "SinglePlayer", null, false).AddComponent<SinglePlayerButton>();
 		Prefabs.Button(scene, "SettingsButton", null, false).AddComponent<SettingsButton>();
+		// Online: the lobby's menu and the quick matches.
+		Prefabs.Button(scene, "Multiplayer", null, false).AddComponent<PhotonStartMultiPlayer>();
+		Prefabs.Button(scene, "QuickPlay", null, false).AddComponent<MultiplayerQuickPlay>();
+		Prefabs.Button(scene, "SoccerPlay", null, false).AddComponent<MultiplayerSoccerPlay>();
+		// The drift club screen (back closes it); the store buys the club.
+		Opens(scene, "DriftClubButton", "DriftClub");
+		scene.AddComponent<ToggleUnlockButton>();
 		InboxAndSupport(scene);
 
 		// The music radio: its volume follows the saved music volume, loaded first.

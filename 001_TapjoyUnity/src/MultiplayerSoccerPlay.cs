@@ -154,11 +154,10 @@ public class MultiplayerSoccerPlay : MonoBehaviour {
 			if(NetworkLobby.Instance.IgnoreRooms.Contains(r.Name))continue;
 			if(r.SessionIsBlocked)continue;
 			if(r.Version != NetworkLobby.version)continue;
-			if(r.RoomType=="Free")continue;
+			if(r.RoomType!="Soccer")continue;
 			if(!String.IsNullOrEmpty(r.Password))continue;
 			bool isFull = r.PlayersCount >= r.MaxPlayers;
-			// Direct joins need a running, non-full, same-version room with no password. This list
-			// does not filter by room type.
+			// Direct joins need a running, non-full, same-version soccer room with no password.
 			if(r.GameIsPlaying && !isFull)
 				rooms.Add(r);
 		}

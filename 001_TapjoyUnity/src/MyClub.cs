@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The joined club's page: its name, title and description, and its members ranked by XP, each
 /// with the online room it plays in (from the chat states and the room list). The page also shows
-/// the club settings or the event results, which change what the member rows offer.
+/// the club settings (the owner ticks members to kick) or the event results, which change what
+/// the rows offer; its buttons kick, lock or unlock the club and leave it.
 /// </summary>
 public class MyClub : MonoBehaviour
 {
@@ -30,6 +31,8 @@ public class MyClub : MonoBehaviour
 	public bool showEventResults;
 
 	List<DriftClubMember> members = new List<DriftClubMember>();
+	// The rows shown: the members, or the event's scores while showEventResults is set.
+	List<DriftClubMember> rows = new List<DriftClubMember>();
 
 	void OnEnable()
 	{
@@ -46,6 +49,9 @@ public class MyClub : MonoBehaviour
 		if (club == null)
 		{
 			members = new List<DriftClubMember>();
+			// Left or kicked out: the screen goes back to the join list.
+			if (DriftClubUIHandler.instance != null)
+				DriftClubUIHandler.instance.Refresh();
 		}
 		else
 		{
@@ -86,12 +92,25 @@ public class MyClub : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Redraws the member rows.
+	/// Redraws the rows: the members, or the event's scores as DriftClubManager last loaded them.
 	/// </summary>
 	public void ReloadLeaderboard()
 	{
+		rows = members;
+		if (showEventResults)
+		{
+			rows = new List<DriftClubMember>();
+			foreach (GetScorePlayer3 score in DriftClubManager.instance.eventResults)
+			{
+				DriftClubMember row = new DriftClubMember();
+				row.profileID = score.guid;
+				row.name = score.name;
+				row.xp = score.score;
+				rows.Add(row);
+			}
+		}
 		if (betterList != null)
-			betterList.DoFilling(members.Count);
+			betterList.DoFilling(rows.Count);
 	}
 
 	// From the list: the rows show the members from the first visible one.
@@ -101,10 +120,51 @@ public class MyClub : MonoBehaviour
 		for (int i = 0; i < items.Length; i++)
 		{
 			int realIndex = index + i - 1;
-			if (realIndex >= 0 && realIndex < members.Count)
-				items[i].Setup(members[realIndex], realIndex);
+			if (realIndex >= 0 && realIndex < rows.Count)
+				items[i].Setup(rows[realIndex], realIndex);
 			else
 				items[i].Setup(null, -1);
 		}
+	}
+
+	// The page's buttons.
+	void OnSettings()
+	{
+		showClubSettings = !showClubSettings;
+		ReloadLeaderboard();
+	}
+
+	void OnEventResults()
+	{
+		showEventResults = !showEventResults;
+		ReloadLeaderboard();
+		if (showEventResults)
+			DriftClubManager.instance.GetEventResult();
+	}
+
+	// Asks before kicking the ticked members; OK answers DoKick.
+	void OnKick()
+	{
+		List<string> names = members.FindAll(m => m.selected && m.profileID != ConfigFile.UserId).ConvertAll(m => m.name);
+		if (names.Count > 0)
+			GuiManager.ShowKickPlayerFromClubConfirmation(gameObject, string.Join(", ", names.ToArray()));
+	}
+
+	// The rows stay as they are until the server has answered.
+	void DoKick()
+	{
+		List<string> ids = members.FindAll(m => m.selected && m.profileID != ConfigFile.UserId).ConvertAll(m => m.profileID);
+		stopRefresh = true;
+		DriftClubManager.instance.ClubKick(ConfigFile.UserId, ids.ToArray());
+	}
+
+	void OnLock()
+	{
+		DriftClubManager.instance.ToggleLockClub();
+	}
+
+	void OnLeave()
+	{
+		DriftClubManager.instance.LeaveClub();
 	}
 }

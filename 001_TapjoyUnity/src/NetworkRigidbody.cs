@@ -602,9 +602,8 @@ public class NetworkRigidbody : Photon.MonoBehaviour
 	private IEnumerator SetFlagTo(string _flag)
 	{
 		Transform flag = null;
-		// flag is never assigned inside the loop, so this coroutine keeps waiting in 0.5 s steps
-		// and never reaches the code below.
-		while (flag == null)
+		// Waits in 0.5 s steps until the car's "flag" child is there.
+		while ((flag = utiles.findChildByName<Transform>(transform, "flag", false)) == null)
 		{
 			yield return new WaitForSeconds(0.5f);
 		}
@@ -634,6 +633,7 @@ public class NetworkRigidbody : Photon.MonoBehaviour
 	
 	public void Pause()
 	{
+		if (PhotonNetwork.connected) photonView.RPC("receivePause", PhotonTargets.All);
 	}
 	
 	[PunRPC]
@@ -647,6 +647,7 @@ public class NetworkRigidbody : Photon.MonoBehaviour
 
 	public void Resume()
 	{
+		if (PhotonNetwork.connected) photonView.RPC("receiveResume", PhotonTargets.All);
 	}
 
 	[PunRPC]
@@ -826,10 +827,10 @@ public class NetworkRigidbody : Photon.MonoBehaviour
 			stream.Serialize(ref synctime);
 			stream.Serialize(ref msgCount);
 			
-			// With a count of 0 the second test can never be true, so only the timestamp test can
-			// reject the packet. A rejected packet puts back the last accepted inputs, because the
-			// reads above have already overwritten carControl.
-			if (m_HasState && msgCount == 0)
+			// A packet older than the last one (by sync time or count) is skipped; a sender that
+			// sends no count (0) is not checked. A rejected packet puts back the last accepted
+			// inputs, because the reads above have already overwritten carControl.
+			if (m_HasState && msgCount != 0)
 			{
 				if (m_State.timestampSrv > synctime || msgCount < m_lastMsg)
 				{

@@ -3,7 +3,7 @@ using System;
 
 /// <summary>
 /// Form for a new online room. OnApply saves the choices through PlayerPrefsWrapper and then asks
-/// PhotonCreateRoomButton to create the room.
+/// ButtonMultiplayerCreate to create the room.
 /// </summary>
 public class PhotonCreateGame : MonoBehaviour {
 
@@ -77,14 +77,14 @@ public class PhotonCreateGame : MonoBehaviour {
 				// Saved as the text "true" or "false", and true only while the cycleMaps checkbox
 				// object is active.
 				PlayerPrefsWrapper.SetString("room_cycle_maps", cycleMaps.isChecked && cycleMaps.gameObject.activeSelf ? "true": "false");
-				NetworkLobby.isPro = proMode.isChecked && cycleMaps.gameObject.activeSelf;
+				NetworkLobby.isPro = proMode.isChecked && proMode.gameObject.activeSelf;
 				
 				PlayerPrefsWrapper.Save();
 
             	CarVisuals.tyreBurstable=false;
 				// The two private methods below are named here as strings, so renaming them breaks
 				// the callbacks.
-				PhotonCreateRoomButton.Create(gameObject, "createMultiplayerSucceed", "createMultiplayerFailed");
+				ButtonMultiplayerCreate.Create(gameObject, "createMultiplayerSucceed", "createMultiplayerFailed");
 				
 				return; 
 		}

@@ -62,7 +62,7 @@ public class PhotonTrackButton : MonoBehaviour {
                 PlayerPrefsWrapper.Save();
                 string difficulty = PlayerPrefsWrapper.GetString("gameDifficulty", string.Empty);
                 PlayerPrefsWrapper.SetInt("gameTime", 420);
-                PhotonCreateRoomButton.Create(this.gameObject, "createMultiplayerSucceed", "createMultiplayerFailed");
+                ButtonMultiplayerCreate.Create(this.gameObject, "createMultiplayerSucceed", "createMultiplayerFailed");
             }
             else if (gameType == "single player")
             {

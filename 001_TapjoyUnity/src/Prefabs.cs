@@ -11,6 +11,14 @@ public static class Prefabs
 	{
 		EngineLoop.RegisterAsset("XInput", XInputAsset);
 		EngineLoop.RegisterPrefab("LandCruiser", () => Car("LandCruiser"));
+		EngineLoop.RegisterPrefab("Racer", Racer);
+		EngineLoop.RegisterPrefab("Plates/Abu Dhabi", () => Plate("Abu Dhabi"));
+		EngineLoop.RegisterPrefab("Cone", () => Networked("Cone"));
+		EngineLoop.RegisterPrefab("Supply", Supply);
+		EngineLoop.RegisterPrefab("SoccerBall", SoccerBall);
+		EngineLoop.RegisterPrefab("PortalEnter", () => Portal<PortalEnter>("PortalEnter"));
+		EngineLoop.RegisterPrefab("PortalExit", () => Portal<PortalExit>("PortalExit"));
+		EngineLoop.RegisterPrefab("WatcherGui", WatcherGui);
 		EngineLoop.RegisterPrefab("Messages/PleaseWait", () => Message("PleaseWait", "Please wait..."));
 		EngineLoop.RegisterPrefab("Messages/Quit", Quit);
 		EngineLoop.RegisterPrefab("Messages/EnterPassword", () => InputMessage("EnterPassword", "Enter the password", "OnPasswordSubmit", "OnPasswordCancel"));
@@ -27,6 +35,7 @@ public static class Prefabs
 		EngineLoop.RegisterPrefab("prefs/progressBarMeshed", ProgressBar);
 		EngineLoop.RegisterPrefab("prefs/UI Root (2D) (Shutter2)", Shutter);
 		EngineLoop.RegisterPrefab("UI Root (2D)(settings)", SettingsScreen);
+		EngineLoop.RegisterPrefab("DriftClub", DriftClubScreen);
 
 		Notice("DriftClubIsNotAvailableInOffline", "Drift clubs are not available offline.");
 		Notice("DriftOnlineIsNotAvailableForOffline", "Online drifting is not available offline.\n{0}");
@@ -38,7 +47,6 @@ public static class Prefabs
 		Notice("RoomIsFull", "The room is full.");
 		Notice("CannotFindRoom", "Cannot find the room.");
 		Notice("LessThanTwoMinutesLeft", "Less than two minutes are left in this game.");
-		Notice("YouDontHaveSoccerArena", "You don't have the soccer arena: buy it first.");
 		Notice("WrongPasswordLength", "The password needs at least 3 characters.");
 		Notice("TimeLimitExceeded", "Loading took too long.");
 		Notice("NoStateToShow", "There are no stats to show.");
@@ -87,6 +95,14 @@ public static class Prefabs
 		EngineLoop.RegisterPrefab("leaderboard_Label", ConeBoard);
 		EngineLoop.RegisterPrefab("RewardsPage", RewardsPage);
 		EngineLoop.RegisterPrefab("RewardClaim", RewardClaim);
+
+		// The online lobby.
+		EngineLoop.RegisterPrefab("Messages/YouDontHaveSoccerArena", SoccerArenaMessage);
+		EngineLoop.RegisterPrefab("photon_multiplayer_menu", OnlineMenu);
+		EngineLoop.RegisterPrefab("photon_multiplayer_hosts", RoomList);
+		EngineLoop.RegisterPrefab("photon_multiplayer_players", WaitingRoom);
+		EngineLoop.RegisterPrefab("photon_select_track_gui", OnlineTrackScreen);
+		EngineLoop.RegisterPrefab("prefs/progressBarMeshedMulti", OnlineProgressBar);
 	}
 
 	static void Notice(string name, string text)
@@ -121,7 +137,8 @@ public static class Prefabs
 
 	/// <summary>
 	/// A car as InitializeFreeMode spawns it: its controls with the four wheels, settings, the
-	/// physics state that NOS changes and the "nostank" that holds the NOS kit.
+	/// physics state that NOS changes and the "nostank" that holds the NOS kit. Online the same car
+	/// is instantiated over the network: its PhotonView streams what NetworkRigidbody writes.
 	/// </summary>
 	static GameObject Car(string name)
 	{
@@ -134,14 +151,17 @@ public static class Prefabs
 		control.WheelRR = Wheel(car, "WheelRR");
 		car.AddComponent<CarSettings>();
 		car.AddComponent<CarPhysicsController>();
+		car.AddComponent<PhotonView>();
 		// The director and the style events find the car by it; it seats the driver.
 		car.AddComponent<NetworkRigidbody>();
 		Child(car, "RacerSeatPosition");
+		car.AddComponent<PortalSupport>();
 		// The eagle lands on Falconsit when the car stands still.
 		car.AddComponent<EagleCall>();
 		Child(car, "Falconsit");
 		Child(car, "nostank");
 		NameDecal(car);
+		OnlineParts(car);
 		return car;
 	}
 
@@ -150,6 +170,112 @@ public static class Prefabs
 		GameObject wheel = Child(car, name);
 		wheel.AddComponent<WheelCollider>();
 		return wheel.AddComponent<CarWheel>();
+	}
+
+	// The parts the online pieces look up: the collider (two levels below the car), the plate
+	// point, the flag, the siren and the windscreen.
+	static void OnlineParts(GameObject car)
+	{
+		Child(Child(car, "Colliders"), "CarColider").AddComponent<BoxCollider>();
+		Child(car, "PlatePoint").AddComponent<AttachPlate>();
+		Child(car, "flag").AddComponent<SkinnedMeshRenderer>();
+		car.AddComponent<PoliceSiren>().sirenObject = Child(car, "Siren").transform;
+		GameObject windscreen = Child(car, "Windscreen");
+		windscreen.AddComponent<BoxCollider>();
+		windscreen.AddComponent<FreeWillyWindow>().windowAnim = windscreen.AddComponent<Animation>();
+	}
+
+	// A number plate of an area's design, with its code and number.
+	static GameObject Plate(string area)
+	{
+		GameObject plate = new GameObject(area);
+		Label(plate, "Code", string.Empty);
+		Label(plate, "Number", string.Empty);
+		return plate;
+	}
+
+	// An object instantiated over the network.
+	static GameObject Networked(string name)
+	{
+		GameObject go = new GameObject(name);
+		go.AddComponent<PhotonView>();
+		return go;
+	}
+
+	// A nitro pickup that a car collects by running into it.
+	static GameObject Supply()
+	{
+		GameObject supply = Networked("Supply");
+		supply.AddComponent<BoxCollider>();
+		supply.AddComponent<SupplySupportItem>();
+		return supply;
+	}
+
+	static GameObject SoccerBall()
+	{
+		GameObject ball = Networked("SoccerBall");
+		ball.AddComponent<Rigidbody>();
+		ball.AddComponent<SphereCollider>();
+		ball.AddComponent<MeshRenderer>();
+		ball.AddComponent<NetworkBall>();
+		return ball;
+	}
+
+	// A portal of the pair PortalSpawner places; the entrance is a trigger.
+	static GameObject Portal<T>(string name) where T : Component
+	{
+		GameObject portal = new GameObject(name);
+		portal.AddComponent<BoxCollider>().isTrigger = true;
+		portal.AddComponent<T>();
+		return portal;
+	}
+
+	/// <summary>
+	/// The watcher's screen: who is watched, the buttons that watch the next target and like the
+	/// car, and the controls and tips that WatcherGui shows and hides.
+	/// </summary>
+	static GameObject WatcherGui()
+	{
+		GameObject go = new GameObject("WatcherGui");
+		WatcherGui gui = go.AddComponent<WatcherGui>();
+		gui.TargetLabel = Label(go, "TargetLabel", string.Empty);
+		gui.playpauseButton = Button(go, "Next", "TogglePlayPause", false);
+		gui.LikeButton = Button(go, "Like", "LikeClicked", false);
+		gui.playpauseButton.GetComponent<UIButtonMessageParam>().target = gui.LikeButton.GetComponent<UIButtonMessageParam>().target = go;
+		gui.lookatButton = Child(go, "LookAt");
+		gui.followButton = Child(go, "Follow");
+		gui.linkButton = Child(go, "Link");
+		gui.stepButton = Child(go, "Step");
+		gui.pauseButton = Child(go, "Pause");
+		gui.effectsPanel = Child(go, "Effects");
+		gui.timeXGui = Child(go, "TimeX");
+		gui.defaultEffects = new GameObject[] { Child(go, "Focus"), Child(go, "Blur") };
+		gui.moveLeftButton = Child(go, "MoveLeft");
+		gui.moveRightButton = Child(go, "MoveRight");
+		gui.moveUpButton = Child(go, "MoveUp");
+		gui.moveDownButton = Child(go, "MoveDown");
+		gui.rotateLeftButton = Child(go, "RotateLeft");
+		gui.rotateRightButton = Child(go, "RotateRight");
+		gui.rotateUpButton = Child(go, "RotateUp");
+		gui.rotateDownButton = Child(go, "RotateDown");
+		gui.zoomInButton = Child(go, "ZoomIn");
+		gui.zoomOutButton = Child(go, "ZoomOut");
+		gui.mobileTips = Child(go, "MobileTips");
+		foreach (string tip in new[] { "swipe", "rotate", "zoom" })
+			Child(gui.mobileTips, tip);
+		gui.pcTips = Child(go, "PcTips");
+		gui.toggleGestureIcon = Child(go, "GestureIcon").AddComponent<UITextureDynamic>();
+		return go;
+	}
+
+	// The driver that NetworkRigidbody seats in the car, dressed by PrepareRacer.
+	static GameObject Racer()
+	{
+		GameObject racer = new GameObject("Racer");
+		racer.AddComponent<PrepareRacer>();
+		foreach (string part in new[] { "Body", "Face", "Helmet", "Flag" })
+			Child(racer, part).AddComponent<MeshRenderer>();
+		return racer;
 	}
 
 	// The player's name on the car: a decal of the text that the level's DecalLabelRenderer renders.
@@ -963,5 +1089,350 @@ public static class Prefabs
 		items.messageText = Label(layout, "Text", string.Empty);
 		items.messageTime = Child(layout, "Time").AddComponent<UILabelDynamic>();
 		return items;
+	}
+
+	/// <summary>
+	/// The drift club screen: its tabs (the join list, the create form, my club and the event page),
+	/// of which DriftClubUIHandler shows one, and Back.
+	/// </summary>
+	static GameObject DriftClubScreen()
+	{
+		GameObject go = new GameObject("DriftClub");
+		DriftClubUIHandler handler = go.AddComponent<DriftClubUIHandler>();
+		handler.joinClub = ClubTab<JoinClub>(go, "JoinClub");
+		handler.createClub = ClubTab<CreateClub>(go, "CreateClub");
+		handler.myClub = ClubTab<MyClub>(go, "MyClub");
+		handler.createEvent = ClubTab<CreateEvent>(go, "CreateEvent");
+		JoinClubTab(handler);
+		CreateClubTab(handler.createClub);
+		MyClubTab(handler);
+		EventTab(handler);
+		Back(go);
+		return go;
+	}
+
+	static T ClubTab<T>(GameObject screen, string name) where T : Component
+	{
+		GameObject tab = Child(screen, name);
+		tab.SetActive(false);
+		tab.AddComponent<UIPanel>();
+		return tab.AddComponent<T>();
+	}
+
+	// A button that shows one of the screen's tabs.
+	static GameObject TabButton(GameObject parent, string name, DriftClubUIHandler handler, Component tab)
+	{
+		GameObject button = Button(parent, name, null, false);
+		UIButtonMessageObject show = button.AddComponent<UIButtonMessageObject>();
+		show.target = handler.gameObject;
+		show.functionName = "EnableTab";
+		show.parameter = tab.gameObject;
+		return button;
+	}
+
+	// A list of six rows (the first above the view) that target fills from UpdateItems.
+	static BetterList ClubList(GameObject target, System.Action<GameObject> row)
+	{
+		BetterList list = Child(target, "List").AddComponent<BetterList>();
+		list.rowsCount = 5;
+		list.cellSize = new Vector2(0f, 40f);
+		list.UpdateItemsTarget = target;
+		for (int i = 0; i <= list.rowsCount; i++)
+			row(Child(list.gameObject, "Row" + i));
+		return list;
+	}
+
+	// The join list: a search, and a row per club with its rank, points, lock and Join.
+	static void JoinClubTab(DriftClubUIHandler handler)
+	{
+		JoinClub join = handler.joinClub;
+		GameObject go = join.gameObject;
+		join.searchInput = Child(go, "Search").AddComponent<UIInputDynamic>();
+		join.searchButton = SendsTo(go, "SearchButton", go, "DoSearch");
+		join.resetButton = SendsTo(go, "ResetButton", go, "DoReset");
+		join.createButton = TabButton(go, "CreateButton", handler, handler.createClub);
+		join.myclubButton = TabButton(go, "MyClubButton", handler, handler.myClub);
+		join.betterList = ClubList(go, row =>
+		{
+			ClubItem item = row.AddComponent<ClubItem>();
+			item.backImage = Child(row, "Back");
+			item.rank = Child(row, "Rank").AddComponent<UILabelDynamic>();
+			item.name = Label(row, "Name", string.Empty);
+			item.points = Child(row, "Points").AddComponent<UILabelDynamic>();
+			item.avatar = Child(row, "Avatar");
+			item.avatar.AddComponent<UITexture>();
+			item.flag = Child(row, "Flag").AddComponent<UITextureDynamic>();
+			item.locker = Child(row, "Lock").AddComponent<UITextureDynamic>();
+			item.joinButton = SendsTo(row, "Join", row, "OnJoinClicked");
+		});
+	}
+
+	// The create form behind the club's purchase: the info page with Buy, the form, and the page of
+	// the club created.
+	static void CreateClubTab(CreateClub create)
+	{
+		GameObject go = create.gameObject;
+		create.registerationInfoPage = Child(go, "Info");
+		Label(create.registerationInfoPage, "Label", "Buy a drift club of your own.");
+		SendsTo(create.registerationInfoPage, "Buy", go, "buyClub");
+		SendsTo(create.registerationInfoPage, "More", go, "ShowInfo");
+		create.infoPage = ClosingMessage("ClubInfo", "Your club has a name, a title and a description; a private club has a PIN.");
+		create.createClubPage = Child(go, "Form");
+		create.nameInput = Child(create.createClubPage, "Name").AddComponent<UIInputDynamic>();
+		create.titleInput = Child(create.createClubPage, "Title").AddComponent<UIInputDynamic>();
+		create.descInput = Child(create.createClubPage, "Description").AddComponent<UIInputDynamic>();
+		create.isPublic = Button(create.createClubPage, "Public", null, false).AddComponent<UICheckbox>();
+		create.isPublic.isChecked = true;
+		create.avatarImage = Child(create.createClubPage, "avatar").AddComponent<UITexture>();
+		SendsTo(create.createClubPage, "Create", go, "OnSubmit");
+		create.alreadyRegisteredPage = Child(go, "Registered");
+		Label(create.alreadyRegisteredPage, "Label : yourclubinfo", string.Empty);
+		SendsTo(create.alreadyRegisteredPage, "Rejoin", go, "OnRejoin");
+	}
+
+	// My club: its name, title and description, its buttons and a row per member (or event score).
+	static void MyClubTab(DriftClubUIHandler handler)
+	{
+		MyClub club = handler.myClub;
+		GameObject go = club.gameObject;
+		club.clubName = Label(go, "Name", string.Empty);
+		club.clubTitle = Label(go, "Title", string.Empty);
+		club.clubDescription = Label(go, "Description", string.Empty);
+		foreach (string button in new[] { "Settings", "Kick", "Lock", "Leave", "EventResults" })
+			SendsTo(go, button, go, "On" + button);
+		TabButton(go, "Event", handler, handler.createEvent);
+		club.betterList = ClubList(go, row =>
+		{
+			MemberItem item = row.AddComponent<MemberItem>();
+			item.backImage = Child(row, "Back");
+			item.rank = Child(row, "Rank").AddComponent<UILabelDynamic>();
+			item.name = Label(row, "Name", string.Empty);
+			item.points = Child(row, "Points").AddComponent<UILabelDynamic>();
+			item.avatar = Child(row, "Avatar").AddComponent<UITexture>();
+			item.flag = Child(row, "Flag").AddComponent<UITextureDynamic>();
+			item.statusON = Child(row, "Online").AddComponent<UITextureDynamic>();
+			item.statusOff = Child(row, "Offline").AddComponent<UITextureDynamic>();
+			item.statusAway = Child(row, "Away").AddComponent<UITextureDynamic>();
+			item.playButton = SendsTo(row, "Play", row, "OnPlay");
+			item.kickButton = SendsTo(row, "Kick", row, "OnKick");
+			item.select = Button(row, "Select", null, false).AddComponent<UICheckbox>();
+			item.select.eventReceiver = row;
+			item.select.functionName = "OnChecked";
+		});
+	}
+
+	// The event page: a tab per tier with its reward, and Buy (Start for the free event).
+	static void EventTab(DriftClubUIHandler handler)
+	{
+		GameObject go = handler.createEvent.gameObject;
+		BuyEventPage page = go.AddComponent<BuyEventPage>();
+		page.free = EventTier(go, "Free", out page.freeReward);
+		page.premium = EventTier(go, "Premium", out page.premiumReward);
+		page.gold = EventTier(go, "Gold", out page.goldReward);
+		page.platinum = EventTier(go, "Platinum", out page.platinumReward);
+		page.buyButton = Child(go, "Buy");
+		page.buyButton.AddComponent<BoxCollider>();
+		Child(page.buyButton, "Label").AddComponent<UILabelDynamic>().text = "BUY";
+		Send(page.buyButton, go, "BuyEvent", null);
+		TabButton(go, "MyClubButton", handler, handler.myClub);
+	}
+
+	static GameObject EventTier(GameObject page, string tier, out GameObject reward)
+	{
+		GameObject button = SendsTo(page, tier, page, "On" + tier);
+		Child(button, "Icon").AddComponent<UITextureDynamic>();
+		reward = Label(page, tier + "Reward", tier + " event rewards").gameObject;
+		return button;
+	}
+
+	// Buy first: Buy asks the store for the arena (the dialog stays until the purchase is
+	// verified), OK closes it.
+	static GameObject SoccerArenaMessage()
+	{
+		GameObject go = ClosingMessage("YouDontHaveSoccerArena", "You don't have the soccer arena: buy it first.");
+		GameObject buy = Button(go, "Buy", null, false);
+		buy.AddComponent<ToggleUnlockButton>();
+		buy.AddComponent<BuyArena>();
+		return go;
+	}
+
+	/// <summary>
+	/// The online menu: all rooms, the modes that lead to the track screen, and the form that
+	/// creates a room.
+	/// </summary>
+	static GameObject OnlineMenu()
+	{
+		GameObject go = new GameObject("photon_multiplayer_menu");
+		Button(go, "ShowAllRooms", null, false).AddComponent<PhotonShowAllRoomsButton>();
+		Picker("Modes", System.Array.ConvertAll(ModeListData.Get().modes, m => m.name),
+			(item, i) => item.AddComponent<PhotonModeButton>().index = i).transform.parent = go.transform;
+
+		GameObject form = Child(go, "CreateGame");
+		PhotonCreateGame create = form.AddComponent<PhotonCreateGame>();
+		create.password = Child(Child(form, "PasswordRow"), "Password").AddComponent<UIInput>();
+		create.password.label = Label(create.password.gameObject, "Label", string.Empty);
+		create.privateGame = Checkbox(form, "PrivateGame", "room_private", "OnPrivateGame");
+		create.cycleMaps = Checkbox(form, "CycleMaps", "room_cycle_maps", "OnCycleMaps");
+		create.proMode = Checkbox(form, "ProMode", "room_pro_mode", string.Empty);
+		create.arena = FormGrid(form, "Arena", System.Array.ConvertAll(TrackListData.Get().tracks, t => t.name));
+		create.mode = FormGrid(form, "Mode", System.Array.ConvertAll(ModeListData.Get().modes, m => m.name));
+		// A free-roam room has no maps to cycle.
+		foreach (IndexValue mode in create.mode.GetComponentsInChildren<IndexValue>(true))
+			if (mode.name == "Free Mode")
+				mode.disableObjects = new GameObject[] { create.cycleMaps.gameObject };
+			else
+				mode.enableObjects = new GameObject[] { create.cycleMaps.gameObject };
+		Send(Button(form, "Apply", null, false), form, "OnApply", null);
+
+		Child(go, "Back").AddComponent<BoxCollider>().gameObject.AddComponent<BackWhenClicked>();
+		return go;
+	}
+
+	// A grid of a form: a click selects an item, whose IndexValue holds its place, and the form
+	// hears the selection.
+	static UIGridSelected FormGrid(GameObject form, string name, string[] items)
+	{
+		UIGridSelected grid = Child(form, name).AddComponent<UIGridSelected>();
+		grid.targets = new GameObject[] { form };
+		for (int i = 0; i < items.Length; i++)
+		{
+			GameObject item = Button(grid.gameObject, items[i], null, false);
+			item.AddComponent<IndexValue>().index = i;
+			UIButtonMessageObject select = item.AddComponent<UIButtonMessageObject>();
+			select.target = grid.gameObject;
+			select.functionName = "ForceSelected";
+			select.parameter = item;
+		}
+		return grid;
+	}
+
+	// The rooms of the lobby, found by a part of their name (Return or Search); the rows' hints
+	// are drawn over them from ServersHints.
+	static GameObject RoomList()
+	{
+		GameObject go = new GameObject("photon_multiplayer_hosts");
+		go.AddComponent<UIPanel>();
+		Child(go, "ServersHints");
+		UIInput filter = Child(go, "Filter").AddComponent<UIInput>();
+		filter.functionName = "DoFilter";
+		filter.gameObject.AddComponent<HostsFilter>().inputField = filter;
+		Send(Button(go, "Search", null, false), filter.gameObject, "DoFilter", null);
+		PhotonNetworkHostsFiller rooms = Child(go, "Rooms").AddComponent<PhotonNetworkHostsFiller>();
+		rooms.row = RoomRow(rooms.gameObject);
+		Child(go, "Back").AddComponent<BoxCollider>().gameObject.AddComponent<BackWhenClicked>();
+		return go;
+	}
+
+	// A room's row: its host, track, counts and icons, the join button, and the hints (a newer or
+	// an older version, the arena to buy).
+	static GameObject RoomRow(GameObject list)
+	{
+		GameObject go = Child(list, "Room");
+		go.SetActive(false);
+		PhotonHostIcon row = go.AddComponent<PhotonHostIcon>();
+		row.hostLabel = Label(go, "Host", string.Empty);
+		row.playersLabel = Label(go, "Players", string.Empty);
+		row.pingLabel = Label(go, "Ping", string.Empty);
+		row.gameStateLabel = Child(go, "State").AddComponent<UILabelDynamic>();
+		row.trackIcon = Child(go, "Track").AddComponent<UITextureDynamic>();
+		row.flagIcon = Child(go, "Flag").AddComponent<UITextureDynamic>();
+		row.clubIcon = Child(go, "Club").AddComponent<UITextureDynamic>();
+		row.proIcon = Child(go, "Pro").AddComponent<UITextureDynamic>();
+		row.footballIcon = Child(go, "Football").AddComponent<UITextureDynamic>();
+		row.signalStrengthIcon = Child(go, "Signal").AddComponent<UITextureDynamic>();
+		row.privateIcon = Child(go, "Private").AddComponent<UITextureDynamic>();
+		GameObject join = Child(go, "Join");
+		join.AddComponent<BoxCollider>();
+		row.joinRoomButton = join.AddComponent<PhotonRoomGui>();
+		row.joinRoomButton.joinMe = Label(join, "JoinMe", "Join");
+		row.joinRoomButton.watchMe = Label(join, "WatchMe", "Watch");
+		row.newClient = Label(go, "NewClient", "A newer version: update to join").gameObject;
+		row.oldClient = Label(go, "OldClient", "An older version").gameObject;
+		row.buy = Label(go, "Buy", "Buy the soccer arena to join").gameObject;
+		return go;
+	}
+
+	/// <summary>
+	/// The waiting room: Start (the master client) or Ready, pro mode, the players' rows and the
+	/// room's options (laps, players, mode, difficulty).
+	/// </summary>
+	static GameObject WaitingRoom()
+	{
+		GameObject go = new GameObject("photon_multiplayer_players");
+		GameObject start = Button(go, "StartGame", null, false);
+		Child(start, "Icon").AddComponent<UITextureDynamic>();
+		Label(start, "Start", "Start");
+		Label(start, "Ready", "Ready");
+		start.AddComponent<PhotonStart>();
+
+		GameObject pro = Child(go, "ProMode");
+		pro.AddComponent<BoxCollider>();
+		ProModeButton proMode = pro.AddComponent<ProModeButton>();
+		proMode.icon = Child(pro, "On").AddComponent<UITextureDynamic>();
+		proMode.icon_d = Child(pro, "Off").AddComponent<UITextureDynamic>();
+		proMode.label = Label(pro, "Label", "Pro mode");
+
+		PhotonNetworkPlayersFiller players = Child(go, "Players").AddComponent<PhotonNetworkPlayersFiller>();
+		players.row = PlayerRow(players.gameObject);
+
+		multiplayer_changeLap laps = Button(go, "Laps", null, false).AddComponent<multiplayer_changeLap>();
+		laps.lapes = new int[] { 1, 3, 5 };
+		laps.pref = "multiplayerLaps";
+		multiplayer_changeMaxPlayers max = Button(go, "MaxPlayers", null, false).AddComponent<multiplayer_changeMaxPlayers>();
+		max.players = new int[] { 2, 4, 6, 8 };
+		max.pref = "multiplayerMaxPlayers";
+		GameObject modeButton = Button(go, "Mode", null, false);
+		multiplayer_changeModeButton mode = modeButton.AddComponent<multiplayer_changeModeButton>();
+		mode.label = modeButton.GetComponentInChildren<UILabel>();
+		mode.pref = "gameMode";
+		mode.modes = System.Array.ConvertAll(ModeListData.Get().modes, m => new multiplayer_changeModeButton.Mode { name = m.name });
+		GameObject difficultyButton = Button(go, "Difficulty", null, false);
+		multiplayer_changeDifficultyButton difficulty = difficultyButton.AddComponent<multiplayer_changeDifficultyButton>();
+		difficulty.label = difficultyButton.GetComponentInChildren<UILabel>();
+		difficulty.pref = "gameDifficulty";
+		difficulty.difficulties = System.Array.ConvertAll(DifficultyListData.Get().difficulties,
+			d => new multiplayer_changeDifficultyButton.Difficulty { name = d.name });
+		difficulty.label.text = difficulty.difficulties[0].name;
+
+		Child(go, "Back").AddComponent<BoxCollider>().gameObject.AddComponent<BackWhenClicked>();
+		return go;
+	}
+
+	// A player's row: the name, the master's icon, waiting, ready or start, the ping, and the kick
+	// button that the master client sees on the others' rows.
+	static GameObject PlayerRow(GameObject list)
+	{
+		GameObject go = Child(list, "Player");
+		go.SetActive(false);
+		go.AddComponent<PhotonPlayerInformation>();
+		PhotonUpdatePlayerIcon row = go.AddComponent<PhotonUpdatePlayerIcon>();
+		row.targetScale = Vector3.one;
+		row.icon = Child(go, "Master").AddComponent<UITextureDynamic>();
+		row.background = Child(go, "Background").AddComponent<UITextureDynamic>();
+		row.nameLabel = Child(go, "Name").AddComponent<UILabelDynamic>();
+		row.readyLabel = Label(go, "Ready", "Ready");
+		row.startLabel = Label(go, "Start", "Start");
+		row.waitingLabel = Label(go, "Waiting", "Waiting");
+		row.pingLabel = Child(go, "Ping").AddComponent<UILabelDynamic>();
+		Button(go, "Kick", null, false).AddComponent<PhotonCickPlayer>();
+		return go;
+	}
+
+	// The online track screen: its pages are the tracks.
+	static GameObject OnlineTrackScreen()
+	{
+		GameObject go = Picker("photon_select_track_gui", System.Array.ConvertAll(TrackListData.Get().tracks, t => t.name),
+			(item, i) => item.AddComponent<PhotonTrackButton>().index = i);
+		go.AddComponent<UIGridPaging>().icons = Child(go, "Pages").transform;
+		return go;
+	}
+
+	// The online loading screen: it loads the room's level behind the shutter.
+	static GameObject OnlineProgressBar()
+	{
+		GameObject go = new GameObject("progressBarMeshedMulti");
+		go.AddComponent<ProgressLoadingMultiLevel>();
+		Label(go, "Tip", "Loading...");
+		return go;
 	}
 }

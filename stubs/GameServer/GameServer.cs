@@ -41,6 +41,7 @@ public static partial class GameServer
 		{ "info/heart_beat.jsp", HeartBeat },
 		{ "info/on_ramadan.jsp", OnRamadan },
 		{ "inapp/get_schedule_event.jsp", ScheduleEvents },
+		{ "inapp/get_token.jsp", GetToken },
 		{ "DubaiDriftReview/add_report.jsp", AddReport },
 		{ "DubaiDriftReview/post_review.jsp", PostReview },
 	};
@@ -74,6 +75,7 @@ public static partial class GameServer
 			}
 			listener = l;
 			AddInboxPages();
+			AddClubPages();
 			Url = url;
 			new Thread(Serve) { IsBackground = true, Name = "GameServer" }.Start();
 			return true;
@@ -91,6 +93,7 @@ public static partial class GameServer
 			nextRewardId = 1;
 			HeartbeatRefresh = 60;
 			ResetInbox();
+			ResetClubs();
 		}
 	}
 

@@ -190,8 +190,19 @@ public static class PhotonNetwork
 	{
 		if (joined != null) joined.Remove(local);
 		joined = null;
-		foreach (var go in instantiated) if (go != null) UnityEngine.Object.Destroy(go);
+		foreach (var go in instantiated) if (go != null) DestroyEverywhere(go);
 		instantiated.Clear();
+	}
+
+	// The master client disconnects another client's player from its room.
+	public static void CloseConnection(PhotonPlayer kickPlayer)
+	{
+		if (!isMasterClient || kickPlayer == null || kickPlayer == local || !joined.players.Contains(kickPlayer))
+		{
+			Debug.LogError("CloseConnection: only the master client may disconnect another player of its room.");
+			return;
+		}
+		PhotonCloud.RemovePlayer(joined, kickPlayer);
 	}
 
 	public static void SetLevelPrefix(short prefix) { levelPrefix = prefix; }
@@ -207,6 +218,14 @@ public static class PhotonNetwork
 			Debug.LogError("PhotonNetwork.Instantiate '" + prefabName + "' failed: the client is not in a room.");
 			return null;
 		}
+		var go = Spawn(prefabName, position, rotation, group, local, null, null);
+		if (go != null) instantiated.Add(go);
+		return go;
+	}
+
+	// Clones the prefab with its views owned by owner and held by client (null: this client), under the given ids or new ones.
+	internal static GameObject Spawn(string prefabName, Vector3 position, Quaternion rotation, int group, PhotonPlayer owner, PhotonPlayer client, int[] ids)
+	{
 		var prefab = Resources.Load(prefabName, typeof(GameObject)) as GameObject;
 		if (prefab == null || prefab.GetComponentsInChildren<PhotonView>(true).Length == 0)
 		{
@@ -215,21 +234,24 @@ public static class PhotonNetwork
 		}
 		// The prefab's views carry the new ids and owner while it is cloned, so the clone has them from Awake on.
 		var views = prefab.GetComponentsInChildren<PhotonView>(true);
-		var kept = views.Select(v => new { v.viewID, v.ownerPlayer, v.group }).ToArray();
-		foreach (var view in views)
+		var kept = views.Select(v => new { v.viewID, v.ownerPlayer, v.client, v.group, v.prefabName }).ToArray();
+		for (int i = 0; i < views.Length; i++)
 		{
-			view.viewID = local.actor * 1000 + 1 + lastViewId++ % 999;
-			view.ownerPlayer = local;
-			view.group = group;
+			views[i].viewID = ids != null ? ids[i] : owner.actor * 1000 + 1 + lastViewId++ % 999;
+			views[i].ownerPlayer = owner;
+			views[i].client = client;
+			views[i].group = group;
+			views[i].prefabName = prefabName;
 		}
 		var go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation);
 		for (int i = 0; i < views.Length; i++)
 		{
 			views[i].viewID = kept[i].viewID;
 			views[i].ownerPlayer = kept[i].ownerPlayer;
+			views[i].client = kept[i].client;
 			views[i].group = kept[i].group;
+			views[i].prefabName = kept[i].prefabName;
 		}
-		instantiated.Add(go);
 		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(), SendMessageOptions.DontRequireReceiver);
 		return go;
 	}
@@ -240,7 +262,7 @@ public static class PhotonNetwork
 		Destroy(targetView.gameObject);
 	}
 
-	// Only the owner (or the master client, for scene objects) may destroy a networked object.
+	// Only the owner (or the master client, for scene objects) may destroy a networked object; it goes on every client.
 	public static void Destroy(GameObject targetGo)
 	{
 		if (targetGo == null) { Debug.LogError("PhotonNetwork.Destroy: the object is null."); return; }
@@ -256,7 +278,16 @@ public static class PhotonNetwork
 			return;
 		}
 		instantiated.Remove(targetGo);
-		UnityEngine.Object.Destroy(targetGo);
+		DestroyEverywhere(targetGo);
+	}
+
+	// The object and the copies the other clients hold of it.
+	static void DestroyEverywhere(GameObject go)
+	{
+		var ids = go.GetComponentsInChildren<PhotonView>(true).Select(v => v.viewID).Where(id => id != 0).ToArray();
+		foreach (PhotonView copy in UnityEngine.Object.FindObjectsOfType(typeof(PhotonView)))
+			if (copy != null && ids.Contains(copy.viewID) && copy.transform.root.gameObject != go) UnityEngine.Object.Destroy(copy.transform.root.gameObject);
+		UnityEngine.Object.Destroy(go);
 	}
 
 	// Queues an answer of the cloud for the client's next step.

@@ -143,6 +143,23 @@ public static class PhotonCloud
 		if (master == player) PhotonNetwork.Post(() => PhotonNetwork.Send("OnMasterClientSwitched", newMaster));
 	}
 
+	/// <summary>
+	/// The copy that the client of another player of the room holds of a networked object: made from
+	/// the same prefab with the same view ids and owner, it reads the owner's stream and runs the RPCs
+	/// sent to that client.
+	/// </summary>
+	public static UnityEngine.GameObject Copy(UnityEngine.GameObject networked, PhotonPlayer client)
+	{
+		var views = networked.GetComponentsInChildren<PhotonView>(true);
+		return PhotonNetwork.Spawn(views[0].prefabName, networked.transform.position, networked.transform.rotation, views[0].group, views[0].owner, client == PhotonNetwork.player ? null : client, views.Select(v => v.viewID).ToArray());
+	}
+
+	/// <summary>A player of another client instantiates over the network: this client gets its copy, owned by that player.</summary>
+	public static UnityEngine.GameObject Instantiate(PhotonPlayer player, string prefabName, UnityEngine.Vector3 position, UnityEngine.Quaternion rotation)
+	{
+		return PhotonNetwork.Spawn(prefabName, position, rotation, 0, player, null, null);
+	}
+
 	/// <summary>Empties the cloud: no rooms, no chat, the local client disconnected with a fresh player.</summary>
 	public static void Reset()
 	{

@@ -46,11 +46,15 @@ public class PhotonView : UnityEngine.MonoBehaviour
 	public int viewID;
 	public int group;
 	internal PhotonPlayer ownerPlayer;
+	// The client whose copy this is: another player's (PhotonCloud.Copy), or null for this client's own.
+	internal PhotonPlayer client;
+	// The Resources path the object was instantiated from over the network.
+	internal string prefabName;
 	int levelPrefix = -1;
 
 	// Objects instantiated over the network belong to their creator; scene objects to the master client.
 	public PhotonPlayer owner { get { return ownerPlayer ?? PhotonNetwork.masterClient; } }
-	public bool isMine { get { return ownerPlayer != null ? ownerPlayer == PhotonNetwork.player : !PhotonNetwork.inRoom || PhotonNetwork.isMasterClient; } }
+	public bool isMine { get { return client != null ? owner == client : ownerPlayer != null ? ownerPlayer == PhotonNetwork.player : !PhotonNetwork.inRoom || PhotonNetwork.isMasterClient; } }
 	public int prefix { get { return levelPrefix >= 0 ? levelPrefix : PhotonNetwork.currentLevelPrefix; } set { levelPrefix = value; } }
 
 	// This view and every other view of this process with the same id.
@@ -62,26 +66,31 @@ public class PhotonView : UnityEngine.MonoBehaviour
 			if (v != this && v.viewID == viewID) yield return v;
 	}
 
-	// This process stands for every client: whatever the target, the RPC runs on the views here.
+	// This process stands for every client: the RPC runs on the copies here, for Others on those of the other clients only.
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
 	{
 		if (parameters == null) parameters = new object[0];
-		bool found = false;
+		if (!Execute(methodName, parameters, false))
+		{
+			Debug.LogError("PhotonView " + viewID + " (" + name + ") has no [PunRPC] method '" + methodName + "' for " + parameters.Length + " argument(s).");
+			return;
+		}
 		foreach (var view in Copies().ToArray())
-			if (view != null) found |= view.Execute(methodName, parameters);
-		if (!found) Debug.LogError("PhotonView " + viewID + " (" + name + ") has no [PunRPC] method '" + methodName + "' for " + parameters.Length + " argument(s).");
+			if (view != null && (target == PhotonTargets.All || view.client != client)) view.Execute(methodName, parameters, true);
 	}
 
-	bool Execute(string methodName, object[] parameters)
+	// Runs the method on this view's components (or only tells whether one has it).
+	bool Execute(string methodName, object[] parameters, bool run)
 	{
 		bool found = false;
 		foreach (var mb in GetComponents<UnityEngine.MonoBehaviour>())
 		{
 			var m = FindMethod(mb.GetType(), methodName, ps => Fits(ps, parameters, out _));
 			if (m == null) continue;
+			found = true;
+			if (!run) continue;
 			object[] args;
 			Fits(m.GetParameters(), parameters, out args);
-			found = true;
 			object result;
 			try { result = m.Invoke(mb, args); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); continue; }

@@ -36,6 +36,7 @@ namespace UnityEngine
 		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
 		public static RenderTexture active;
+		public bool Create() { return true; }
 	}
 
 	public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf }
@@ -142,8 +143,9 @@ namespace UnityEngine
 		public Collider collider;
 		public Vector3 relativeVelocity;
 		public ContactPoint[] contacts = new ContactPoint[0];
-		public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
+		// As in Unity: the object of the body the collider belongs to, else the collider's own.
+		public GameObject gameObject { get { return rigidbody != null ? rigidbody.gameObject : collider == null ? null : collider.gameObject; } }
+		public Transform transform { get { return gameObject == null ? null : gameObject.transform; } }
 		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
 	}
 
@@ -163,14 +165,15 @@ namespace UnityEngine
 		public Vector3 GetPoint(float d) { return origin + direction * d; }
 	}
 
-	/// <summary>No physics world: a raycast hits what a test put in Physics.hits, else nothing.</summary>
+	/// <summary>No physics world: a raycast hits what a test put in Physics.hits (a hit's collider on a layer of the mask), else nothing.</summary>
 	public static class Physics
 	{
 		public static readonly List<RaycastHit> hits = new List<RaycastHit>();
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance, int layerMask)
 		{
-			foreach (var h in hits) if (h.distance <= distance) { hit = h; return true; }
+			foreach (var h in hits)
+				if (h.distance <= distance && (h.collider == null || (layerMask & (1 << h.collider.gameObject.layer)) != 0)) { hit = h; return true; }
 			hit = new RaycastHit();
 			return false;
 		}

@@ -347,6 +347,7 @@ namespace UnityEngine
 			Time.time = Time.realtimeSinceStartup = 0; fixedLag = 0; Time.fixedDeltaTime = 0.02f; Time.frameCount = 0; Time.timeScale = 1; levelLoadTime = 0;
 			Application.loadedLevelName = string.Empty;
 			Input.Clear();
+			Physics.hits.Clear();
 			PlayerPrefs.Reload();
 		}
 	}

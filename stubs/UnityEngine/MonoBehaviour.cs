@@ -77,7 +77,9 @@ namespace UnityEngine
 		{
 			for (Type t = GetType(); t != null; t = t.BaseType)
 			{
-				var m = t.GetMethod(methodName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+				// Among methods of that name, the coroutine (an IEnumerator of no or one parameter).
+				var m = Array.Find(t.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly),
+					x => x.Name == methodName && typeof(IEnumerator).IsAssignableFrom(x.ReturnType) && x.GetParameters().Length <= 1);
 				if (m == null) continue;
 				var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? new object[0] : new[] { value });
 				return EngineLoop.StartCoroutine(this, routine, methodName);
