@@ -328,16 +328,17 @@ public static class Prefabs
 		return label;
 	}
 
-	// A button that sends reply to the dialog's caller, and closes the dialog when closes is set.
+	// A button that closes the dialog when closes is set, and sends reply to the dialog's caller
+	// (after closing, so a dialog the reply opens stays up).
 	public static GameObject Button(GameObject parent, string name, string reply, bool closes)
 	{
 		GameObject button = Child(parent, name);
 		button.AddComponent<BoxCollider>();
 		Label(button, "Label", name);
-		if (reply != null)
-			button.AddComponent<UIButtonMessageParam>().functionName = reply;
 		if (closes)
 			button.AddComponent<PopGuiButton>();
+		if (reply != null)
+			button.AddComponent<UIButtonMessageParam>().functionName = reply;
 		return button;
 	}
 
@@ -362,12 +363,10 @@ public static class Prefabs
 		GameObject go = Message(name, text);
 		UIInput input = Child(go, "Input").AddComponent<UIInput>();
 		input.functionName = ok;
-		GameObject button = Button(go, "OK", null, false);
+		GameObject button = Button(go, "OK", null, closes);
 		UIButtonMessageParam submit = button.AddComponent<UIButtonMessageParam>();
 		submit.target = input.gameObject;
 		submit.functionName = "Submit";
-		if (closes)
-			button.AddComponent<PopGuiButton>();
 		Button(go, "Cancel", cancel, closes);
 		return go;
 	}

@@ -196,13 +196,15 @@ public class LobbyTests : GameTest
 		Click("Messages/RoomIsFull/OK");
 		Assert.Equal(0, TokensAsked());
 
-		// A wrong password is refused and asked for again (the OK that submitted it also closes
-		// the notice it brought up).
+		// A wrong password is refused with its notice; the player joins again with the right one.
 		Click(Row("Lina") + "/Join");
 		Assert.True(Host.Execute("type Input sesame"));
 		Click("Messages/EnterPassword/OK");
-		Assert.True(Dialog("EnterPassword"));
+		Assert.True(Dialog("WrongPassword"));
+		Assert.False(Dialog("EnterPassword"));
 		Assert.False(PhotonNetwork.inRoom);
+		Click("Messages/WrongPassword/OK");
+		Click(Row("Lina") + "/Join");
 		Assert.True(Host.Execute("type Input secret"));
 		Click("Messages/EnterPassword/OK");
 		EngineLoop.Run(1f);

@@ -85,6 +85,7 @@ public class ScreenTests : GameTest
 		var info = GuiManager.ShowWrongPasswordMessage();
 		Assert.Equal("Wrong password", info.GetComponentInChildren<UILabel>().text);
 		GuiManager.OnEscape();
+		EngineLoop.Frame();
 		Assert.True(info == null);
 	}
 

@@ -58,7 +58,8 @@ public class GuiManager : MonoBehaviour
 			if (i < guis.Count && parents[i] == go.name)
 				Remove(i);
 		progresses.Remove(go);
-		DestroyImmediate(go);
+		// Gone at the end of the frame: the button that closed it still sends its reply.
+		Destroy(go);
 	}
 
 	public static void ClearGui()
