@@ -137,4 +137,26 @@ public class MobileSettings : MonoBehaviour {
         isReflections = val;
 		PlayerPrefsWrapper.SetInt("MobileSettingApply", 1);
 	}
+
+	// The volume sliders' receivers: the volume is kept, saved and applied to the sounds of its type.
+	void OnMusicVolume(float val)
+	{
+		Settings.MusicVolume = val;
+		PlayerPrefsWrapper.SetFloat("MusicVolume", val);
+		ApplyVolume(AudioTypeJava.Music, val);
+	}
+
+	void OnSFXVolume(float val)
+	{
+		Settings.SFXVolume = val;
+		PlayerPrefsWrapper.SetFloat("SFXVolume", val);
+		ApplyVolume(AudioTypeJava.SFX, val);
+	}
+
+	static void ApplyVolume(AudioTypeJava type, float val)
+	{
+		foreach (ControlAudioVolumeJava control in FindObjectsOfType(typeof(ControlAudioVolumeJava)))
+			if (control.audioType == type)
+				control.SetVolume(val);
+	}
 }

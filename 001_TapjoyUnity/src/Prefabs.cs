@@ -589,7 +589,11 @@ public static class Prefabs
 		GameObject go = Message("Settings", "Settings");
 		MobileSettings mobile = go.AddComponent<MobileSettings>();
 		mobile.musicVolume = Child(go, "MusicVolume").AddComponent<UISlider>();
+		mobile.musicVolume.eventReceiver = go;
+		mobile.musicVolume.functionName = "OnMusicVolume";
 		mobile.sfxVolume = Child(go, "SFXVolume").AddComponent<UISlider>();
+		mobile.sfxVolume.eventReceiver = go;
+		mobile.sfxVolume.functionName = "OnSFXVolume";
 		mobile.motionBlur = Checkbox(go, "MotionBlur", "MotionBlur", "OnMotionBlur");
 		mobile.bloom = Checkbox(go, "Bloom", "BloomBokeh", "OnBloom");
 		mobile.weather = Checkbox(go, "Weather", "OnWeather", "OnWeather");
@@ -1022,11 +1026,19 @@ public static class Prefabs
 	}
 
 	// The global chat page: the chat view, the saved friends and groups (a button each), and a
-	// button that opens the dialog making a group.
+	// button that opens the dialog making a group. The chat view shows the rows of the global
+	// channel (ChatViewer), newest first, with a row above and one below those shown, for
+	// scrolling; Send publishes the input's text.
 	static GameObject InboxGlobalChat(GameObject view)
 	{
 		GameObject go = Child(view, "GlobalChat");
-		go.AddComponent<ChatView>().anchor = go;
+		ChatView chatView = go.AddComponent<ChatView>();
+		chatView.anchor = go;
+		go.AddComponent<ChatViewer>().chatView = chatView;
+		for (int i = 0; i < chatView.rowsCount + 2; i++)
+			chatView.children.Add(ChatRow(go, "Row" + (i + 1)));
+		chatView.userInput = Child(go, "Input").AddComponent<UIInputDynamic>();
+		Send(Button(go, "Send", null, false), go, "DoSend", null);
 		GameObject friends = Child(go, "Friends");
 		friends.AddComponent<UITable>();
 		friends.AddComponent<FriendsManager>().FriendPrefab = InboxChatListRow("Friend");
@@ -1035,6 +1047,45 @@ public static class Prefabs
 		groups.AddComponent<GroupsManager>().GroupPrefab = InboxChatListRow("Group");
 		Button(go, "NewGroup", "Do", false).AddComponent<CreatePrefabCommand>().create = new string[] { "CreateGroup" };
 		return go;
+	}
+
+	// A chat row: its background and a layout for each text direction.
+	static ChatIcon ChatRow(GameObject list, string name)
+	{
+		GameObject row = Child(list, name);
+		ChatIcon icon = row.AddComponent<ChatIcon>();
+		icon.backImage = Child(row, "Background");
+		icon.backImage.AddComponent<UISprite>();
+		icon.LeftToRight = ChatLayout(row, "LeftToRight");
+		icon.RightToLeft = ChatLayout(row, "RightToLeft");
+		return icon;
+	}
+
+	// The sender's name, the text and its age, and the buttons of the row's actions, each a message
+	// to the row; Report is on the frame of others' messages. The code only ever hides the options
+	// and their popup (the report field).
+	static ChatIcon.LangeGuiItems ChatLayout(GameObject row, string name)
+	{
+		GameObject layout = Child(row, name);
+		ChatIcon.LangeGuiItems items = new ChatIcon.LangeGuiItems();
+		items.messageOut = Child(layout, "Out");
+		items.messageIn = Child(layout, "In");
+		items.messageName = Label(layout, "Name", string.Empty);
+		items.messageText = Label(layout, "Text", string.Empty);
+		items.messageTime = Label(layout, "Time", string.Empty);
+		items.messageOptions = Child(layout, "Options");
+		items.report = Child(items.messageOptions, "Popup");
+		items.messageOptions.AddComponent<ChatOptions>().Popup = items.report;
+		Send(Button(items.messageIn, "Report", null, false), row, "DoReport", null);
+		items.mute = Button(layout, "Mute", null, false);
+		Send(items.mute, row, "DoMute", null);
+		items.pm = Button(layout, "PM", null, false);
+		Send(items.pm, row, "DoPM", null);
+		items.invite = Button(layout, "Invite", null, false);
+		Send(items.invite, row, "DoInvite", null);
+		items.join = Button(layout, "Join", null, false);
+		Send(items.join, row, "DoJoin", null);
+		return items;
 	}
 
 	static GameObject InboxChatListRow(string name)

@@ -47,6 +47,10 @@ public class SettingsTests : GameTest
 		Assert.True(settings.bloom.isChecked);
 		Assert.False(settings.weather.isChecked);
 
+		settings.musicVolume.sliderValue = 0.9f;
+		Assert.Equal(0.9f, PlayerPrefsWrapper.GetFloat("MusicVolume"));
+		Assert.Equal(0.9f, Settings.MusicVolume);
+
 		PlayerPrefs.DeleteKey("MobileSettingApply");
 		Assert.True(Host.Execute("click Weather"));
 		Assert.True(MobileSettings.isWeather);
