@@ -22,6 +22,7 @@ public static class Host
 		boot.AddComponent<InboxManager>();
 		boot.AddComponent<ChatManager>();
 		boot.AddComponent<DriftClubManager>();
+		boot.AddComponent<ChatFilter>();
 		boot.AddComponent<RamadanManager>();
 		new GameObject("DownloadManager").AddComponent<DownloadManager>();
 		Object.DontDestroyOnLoad(boot);
@@ -102,8 +103,10 @@ public static class Host
 				Player(line.Trim().Substring(6).Trim());
 				break;
 			case "labels":
+				// A label scaled to nothing (a collapsed row) isn't drawn.
 				foreach (var label in Object.FindObjectsOfType<UILabel>())
-					Console.WriteLine(PathOf(label.transform) + ": " + label.text);
+					if (label.transform.lossyScale.y != 0f)
+						Console.WriteLine(PathOf(label.transform) + ": " + label.text);
 				break;
 			default:
 				Console.WriteLine("unknown command: " + words[0]);

@@ -222,6 +222,17 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 		}
 	}
 
+	/// <summary>
+	/// Sends what the player typed to the channel of the online room played, else to the global
+	/// channel.
+	/// </summary>
+	public void SendChatMessage(string text)
+	{
+		if (chatClient == null || !chatClient.CanChat)
+			return;
+		chatClient.PublishMessage(roomChannel ?? GlobalChannel, NewMessage(text));
+	}
+
 	public int GetUserStatus(string user)
 	{
 		MemberStatus memberStatus;

@@ -478,8 +478,16 @@ public class ChatView : MonoBehaviour
         public string Error;
     }
 
+    // Sends the text DoSend took from the input, through the word filter, to the chat; the next
+    // send starts after updateInterval, or on the frame after DoSend.
     IEnumerator SendUserText()
     {
+        string text = ChatFilter.Instance.ProcessText(userInputMsg);
+        userInputMsg = string.Empty;
+        if (text.Length > 0)
+            ChatManager.Instance.SendChatMessage(text);
+        downloadingNews = false;
+        updateTimer = 0;
         yield break;
     }
 
@@ -496,8 +504,7 @@ public class ChatView : MonoBehaviour
         else if (Input.GetKey(KeyCode.UpArrow))
             Drag(new Vector2(0, -0.1f * scrollSpeed));
 
-        // downloadingNews is only cleared in OnEnable, so this starts the coroutine at most once
-        // per enable.
+        // downloadingNews is cleared when SendUserText ends, so one send runs at a time.
         if (downloadingNews == false)
         {
             updateTimer += Time.deltaTime;

@@ -33,6 +33,8 @@ public class ChatViewer : MonoBehaviour
         if (ChatManager.Instance.chatMsgs.ContainsKey(channel))
         {
             List<object> messages = ChatManager.Instance.chatMsgs[channel];
+            // The view is shown again (a tab, the inbox): it starts from the channel's messages.
+            chatView.supportMessages.Clear();
             chatView.LoadChat(channel, null, messages.ToArray(), LanguageCode.EN);
             // Dragging a moment later lets the list layout settle before positions are recomputed.
             Invoke("Drag", 0.1f);

@@ -44,6 +44,7 @@ public static partial class GameServer
 		{ "inapp/get_token.jsp", GetToken },
 		{ "DubaiDriftReview/add_report.jsp", AddReport },
 		{ "DubaiDriftReview/post_review.jsp", PostReview },
+		{ "DubaiDriftReview/get_word_filter.jsp", WordFilter },
 	};
 
 	static readonly object sync = new object();
@@ -94,6 +95,7 @@ public static partial class GameServer
 			HeartbeatRefresh = 60;
 			ResetInbox();
 			ResetClubs();
+			ResetWordFilter();
 		}
 	}
 

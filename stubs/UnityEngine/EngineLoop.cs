@@ -266,16 +266,27 @@ namespace UnityEngine
 			}
 		}
 
-		// Points the fields of a cloned component at the clones of the objects they referred to.
-		internal static void Remap(Component c, Dictionary<Object, Object> map)
+		// Points the fields of a cloned component (or of a serializable class it holds) at the clones
+		// of the objects they referred to.
+		internal static void Remap(object c, Dictionary<Object, Object> map)
 		{
-			for (Type t = c.GetType(); t != null && t != typeof(Component); t = t.BaseType)
+			for (Type t = c.GetType(); t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
 			{
 				foreach (var f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 				{
-					if (f.Name == "owner" || f.Name == "parentTransform" || f.Name == "children") continue;
+					// The engine's own links of a component and a transform (a script's "children" is remapped).
+					if ((f.Name == "owner" || f.Name == "parentTransform" || f.Name == "children") && f.DeclaringType.Namespace == "UnityEngine") continue;
 					object v = f.GetValue(c);
-					if (v is Object)
+					Type ft = f.FieldType;
+					// A serialized field of a serializable class gets its own copy, as the inspector's.
+					if (v != null && (f.IsPublic || f.GetCustomAttributes(typeof(SerializeField), true).Length > 0) && ft.IsClass && ft != typeof(string) && !typeof(IEnumerable).IsAssignableFrom(ft)
+						&& !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && ft.IsSerializable)
+					{
+						object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(v, null);
+						Remap(copy, map);
+						f.SetValue(c, copy);
+					}
+					else if (v is Object)
 					{
 						Object mapped;
 						if (map.TryGetValue((Object)v, out mapped)) f.SetValue(c, mapped);
@@ -290,7 +301,8 @@ namespace UnityEngine
 						}
 						f.SetValue(c, arr);
 					}
-					else if (v is IList && v.GetType().IsGenericType && typeof(Object).IsAssignableFrom(v.GetType().GetGenericArguments()[0]))
+					// Each clone has its own list.
+					else if (v is IList && v.GetType().IsGenericType)
 					{
 						var list = (IList)Activator.CreateInstance(v.GetType());
 						foreach (object o in (IList)v)
