@@ -1,4 +1,4 @@
-// Prime31 Google In-App Billing stand-in: answers unpaid. A purchase is cancelled and a query lists nothing, on the next frame,
+// Prime31 Google In-App Billing stand-in: answers unpaid. A purchase is cancelled on the next frame,
 // unless a test has called GoogleIAB.SetPaidForTest for that sku. Nothing is contacted.
 using System;
 using System.Collections.Generic;
@@ -30,23 +30,7 @@ public static class GoogleIAB
 		}
 	}
 
-	/// <summary>Asks which of these skus are owned: queryInventorySucceededEvent follows on the next frame with those a test paid for.</summary>
-	public static void queryInventory(string[] skus)
-	{
-		GoogleIABManager desk = GoogleIABManager.Desk();
-		List<GooglePurchase> owned = new List<GooglePurchase>();
-		foreach (string sku in skus)
-		{
-			if (!desk.paid.Contains(sku))
-				continue;
-			GooglePurchase purchase = new GooglePurchase();
-			purchase.productId = sku;
-			owned.Add(purchase);
-		}
-		desk.Post(() => GoogleIABManager.RaiseQueryInventorySucceeded(owned));
-	}
-
-	/// <summary>For tests only: from now on a purchase of this sku succeeds and queries list it (until EngineLoop.Reset).</summary>
+	/// <summary>For tests only: from now on a purchase of this sku succeeds (until EngineLoop.Reset).</summary>
 	public static void SetPaidForTest(string sku)
 	{
 		GoogleIABManager.Desk().paid.Add(sku);
@@ -57,7 +41,6 @@ public class GoogleIABManager : MonoBehaviour
 {
 	public static event Action<GooglePurchase> purchaseSucceededEvent;
 	public static event Action<string, int> purchaseFailedEvent;
-	public static event Action<List<GooglePurchase>> queryInventorySucceededEvent;
 
 	// The billing state lives on one kept object, so EngineLoop.Reset (which destroys every object) forgets it.
 	static GoogleIABManager desk;
@@ -104,9 +87,4 @@ public class GoogleIABManager : MonoBehaviour
 			purchaseFailedEvent(error, response);
 	}
 
-	internal static void RaiseQueryInventorySucceeded(List<GooglePurchase> purchases)
-	{
-		if (queryInventorySucceededEvent != null)
-			queryInventorySucceededEvent(purchases);
-	}
 }
