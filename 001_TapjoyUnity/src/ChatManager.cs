@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using ExitGames.Client.Photon.Chat;
+using LitJson;
 using UnityEngine;
 
 /// <summary>
@@ -46,11 +47,20 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 	void OnEnable()
 	{
 		GroupsManager.OnGroupAdded += OnGroupAdded;
+		FriendsManager.OnFriendAdded += OnFriendAdded;
 	}
 
 	void OnDisable()
 	{
 		GroupsManager.OnGroupAdded -= OnGroupAdded;
+		FriendsManager.OnFriendAdded -= OnFriendAdded;
+	}
+
+	// A friend saved: the player follows its state.
+	void OnFriendAdded(string friendId)
+	{
+		if (chatClient != null && chatClient.CanChat)
+			chatClient.AddFriends(new string[] { ChatUserId(friendId) });
 	}
 
 	// A group the player made: its members chat in the channel named after its id.
@@ -76,7 +86,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 		if (chatClient == null && !string.IsNullOrEmpty(ConfigFile.UserId))
 		{
 			chatClient = new ChatClient(this);
-			chatClient.Connect(AppId, NetworkLobby.photonVersion, new AuthenticationValues(ChatUserId()));
+			chatClient.Connect(AppId, NetworkLobby.photonVersion, new AuthenticationValues(ChatUserId(ConfigFile.UserId)));
 		}
 		if (chatClient != null)
 			chatClient.Service();
@@ -89,9 +99,8 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 	}
 
 	// On one bundle the chat server knows players by their id with a suffix.
-	static string ChatUserId()
+	public static string ChatUserId(string id)
 	{
-		string id = ConfigFile.UserId;
 		if (GameConfig.bundleIdentifier == "com.norvotor.driftwars")
 			id += "_#$_com.norvotor.driftwars";
 		return id;
@@ -106,7 +115,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 	static Dictionary<string, object> NewMessage(string text)
 	{
 		Dictionary<string, object> data = new Dictionary<string, object>();
-		data["SenderId"] = ChatUserId();
+		data["SenderId"] = ChatUserId(ConfigFile.UserId);
 		data["SenderName"] = PlayerName();
 		data["Message"] = PlayerName() + "\n" + text;
 		data["Time"] = NetworkLobby.ServerTime.ToString();
@@ -140,6 +149,10 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 		List<string> channels = new List<string> { GlobalChannel };
 		if (DriftClubManager.instance != null && DriftClubManager.instance.joinedClub != null)
 			channels.Add(DriftClubManager.instance.joinedClub.club_info.name);
+		// The groups saved by GroupsManager chat in their channels again.
+		Dictionary<string, Group> groups = JsonMapper.ToObject<Dictionary<string, Group>>(PlayerPrefsWrapper.GetString("MyGroups", "{}"));
+		if (groups != null)
+			channels.AddRange(groups.Keys);
 		chatClient.Subscribe(channels.ToArray(), HistoryLength);
 		if (PhotonNetwork.inRoom)
 			OnJoinedRoom();
@@ -186,10 +199,11 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 		memberStatus.status = status;
 		if (gotMessage)
 			memberStatus.message = message;
-		if (InboxManager.instance != null && InboxManager.instance.GetFriendById(user) != null && InboxManager.OnReceiveIMFriendOnline != null)
+		IMResponeFriend friend = InboxManager.instance != null ? InboxManager.instance.GetFriendById(user) : null;
+		if (friend != null && InboxManager.OnReceiveIMFriendOnline != null)
 		{
 			IMFriendOnline online = new IMFriendOnline();
-			online.friendID = user;
+			online.friendID = friend.friendID;
 			online.isOnline = status >= ChatUserStatus.Online;
 			InboxManager.OnReceiveIMFriendOnline(online);
 		}
@@ -290,7 +304,7 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 		doingPrivateChat = true;
 		privateChannel = channelName;
 		if (chatClient != null && chatClient.CanChat)
-			chatClient.AddFriends(new string[] { friendId });
+			chatClient.AddFriends(new string[] { ChatUserId(friendId) });
 		List<object> messages;
 		if (chatMsgs.TryGetValue(channelName, out messages) && showChat && OnReceiveChatMessage != null)
 			OnReceiveChatMessage(channelName, null, messages.ToArray());

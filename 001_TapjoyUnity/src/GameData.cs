@@ -54,6 +54,8 @@ public class GameData : MonoBehaviour
 	public float WheelieRearTime, WheelieFrontTime, WheelieSideTime, TimePlayed;
 
 	SessionV0 session;
+	// When the open session started, on the game's clock.
+	float sessionStarted;
 	readonly List<SessionV0> pending = new List<SessionV0>();
 
 	//////////////////////////////////////////////////////////////////////////
@@ -173,6 +175,7 @@ public class GameData : MonoBehaviour
 			SessionFinished();
 		data.session = new SessionV0();
 		data.session.Time = DateTime.UtcNow.ToOADate();
+		data.sessionStarted = Time.realtimeSinceStartup;
 		data.session.mode = mode;
 		data.session.difficulty = difficulty;
 		data.SessionsCount++;
@@ -192,7 +195,7 @@ public class GameData : MonoBehaviour
 		if (data.session == null)
 			return;
 		data.session.finishTime = DateTime.UtcNow.ToOADate();
-		data.TimePlayed += (float)((data.session.finishTime - data.session.Time) * 86400.0);
+		data.TimePlayed += Time.realtimeSinceStartup - data.sessionStarted;
 		data.pending.Add(data.session);
 		data.session = null;
 		data.Save();
@@ -239,7 +242,7 @@ public class GameData : MonoBehaviour
 	public static void SmokeUsed() { Count(ref Current.SmokeUsedCount, 0, new SmokeUsedV0()); }
 	public static void EffectUsed() { Count(ref Current.EffectUsedCount, 0, new EffectUsedV0()); }
 	public static void SupplyUsed() { Count(ref Current.SupplyUsedCount, 0, new SupplyUsedV0()); }
-	public static void LikeUsed() { Count(ref Current.LikesGiven, 0, new LikeUsedV0()); }
+	public static void LikeUsed(string id, string bundle) { Count(ref Current.LikesGiven, 0, new LikeUsedV0 { id = id ?? string.Empty, bundle = bundle ?? string.Empty }); }
 
 	/// <summary>A goal for the player's team.</summary>
 	public static void GoalScored() { Count(ref Current.GoalCount, GoalXP, null); }

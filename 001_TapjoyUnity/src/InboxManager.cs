@@ -111,7 +111,7 @@ public class InboxManager : MonoBehaviour
 		news = reply.news ?? new List<IMNews>();
 
 		if (ChatManager.Instance != null && ChatManager.Instance.chatClient != null && ChatManager.Instance.chatClient.CanChat)
-			ChatManager.Instance.chatClient.AddFriends(friends.ConvertAll(f => f.friendID).ToArray());
+			ChatManager.Instance.chatClient.AddFriends(friends.ConvertAll(f => ChatManager.ChatUserId(f.friendID)).ToArray());
 		if (OnReceiveIMFriends != null)
 			OnReceiveIMFriends(friends);
 		int unreadBefore = totalUnreadMsgsCount + totalRequestsCount + totalUnreadNewsCount;
@@ -164,9 +164,10 @@ public class InboxManager : MonoBehaviour
 			OnNewNotification(totalUnreadMsgsCount + totalRequestsCount + totalUnreadNewsCount, anim);
 	}
 
+	// The id may be the chat's form of it (ChatManager.ChatUserId).
 	public IMResponeFriend GetFriendById(string friendID)
 	{
-		return friends.Find(f => f.friendID == friendID);
+		return friends.Find(f => utiles.GetFirstPartId(f.friendID) == utiles.GetFirstPartId(friendID));
 	}
 
 	/// <summary>
@@ -237,6 +238,9 @@ public class InboxManager : MonoBehaviour
 			friend.isRequest = false;
 		SetInboxNotification(false);
 		Send("friend_accept.jsp", "friendID", friendID);
+		// The friend is saved in the global chat's list, with the private channel to chat in.
+		if (FriendsManager.Instance != null)
+			FriendsManager.Instance.AddFriend(new AddFriendMessage { Sender = friendID, ChannelName = ChatManager.ChatUserId(ConfigFile.UserId) + ":" + ChatManager.ChatUserId(friendID) });
 	}
 
 	public void DeleteFriendRequest(string friendID)

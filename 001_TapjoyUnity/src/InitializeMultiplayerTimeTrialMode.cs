@@ -379,6 +379,8 @@ public class InitializeMultiplayerTimeTrialMode : MonoBehaviour
 	{
 		if (car == null || car.likes > 0) return;
 		car.likes++;
-		GameData.LikeUsed();
+		// The liked car's player, as its game publishes it.
+		ExitGames.Client.Photon.Hashtable liked = car.owner != null ? car.owner.customProperties : new ExitGames.Client.Photon.Hashtable();
+		GameData.LikeUsed(liked["ID"] as string, liked["bundle"] as string);
 	}
 }

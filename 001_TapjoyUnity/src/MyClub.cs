@@ -24,6 +24,8 @@ public class MyClub : MonoBehaviour
 	public UILabel clubTitle;
 	public UILabel clubDescription;
 	public BetterList betterList;
+	// Opens the club's event page: the owner's, as the event is bought for the owned club.
+	public GameObject eventButton;
 
 	// Held while a kick is on its way, so the list is not redrawn under the player.
 	public bool stopRefresh;
@@ -58,6 +60,7 @@ public class MyClub : MonoBehaviour
 			clubName.text = club.club_info.name;
 			clubTitle.text = club.club_info.title;
 			clubDescription.text = club.club_info.description;
+			eventButton.SetActive(club.club_info.ownerId == ConfigFile.UserId);
 			members = new List<DriftClubMember>(club.members);
 			members.Sort((a, b) => b.xp.CompareTo(a.xp));
 			foreach (DriftClubMember member in members)

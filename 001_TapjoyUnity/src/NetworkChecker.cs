@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Boot object: holds the name of the garage scene that the game loads first and returns to, and
 /// signs the player in to the game server (the platform user's id and the server's access token),
-/// which also tells whether the game is online.
+/// which also tells whether the game is online; once signed in it fetches the player's config
+/// (the ban).
 /// </summary>
 public class NetworkChecker : MonoBehaviour
 {
@@ -74,6 +75,10 @@ public class NetworkChecker : MonoBehaviour
 				}
 				ConfigFile.UserId = Social.localUser.id;
 				ConfigFile.UserToken = reply.accessToken;
+				// Every page shows one name: the signed-in user's until the player picks another.
+				if (PlayerPrefsWrapper.GetString("playerName").Length == 0)
+					PlayerPrefsWrapper.SetString("playerName", Social.localUser.userName);
+				PlayerConfig.GetPlayerConfig(ConfigFile.UserId);
 				if (SignInCallBack != null)
 					SignInCallBack();
 				yield break;

@@ -78,6 +78,17 @@ public class PlayerConfig : MonoBehaviour {
 	
 	private IEnumerator _GetPlayerConfig(string playerId)
 	{
-		yield break;
+		WWWForm form = new WWWForm();
+		form.AddField("userID", playerId);
+		form.AddField("bundle", GameConfig.bundleIdentifier);
+		WWW www = new WWW(ConfigFile.SERVER_URL + "get_player_config.jsp", form);
+		yield return www;
+		if (!string.IsNullOrEmpty(www.error))
+			yield break;
+		PlayerConfigReply reply = LitJson.JsonMapper.ToObject<PlayerConfigReply>(www.text);
+		isBanned = reply.banned;
+		message = reply.message;
+		long.TryParse(reply.timeRemain, out timeRemaining);
+		startTime = DateTime.Now;
 	}
 }

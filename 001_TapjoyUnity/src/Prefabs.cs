@@ -1028,9 +1028,11 @@ public static class Prefabs
 	// The global chat page: the chat view, the saved friends and groups (a button each), and a
 	// button that opens the dialog making a group. The chat view shows the rows of the global
 	// channel (ChatViewer), newest first, with a row above and one below those shown, for
-	// scrolling; Send publishes the input's text.
+	// scrolling; Send publishes the input's text. The lists' managers are on the inbox itself, so
+	// they load with it and take a friend accepted on another page.
 	static GameObject InboxGlobalChat(GameObject view)
 	{
+		GameObject inbox = view.transform.parent.gameObject;
 		GameObject go = Child(view, "GlobalChat");
 		ChatView chatView = go.AddComponent<ChatView>();
 		chatView.anchor = go;
@@ -1039,12 +1041,12 @@ public static class Prefabs
 			chatView.children.Add(ChatRow(go, "Row" + (i + 1)));
 		chatView.userInput = Child(go, "Input").AddComponent<UIInputDynamic>();
 		Send(Button(go, "Send", null, false), go, "DoSend", null);
-		GameObject friends = Child(go, "Friends");
-		friends.AddComponent<UITable>();
-		friends.AddComponent<FriendsManager>().FriendPrefab = InboxChatListRow("Friend");
-		GameObject groups = Child(go, "Groups");
-		groups.AddComponent<UITable>();
-		groups.AddComponent<GroupsManager>().GroupPrefab = InboxChatListRow("Group");
+		FriendsManager friends = inbox.AddComponent<FriendsManager>();
+		friends.Table = Child(go, "Friends").AddComponent<UITable>();
+		friends.FriendPrefab = InboxChatListRow("Friend");
+		GroupsManager groups = inbox.AddComponent<GroupsManager>();
+		groups.Table = Child(go, "Groups").AddComponent<UITable>();
+		groups.GroupPrefab = InboxChatListRow("Group");
 		Button(go, "NewGroup", "Do", false).AddComponent<CreatePrefabCommand>().create = new string[] { "CreateGroup" };
 		return go;
 	}
@@ -1198,6 +1200,10 @@ public static class Prefabs
 		JoinClub join = handler.joinClub;
 		GameObject go = join.gameObject;
 		join.searchInput = Child(go, "Search").AddComponent<UIInputDynamic>();
+		// What is typed there brings the search button back for a new search.
+		MessageInput typed = join.searchInput.gameObject.AddComponent<MessageInput>();
+		typed.target = go;
+		typed.functionName = "OnSearchInputChanged";
 		join.searchButton = SendsTo(go, "SearchButton", go, "DoSearch");
 		join.resetButton = SendsTo(go, "ResetButton", go, "DoReset");
 		join.createButton = TabButton(go, "CreateButton", handler, handler.createClub);
@@ -1250,7 +1256,7 @@ public static class Prefabs
 		club.clubDescription = Label(go, "Description", string.Empty);
 		foreach (string button in new[] { "Settings", "Kick", "Lock", "Leave", "EventResults" })
 			SendsTo(go, button, go, "On" + button);
-		TabButton(go, "Event", handler, handler.createEvent);
+		club.eventButton = TabButton(go, "Event", handler, handler.createEvent);
 		club.betterList = ClubList(go, row =>
 		{
 			MemberItem item = row.AddComponent<MemberItem>();

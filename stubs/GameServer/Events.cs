@@ -42,7 +42,22 @@ public static partial class GameServer
 	// "true" while an enabled event named Ramadan runs.
 	static object OnRamadan(Request request)
 	{
-		long now = Now();
-		return events.Any(e => e.name == "Ramadan" && e.enable && e.start <= now && now < e.start + e.duration) ? "true" : "false";
+		DateTime now = DateTime.UtcNow;
+		return events.Any(e => e.name == "Ramadan" && e.enable && Start(e, now) <= now && now < Start(e, now).AddMilliseconds(e.duration)) ? "true" : "false";
+	}
+
+	// The start of the event's current round, as RamadanManager moves it: a yearly event to this
+	// year, a monthly one to this month, a weekly one by whole weeks back from today.
+	static DateTime Start(ScheduledEvent e, DateTime now)
+	{
+		DateTime s = DateTimeOffset.FromUnixTimeMilliseconds(e.start).UtcDateTime;
+		int day = now.Day;
+		while (day - s.Day >= 7)
+			day -= 7;
+		if (e.repeat == 4)
+			return new DateTime(now.Year, s.Month, s.Day, s.Hour, s.Minute, s.Second);
+		if (e.repeat == 3)
+			return new DateTime(now.Year, now.Month, s.Day, s.Hour, s.Minute, s.Second);
+		return e.repeat == 2 ? new DateTime(now.Year, now.Month, day, s.Hour, s.Minute, s.Second) : s;
 	}
 }

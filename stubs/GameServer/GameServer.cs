@@ -32,6 +32,7 @@ public static partial class GameServer
 		{ "upload_data.jsp", UploadData },
 		{ "profile_info.jsp", ProfileInfo },
 		{ "get_player_info.jsp", PlayerInfo },
+		{ "get_player_config.jsp", PlayerConfig },
 		{ "upload_avatar.jsp", UploadAvatar },
 		{ "avatar.jsp", Avatar },
 		{ "GetScore5", GetScore },

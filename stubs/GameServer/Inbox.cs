@@ -161,7 +161,8 @@ public static partial class GameServer
 				isBlocked = blocks.Contains(Pair(me.id, id)),
 				isOnline = Now() - other.lastHeartbeat < 2000L * HeartbeatRefresh,
 				UnReadMessageCount = received.Count(m => !m.read),
-				lastNewMsgTime = received.Count > 0 ? received.Last().time.ToString() : string.Empty,
+				// The newest message of the conversation the row shows: deleting the chat goes up to it.
+				lastNewMsgTime = chat.Count > 0 ? chat.Last().time.ToString() : string.Empty,
 			});
 			messages.AddRange(chat.Select(m => (object)new { userID = m.from, name = m.fromName, toID = m.to, message = m.text, time = m.time.ToString() }));
 		}

@@ -15,7 +15,8 @@ public static partial class GameServer
 		// The stats GameData uploads, by field name (MYXP, day_xp, ConeEasyCount, GamesWon, ...).
 		public readonly Dictionary<string, double> stats = new Dictionary<string, double>();
 		public int sessions, bonusXP, streak, milestones;
-		public string lastDaily;
+		public string lastDaily, banMessage;
+		public long bannedUntil;
 		public byte[] avatar;
 		public readonly List<Reward> rewards = new List<Reward>();
 		public readonly HashSet<string> reportedBy = new HashSet<string>();
@@ -139,6 +140,9 @@ public static partial class GameServer
 			return Json(new { error = "unknown player" });
 		List<Player> board = Board(p.bundle).ToList();
 		int played = (int)p.Stat("GamesPlayed"), won = (int)p.Stat("GamesWon");
+		// The player's club (its picture is its owner's, as the club list shows it) and friends.
+		Club club = JoinedClub(p.id);
+		Player owner = club == null ? null : Find(club.ownerId);
 		return Json(new
 		{
 			error = string.Empty,
@@ -151,14 +155,14 @@ public static partial class GameServer
 			join_date = (p.joined / 1000).ToString(),
 			last_online = (p.lastOnline / 1000).ToString(),
 			is_online = Now() - p.lastHeartbeat < 2000L * HeartbeatRefresh,
-			no_club = true,
-			club_name = string.Empty,
-			club_rank = 0,
-			club_members_count = 0,
-			club_image_url = string.Empty,
+			no_club = club == null,
+			club_name = club == null ? string.Empty : club.name,
+			club_rank = club == null ? 0 : 1 + clubs.Count(c => c.Points > club.Points),
+			club_members_count = club == null ? 0 : club.members.Count,
+			club_image_url = owner == null ? string.Empty : AvatarUrl(owner),
 			cars_owned = 0,
 			days_played = p.days.Count,
-			friends_count = 0,
+			friends_count = friendships.Count(f => f.Item1 == p.id || f.Item2 == p.id),
 			// won, loss, crash, draw, disconnect
 			game_result = new[] { won, played - won, 0, 0, 0 },
 			rating = p.ratings.Count == 0 ? 0.0 : p.ratings.Values.Average(),
@@ -168,6 +172,25 @@ public static partial class GameServer
 			favourite_area = string.Empty,
 			avatar_url = AvatarUrl(p),
 		});
+	}
+
+	/// <summary>Bans the player userId for a while; get_player_config.jsp tells the player.</summary>
+	public static void Ban(string userId, string message, TimeSpan length)
+	{
+		lock (sync)
+		{
+			Player p = Find(userId);
+			p.banMessage = message;
+			p.bannedUntil = Now() + (long)length.TotalMilliseconds;
+		}
+	}
+
+	// timeRemain: when the ban ends, in the server's milliseconds (as PlayerConfig.timeLeft reads it).
+	static object PlayerConfig(Request request)
+	{
+		Player p = Find(request["userID"]);
+		bool banned = p != null && p.bannedUntil > Now();
+		return Json(new { banned = banned, message = banned ? p.banMessage : string.Empty, timeRemain = banned ? p.bannedUntil.ToString() : "0" });
 	}
 
 	static object PlayerInfo(Request request)

@@ -1,4 +1,4 @@
-// Prime31 Etcetera stand-in (Android device helpers): the album chooser shows nothing, so no picture is ever chosen; image files are only read.
+// Prime31 Etcetera stand-in (Android device helpers): the device's album is the picture file of the asked name in Application.persistentDataPath; image files are only read.
 using System;
 using System.IO;
 using UnityEngine;
@@ -7,9 +7,15 @@ namespace Prime31
 {
 	public static class EtceteraAndroid
 	{
-		// There is no photo album to show: the player picks nothing and no event follows.
+		// The player picks the picture saved as name in the game's data folder; without one the
+		// chooser is cancelled.
 		public static void promptForPictureFromAlbum(string name)
 		{
+			string path = Path.Combine(Application.persistentDataPath, name);
+			if (File.Exists(path))
+				EtceteraAndroidManager.albumChooserSucceeded(path);
+			else
+				EtceteraAndroidManager.albumChooserCancelled();
 		}
 
 		/// <summary>Width and height read from a PNG file's header; zero when the file is missing or not a PNG.</summary>
@@ -64,5 +70,18 @@ namespace Prime31
 	public static class EtceteraAndroidManager
 	{
 		public static event Action<string> albumChooserSucceededEvent;
+		public static event Action albumChooserCancelledEvent;
+
+		internal static void albumChooserSucceeded(string path)
+		{
+			if (albumChooserSucceededEvent != null)
+				albumChooserSucceededEvent(path);
+		}
+
+		internal static void albumChooserCancelled()
+		{
+			if (albumChooserCancelledEvent != null)
+				albumChooserCancelledEvent();
+		}
 	}
 }

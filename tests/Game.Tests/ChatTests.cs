@@ -10,7 +10,8 @@ using Xunit;
 /// <summary>Area A10: the global chat, its rows' actions and the word filter.</summary>
 public class ChatTests : GameTest
 {
-	// Another player's chat client in this process: it keeps the private messages it gets.
+	// Another player's chat client in this process, under the player's chat id (the id the game
+	// uses on the chat server): it keeps the private messages it gets.
 	class OtherPlayer : IChatClientListener
 	{
 		public readonly ChatClient client;
@@ -21,7 +22,7 @@ public class ChatTests : GameTest
 		{
 			this.name = name;
 			client = new ChatClient(this);
-			client.Connect("DriftChat", NetworkLobby.photonVersion, new AuthenticationValues(id));
+			client.Connect("DriftChat", NetworkLobby.photonVersion, new AuthenticationValues(ChatManager.ChatUserId(id)));
 			client.Service();
 			client.Subscribe(new[] { "Global" });
 		}
@@ -137,13 +138,13 @@ public class ChatTests : GameTest
 	[Fact]
 	public void GlobalChatListsNewestFirstWithoutMutedSendersOrOthersPrivateMessages()
 	{
-		PlayerPrefsWrapper.SetString("MutedFriends", "3000");
+		PlayerPrefsWrapper.SetString("MutedFriends", ChatManager.ChatUserId("3000"));
 		Boot();
 		var sami = new OtherPlayer("2000", "Sami");
 		var muted = new OtherPlayer("3000", "Spammer");
 		sami.Say("hello");
 		muted.Say("buy gold");
-		sami.Say("psst", receiverId: "4000");
+		sami.Say("psst", receiverId: ChatManager.ChatUserId("4000"));
 		// On this bundle the chat knows the player by the id with a suffix.
 		sami.Say("only for you", receiverId: ChatManager.Instance.chatClient.UserId);
 		EngineLoop.Run(0.2f);
@@ -162,6 +163,18 @@ public class ChatTests : GameTest
 		Assert.True(Row(view, "again").LeftToRight.mute.activeSelf);
 		Assert.False(Row(view, "me too").LeftToRight.mute.activeSelf);
 		Assert.False(Row(view, "me too").LeftToRight.pm.activeSelf);
+	}
+
+	[Fact]
+	public void WithNoNameChosenTheSignedInNameShowsInTheChatAndOnTheProfile()
+	{
+		Boot();
+		var view = OpenChat();
+		Send("hi");
+		Assert.Equal("Player[#FFFFF] : Player", Row(view, "hi").LeftToRight.messageName.text);
+		Assert.True(Host.Execute("click Inbox/Camera/Close"));
+		Assert.True(Host.Execute("click Profile"));
+		Assert.Equal("Player", GameObject.Find("ProfilePage/PlayerName").GetComponent<UILabel>().text);
 	}
 
 	[Fact]
@@ -194,7 +207,7 @@ public class ChatTests : GameTest
 		Assert.True(Host.Execute("click Messages/Report/OK"));
 		EngineLoop.Run(0.5f);
 		var report = GameServer.UserReports.Single();
-		Assert.Equal("2000", report["targetUserID"]);
+		Assert.Equal(ChatManager.ChatUserId("2000"), report["targetUserID"]);
 		Assert.Equal("Sami\nhi all", report["chatContent"]);
 		Assert.Equal(((int)ReportType.Chat).ToString(), report["type"]);
 		Assert.True(Shown("Messages/ReportPlayer"));
@@ -219,8 +232,8 @@ public class ChatTests : GameTest
 		// Mute: Sami is muted for good, and the chat no longer shows Sami.
 		Click(Row(view, "hi all"), "Mute");
 		Assert.True(Host.Execute("click Messages/Mute/OK"));
-		Assert.Contains("2000", ChatManager.Instance.MutedFriends);
-		Assert.Equal("2000", PlayerPrefsWrapper.GetString("MutedFriends", string.Empty));
+		Assert.Contains(sami.client.UserId, ChatManager.Instance.MutedFriends);
+		Assert.Equal(sami.client.UserId, PlayerPrefsWrapper.GetString("MutedFriends", string.Empty));
 		Assert.True(Host.Execute("click Inbox/Camera/Close"));
 		view = OpenChat();
 		Assert.Empty(Texts(view));
@@ -252,6 +265,8 @@ public class ChatTests : GameTest
 		var spammer = new OtherPlayer("4000", "Spammer");
 		spammer.Say("hey");
 		EngineLoop.Run(0.2f);
+		// The inbox's players are followed under their chat ids.
+		Assert.Equal(ChatUserStatus.Online, ChatManager.Instance.GetUserStatus(spammer.client.UserId));
 		var view = OpenChat();
 
 		Click(Row(view, "hey"), "PM");

@@ -295,6 +295,15 @@ public class DriftClubTests : GameTest
 		EngineLoop.Run(0.2f);
 		Assert.Equal(new[] { "1 Fast 500" }, Rows("JoinClub"));
 		Assert.True(Active("JoinClub/ResetButton"));
+		// Another text brings the search back.
+		Assert.True(Host.Execute("type DriftClub/JoinClub/Search sl"));
+		Assert.True(Active("JoinClub/SearchButton"));
+		Click("DriftClub/JoinClub/SearchButton");
+		EngineLoop.Run(0.2f);
+		Assert.Equal(new[] { "1 Slow 100" }, Rows("JoinClub"));
+		Assert.True(Host.Execute("type DriftClub/JoinClub/Search fa"));
+		Click("DriftClub/JoinClub/SearchButton");
+		EngineLoop.Run(0.2f);
 
 		Click("DriftClub/JoinClub/List/Row1/Join");
 		Assert.True(Host.Execute("type Messages/EnterPassword/Input 0000"));
@@ -337,6 +346,9 @@ public class DriftClubTests : GameTest
 		string ann = Other("2001", "Ann", 300);
 		Join(Social.localUser.id, Me(), "Crew", "Racer");
 		DriftClubManager clubs = OpenClubs();
+		// The event is the owner's to start.
+		Assert.True(Active("MyClub"));
+		Assert.False(Active("MyClub/Event"));
 
 		Click("DriftClub/MyClub/Lock");
 		EngineLoop.Run(0.5f);

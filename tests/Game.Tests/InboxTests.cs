@@ -192,15 +192,17 @@ public class InboxTests : GameTest
 
 	// A8.3
 	[Fact]
-	public void SavedFriendsAndGroupsAreListedAcrossARestartAndANamedGroupIsAdded()
+	public void AnAcceptedFriendAndANamedGroupAreSavedAndListedAcrossARestart()
 	{
-		PlayerPrefsWrapper.SetString("MyFriends", LitJson.JsonMapper.ToJson(new Dictionary<string, Friend>
+		Boot(() =>
 		{
-			{ "2000", new Friend { FriendId = "2000", ChannelName = "1000_2000", LastUpdated = "0" } },
-		}));
-		Boot();
+			Rival("2000", "Rival");
+			GameServer.RequestFriend("2000", Me);
+		});
 		Click("InboxButton");
+		Click(RowOf("FriendsPage/Requests", "Rival") + "/Accept");
 		EngineLoop.Run(0.2f);
+		Click("GlobalChatTab");
 		Assert.True(Shown("GlobalChat"));
 		Assert.Equal("2000", Text("GlobalChat/Friends/2000/label"));
 		Click("GlobalChat/Friends/2000");
@@ -226,6 +228,8 @@ public class InboxTests : GameTest
 		Assert.Equal("2000", Text("GlobalChat/Friends/2000/label"));
 		Assert.Equal("Drifters", Text("GlobalChat/Groups/1000_Drifters/label"));
 		Assert.Equal(Me, GroupsManager.Instance.MyGroups["1000_Drifters"].Owner);
+		// The group chats in its channel again.
+		Assert.True(ChatManager.Instance.chatClient.PublicChannels.ContainsKey("1000_Drifters"));
 	}
 
 	// A8.4
@@ -283,15 +287,17 @@ public class InboxTests : GameTest
 		Assert.Equal(signIns + 1, GameServer.Log.Count(page => page == "sign_in.jsp"));
 
 		EngineLoop.Run(10.5f);
-		PlayerConfig.isBanned = true;
-		PlayerConfig.message = "cheating";
-		PlayerConfig.banType = 2;
-		PlayerConfig.timeRemaining = InboxManager.ServerTime + 50L * 3600 * 1000;
+		// The server bans the player: the config fetched at the next sign-in tells it.
+		GameServer.Ban(Me, "cheating", System.TimeSpan.FromHours(50));
+		NetworkChecker.Instance.AskSignIn();
+		EngineLoop.Run(0.2f);
 		Click("InboxButton");
 		Assert.False(InboxUIHandler.isVisible);
-		Assert.Equal("You are banned (2): cheating\nTime left: 2 day(s)", Text("Messages/Ban/Label"));
+		Assert.Equal("You are banned (0): cheating\nTime left: 2 day(s)", Text("Messages/Ban/Label"));
 		Click("Messages/Ban/OK");
-		PlayerConfig.isBanned = false;
+		GameServer.Ban(Me, string.Empty, System.TimeSpan.Zero);
+		NetworkChecker.Instance.AskSignIn();
+		EngineLoop.Run(0.2f);
 		Click("InboxButton");
 		Assert.True(Shown("GlobalChat"));
 		Click("Inbox/Camera/Close");
@@ -385,12 +391,18 @@ public class InboxTests : GameTest
 		Assert.Null(Find("Messages/PrivateMessage"));
 		Click("Messages/UserIsBlocked/OK");
 
+		// The player replies, then deletes the whole conversation.
 		Click("InboxTab");
+		Click(RowOf("InboxPage/List", "Rival") + "/Chat");
+		Assert.True(Host.Execute("type ChatRoom/Input Second"));
+		Click("ChatRoom/Send");
+		EngineLoop.Run(0.2f);
+		Click("Inbox/Camera/Back");
 		Click(RowOf("InboxPage/List", "Rival") + "/Delete");
 		Assert.Equal("Delete the chat with Rival?", Text("Messages/DeleteChat/Label"));
 		Click("Messages/DeleteChat/OK");
 		EngineLoop.Run(0.2f);
 		Assert.Null(RowOf("InboxPage/List", "Rival"));
-		Assert.Contains("2000: First", MessagesOf("2000", token));
+		Assert.Equal(new[] { "2000: First", Me + ": Second" }, MessagesOf("2000", token));
 	}
 }

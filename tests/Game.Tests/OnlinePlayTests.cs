@@ -243,9 +243,15 @@ public class OnlinePlayTests : GameTest
 		Vector3 towards = Vector3.Cross(rig.forward, (gui.Target.transform.position - rig.position).normalized);
 		Assert.True(Vector3.Dot(rig.rigidbody.angularVelocity, towards) > 0.5f);
 		Assert.True(gui.LikeButton.activeSelf);
+		// Bob's game publishes his id and bundle; the like is recorded for him.
+		var bob = new ExitGames.Client.Photon.Hashtable { { "ID", "2000" }, { "bundle", GameConfig.bundleIdentifier } };
+		gui.TargetCar.owner.SetCustomProperties(bob);
 		Assert.True(Host.Execute("click WatcherGui(Clone)/Like"));
 		Assert.Equal(1, gui.TargetCar.likes);
 		Assert.False(gui.LikeButton.activeSelf);
+		var session = (SessionV0)typeof(GameData).GetField("session", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GameData.Current);
+		LikeUsedV0 like = session.actions.OfType<LikeUsedV0>().Single();
+		Assert.Equal("2000 " + GameConfig.bundleIdentifier, like.id + " " + like.bundle);
 
 		Assert.True(Host.Execute("click WatcherGui(Clone)/Next"));
 		Assert.Equal("Cat", gui.TargetLabel.text);

@@ -109,6 +109,30 @@ public class ProfileTests : GameTest
 		Assert.Equal("Drifter", board.GetProperty("overall_scores")[1].GetProperty("name").GetString());
 	}
 
+	// A7.1: a club member's profile shows the club, its picture (its owner's) and the friends.
+	[Fact]
+	public void AClubMembersProfileShowsTheClubAndTheFriends()
+	{
+		string token = Rival("2000", "Rival", "MYXP", "500");
+		byte[] picture = Png(16, 16);
+		UploadAvatar("2000", token, picture);
+		Post("inapp/club_create.jsp", "userID", "2000", "accessToken", token, "name", "Dunes", "isPublic", "true");
+		GameServer.RequestFriend("2000", Social.localUser.id);
+		Host.Boot();
+		Post("inapp/club_join.jsp", "userID", ConfigFile.UserId, "accessToken", ConfigFile.UserToken, "club", "Dunes");
+		Post("friend_accept.jsp", "userID", ConfigFile.UserId, "accessToken", ConfigFile.UserToken, "friendID", "2000");
+
+		Click("Profile");
+		EngineLoop.Run(1f);
+		Assert.False(GameObject.Find("ProfilePage").transform.Find("NoClub").gameObject.activeSelf);
+		Assert.Equal("Dunes", Text("ProfilePage/Club/ClubName"));
+		Assert.Equal("1", Text("ProfilePage/Club/ClubRank"));
+		Assert.Equal("2", Text("ProfilePage/Club/ClubMembers"));
+		Assert.Equal("1", Text("ProfilePage/Friends"));
+		Assert.Equal(picture, ((Texture2D)Find("ProfilePage/Club/ClubImage").GetComponent<UITexture>().mainTexture).EncodeToPNG());
+		Assert.Empty(DownloadManager.faild);
+	}
+
 	// A7.1
 	[Fact]
 	public void AnotherPlayersProfileOpensFromTheFriendHeaderAndIsReported()
@@ -149,25 +173,31 @@ public class ProfileTests : GameTest
 		Assert.Equal("Thank you, Rival has been reported.", Text("ReportPlayer/Label"));
 	}
 
-	// A7.1
+	// A7.1: the album is the picture saved as albumImage.png in the data folder; without it the
+	// choice is cancelled.
 	[Fact]
 	public void ChosenPictureIsUploadedAsTheAvatar()
 	{
 		Host.Boot();
 		Click("Profile");
 		EngineLoop.Run(0.5f);
+		Click("ProfilePage/UploadImage");
+		Assert.Null(Find("UploadImage/Image"));
 		byte[] picture = Png(512, 256);
-		string path = Path.Combine(dataDir, "albumImage.png");
-		File.WriteAllBytes(path, picture);
+		File.WriteAllBytes(Path.Combine(dataDir, "albumImage.png"), picture);
 
-		GameObject.Find("ProfilePage").SendMessage("imageLoaded", path);
+		Click("ProfilePage/UploadImage");
 		Assert.Equal(picture, ((Texture2D)Find("UploadImage/Image").GetComponent<UITexture>().mainTexture).EncodeToPNG());
 		Click("UploadImage/OK");
 		EngineLoop.Run(0.5f);
 		Assert.Equal(picture, AvatarManager.myAvatarLarge.EncodeToPNG());
-		string url = Post("get_player_info.jsp", "userID", ConfigFile.UserId).GetProperty("avatar_url").GetString();
-		Assert.Equal(picture, http.GetByteArrayAsync(url).Result);
 		Assert.Null(Find("ServerNotRespondingTryLater"));
+		Click("ProfilePage/Back");
+		Click("Leaderboard");
+		EngineLoop.Run(3f);
+		Assert.Equal("Player", Text("DriftKingBoard/Pages/Overall/player_0/playerlabel"));
+		var avatar = GameObject.Find("DriftKingBoard/Pages/Overall/player_0/avatar").GetComponent<UITexture>();
+		Assert.Equal(picture, ((Texture2D)avatar.material.mainTexture).EncodeToPNG());
 	}
 
 	// A7.2
@@ -347,11 +377,14 @@ public class ProfileTests : GameTest
 	[Fact]
 	public void ScheduledEventsSwitchTheirDecorations()
 	{
-		GameServer.ScheduleEvent("Ramadan", true, DateTime.UtcNow.AddDays(-1), TimeSpan.FromDays(3));
+		// A yearly Ramadan, first held years ago, runs this year again.
+		GameServer.ScheduleEvent("Ramadan", true, DateTime.UtcNow.AddYears(-2).AddMinutes(-5), TimeSpan.FromDays(3), 4);
 		GameServer.ScheduleEvent("NationalDay", true, DateTime.UtcNow.AddDays(-1), TimeSpan.FromDays(3));
 		Host.Boot();
 		EngineLoop.Run(0.5f);
 		Assert.True(RamadanManager.HasEvent("NationalDay"));
+		Assert.True(RamadanManager.HasEvent("Ramadan"));
+		Assert.Equal(1, PlayerPrefs.GetInt("Ramadan", -1));
 		Assert.True(GameObject.Find("_Inst_GarageScene").transform.Find("RamadanLights").gameObject.activeSelf);
 		Assert.True(GameObject.Find("_Inst_GarageScene").transform.Find("NationalDayFlags").gameObject.activeSelf);
 	}
@@ -410,6 +443,18 @@ public class ProfileTests : GameTest
 		var board = Post("GetScore5", "bundle", GameConfig.bundleIdentifier, "easy_score", "0");
 		Assert.Equal(1, board.GetProperty("easy_scores")[0].GetProperty("score").GetInt32());
 		Assert.Equal(2, board.GetProperty("easy_rank").GetInt32());
+	}
+
+	// A7.8: the time played is the game's clock.
+	[Fact]
+	public void TimePlayedCountsTheGamesClock()
+	{
+		Host.Boot();
+		PlayerPrefsWrapper.SetString("gameLogicType", "free");
+		Assert.True(Host.Execute("load " + Levels.FreeRoamLevel));
+		EngineLoop.Run(20f);
+		Assert.True(Host.Execute("click Main Menu Button"));
+		Assert.InRange(GameData.Current.TimePlayed, 19.9f, 20.2f);
 	}
 
 	// A7.8: an upload with a stale token is refused; signed in again, the next goes through.
