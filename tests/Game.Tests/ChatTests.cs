@@ -262,12 +262,18 @@ public class ChatTests : GameTest
 			SignIn("4000", "Spammer");
 			GameServer.Block(ConfigFile.UserId, "4000");
 		});
+		var view = OpenChat();
+		// The inbox's players are followed under their chat ids: the blocked player's row shows the
+		// chat's online state.
+		Assert.True(Host.Execute("click FriendsTab"));
+		var blocked = Object.FindObjectsOfType<BlockInboxItem>().Single(r => r.friend != null && r.transform.localScale.y > 0);
+		Assert.False(blocked.statusON.gameObject.activeSelf);
 		var spammer = new OtherPlayer("4000", "Spammer");
+		EngineLoop.Run(0.2f);
+		Assert.True(blocked.statusON.gameObject.activeSelf);
+		Assert.True(Host.Execute("click GlobalChatTab"));
 		spammer.Say("hey");
 		EngineLoop.Run(0.2f);
-		// The inbox's players are followed under their chat ids.
-		Assert.Equal(ChatUserStatus.Online, ChatManager.Instance.GetUserStatus(spammer.client.UserId));
-		var view = OpenChat();
 
 		Click(Row(view, "hey"), "PM");
 		Assert.True(Shown("Messages/UserIsBlocked"));
