@@ -102,6 +102,9 @@ public static class Host
 			case "player":
 				Player(line.Trim().Substring(6).Trim());
 				break;
+			case "leave":
+				Leave(line.Trim().Substring(5).Trim());
+				break;
 			case "labels":
 				// A label scaled to nothing (a collapsed row) isn't drawn.
 				foreach (var label in Object.FindObjectsOfType<UILabel>())
@@ -115,42 +118,89 @@ public static class Host
 		return true;
 	}
 
-	// Joins an online game as the lobby's screens do: connects to the Photon stand-in, opens a room
-	// of the type ("Free" hangout, "Soccer", "watch" to watch a cone race, else a cone race) and
-	// loads the track.
+	// Joins an online game as the lobby's screens do. Connected to the lobby, it joins the first
+	// listed room on the track of that type ("Free" a hangout, the soccer arena's room, else a cone
+	// race) through RoomJoiner, with its checks, password and token ("watch" joins it as a watcher);
+	// with none listed it opens one with the lobby's Create_Room and loads the track for it, as quick
+	// play does. Frames run until the online game runs in the level (five seconds at most).
 	static void Online(string track, string type)
 	{
 		if (track == null) return;
 		if (PhotonNetwork.inRoom) { Console.WriteLine("already in a room"); return; }
-		if (!PhotonNetwork.connected) PhotonNetwork.ConnectUsingSettings(NetworkLobby.photonVersion);
-		for (int i = 0; i < 10 && PhotonNetwork.connectionStateDetailed != ClientState.JoinedLobby; i++) EngineLoop.Frame();
-		var watcher = new ExitGames.Client.Photon.Hashtable();
-		watcher["watcher"] = type == "watch";
-		PhotonNetwork.player.SetCustomProperties(watcher);
-		var options = new RoomOptions { maxPlayers = 6, customRoomProperties = new ExitGames.Client.Photon.Hashtable() };
-		options.customRoomProperties["RoomType"] = type == "watch" ? null : type;
-		PhotonNetwork.CreateRoom(null, options, null);
-		for (int i = 0; i < 10 && !PhotonNetwork.inRoom; i++) EngineLoop.Frame();
-		if (!PhotonNetwork.inRoom) { Console.WriteLine("no room"); return; }
-		Application.LoadLevel(track);
+		if (track == Levels.SoccerLevel && !ToggleUnlockButton.SoccerArena) { GuiManager.ShowYouDontHaveSoccerArena(); return; }
+		// What the online menu sets on opening.
+		PhotonNetwork.playerName = PlayerPrefsWrapper.GetString("playerName", "guest" + UnityEngine.Random.Range(0, 999));
+		PhotonNetwork.player.customProperties["version"] = NetworkLobby.version;
+		NetworkLobby.guiState = "PhotonStartMultiPlayer";
+		NetworkLobby.Connect();
+		for (int i = 0; i < 100 && PhotonNetwork.connectionStateDetailed != ClientState.JoinedLobby; i++) EngineLoop.Frame();
+		string roomType = track == Levels.SoccerLevel ? "Soccer" : type == "Free" ? "Free" : string.Empty;
+		var room = Array.Find(PhotonNetwork.GetRoomList(), r => track.Equals(r.customProperties["gameTrack"]) && roomType.Equals(r.customProperties["RoomType"] ?? string.Empty));
+		if (room != null)
+			RoomJoiner.Join(room, null, type == "watch");
+		else if (type == "watch") { Console.WriteLine("no game to watch on " + track); return; }
+		else
+		{
+			PlayerPrefsWrapper.SetString("RoomType", roomType);
+			NetworkLobby.Instance.StartCoroutine(NetworkLobby.Instance.Create_Room(track));
+			for (int i = 0; i < 100 && PhotonNetwork.connectionStateDetailed != ClientState.Joined; i++) EngineLoop.Frame();
+			if (!PhotonNetwork.inRoom) { Console.WriteLine("no room"); return; }
+			NetworkLobby.Instance.StartCoroutine(NetworkLobby.Instance.LoadLevel(track, 1, (float)PhotonNetwork.time));
+		}
+		for (float t = 0f; t < 5f && !InOnlineLevel(); t += EngineLoop.FrameSeconds) EngineLoop.Frame();
 		EngineLoop.Frame();
-		var loaded = new ExitGames.Client.Photon.Hashtable();
-		loaded["levelIsLoaded"] = true;
-		PhotonNetwork.player.SetCustomProperties(loaded);
 	}
 
-	// Another player of the cloud joins the room and drives in with the default car, whose owner and
-	// name its client tells.
+	static bool InOnlineLevel()
+	{
+		var online = InitializeMultiplayerTimeTrialMode.instance;
+		return online != null && online.enabled;
+	}
+
+	// Another player of the cloud joins the room with the properties its game publishes there: its
+	// version and, when the room's game is on (its game then follows into the level), its start,
+	// state and football team (the smaller one). Only while this player is in the level does its car
+	// drive in, the default car, whose owner and name its client tells.
 	static void Player(string name)
 	{
 		if (name.Length == 0) return;
 		if (!PhotonNetwork.inRoom) { Console.WriteLine("not in a room"); return; }
-		var player = PhotonCloud.AddPlayer(PhotonNetwork.room, name);
-		var spawn = GameObject.Find("carSpawnPoint");
-		Vector3 beside = Vector3.right * 5f * (PhotonNetwork.room.playerCount - 1);
-		var car = PhotonCloud.Instantiate(player, "LandCruiser", (spawn != null ? spawn.transform.position : Vector3.zero) + beside, Quaternion.identity);
-		car.GetComponent<PhotonView>().RPC("receiveOwner", PhotonTargets.All, player);
-		car.GetComponent<PhotonView>().RPC("receiveName", PhotonTargets.All, name);
+		var room = PhotonNetwork.room;
+		bool playing = true.Equals(room.customProperties["gameIsPlaying"]);
+		var published = new ExitGames.Client.Photon.Hashtable();
+		published["version"] = NetworkLobby.version;
+		if (playing)
+		{
+			published["gameStarted"] = true;
+			published["startTime"] = (float)PhotonNetwork.time;
+			published["levelIsLoaded"] = true;
+			published["state"] = "InGame";
+		}
+		if (playing && "Soccer".Equals(room.customProperties["RoomType"]))
+		{
+			int red = PhotonNetwork.playerList.Count(p => Equals(p.customProperties["FootballTeam"], (int)FootballTeam.Red));
+			int blue = PhotonNetwork.playerList.Count(p => Equals(p.customProperties["FootballTeam"], (int)FootballTeam.Blue));
+			published["FootballTeam"] = (int)(red <= blue ? FootballTeam.Red : FootballTeam.Blue);
+		}
+		var player = PhotonCloud.AddPlayer(room, name);
+		player.SetCustomProperties(published);
+		if (InOnlineLevel())
+		{
+			var spawn = GameObject.Find("carSpawnPoint");
+			Vector3 beside = Vector3.right * 5f * (room.playerCount - 1);
+			var car = PhotonCloud.Instantiate(player, "LandCruiser", (spawn != null ? spawn.transform.position : Vector3.zero) + beside, Quaternion.identity);
+			car.GetComponent<PhotonView>().RPC("receiveOwner", PhotonTargets.All, player);
+			car.GetComponent<PhotonView>().RPC("receiveName", PhotonTargets.All, name);
+		}
+		EngineLoop.Frame();
+	}
+
+	// Another player leaves the room (if it led the room, the lead passes on).
+	static void Leave(string name)
+	{
+		var player = PhotonNetwork.inRoom ? Array.Find(PhotonNetwork.playerList, p => p.name == name && p != PhotonNetwork.player) : null;
+		if (player == null) { Console.WriteLine("no player " + name + " in the room"); return; }
+		PhotonCloud.RemovePlayer(PhotonNetwork.room, player);
 		EngineLoop.Frame();
 	}
 

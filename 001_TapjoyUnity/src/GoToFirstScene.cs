@@ -56,7 +56,7 @@ public class GoToFirstScene : MonoBehaviour {
                 }
                 if (NetworkLobby.EnableMultiplayerFixV0)
                     PhotonNetwork.RemoveRPCs(PhotonNetwork.player);
-                // Disconnecting only starts here; this path does not load a scene.
+                // Disconnecting only starts here; once disconnected, the lobby loads the garage.
                 PhotonNetwork.Disconnect();
 
             }

@@ -155,6 +155,16 @@ public class InitializeMultiplayerTimeTrialMode : MonoBehaviour
 			SpawnCone();
 	}
 
+	// A player who comes to lead the room keeps the game going as the master did: the room shows
+	// as playing and a cone race has its cone out (which a watcher then watches).
+	void OnMasterClientSwitched(PhotonPlayer master)
+	{
+		if (!enabled || isGameOver || master != PhotonNetwork.player || nextCone != null) return;
+		PreStartMultiplayerMode();
+		if (running && isWatcher)
+			Watch();
+	}
+
 	public void StartMultiplayerMode()
 	{
 		if (enabled == false) return;
@@ -203,6 +213,13 @@ public class InitializeMultiplayerTimeTrialMode : MonoBehaviour
 			}
 		}
 
+		// Under two minutes from the end, the master client closes the room to newcomers.
+		if (!isFreeMode && PhotonNetwork.isMasterClient && gameTime - totalTime < 120f && !true.Equals(PhotonNetwork.room.customProperties["sessionIsBlocked"]))
+		{
+			Hashtable blocked = new Hashtable();
+			blocked["sessionIsBlocked"] = true;
+			PhotonNetwork.room.SetCustomProperties(blocked);
+		}
 		if (!isFreeMode && totalTime >= gameTime)
 			GameOver();
 	}
@@ -261,6 +278,12 @@ public class InitializeMultiplayerTimeTrialMode : MonoBehaviour
 	{
 		running = false;
 		isGameOver = true;
+		if (PhotonNetwork.isMasterClient)
+		{
+			Hashtable over = new Hashtable();
+			over["gameIsPlaying"] = false;
+			PhotonNetwork.room.SetCustomProperties(over);
+		}
 		int place = 1;
 		int players = Mathf.Max(1, PhotonNetwork.playerList.Length);
 		FootballGameController football = FootballGameController.Instance;

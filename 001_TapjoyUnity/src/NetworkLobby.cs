@@ -160,6 +160,15 @@ public class NetworkLobby : Photon.MonoBehaviour
 		FindingBestRegion = false;
 	}
 
+	// Photon's message: the connection ended (the exit button, or a lost connection). In an online
+	// level the player goes back to the garage, as the offline exit does.
+	void OnDisconnectedFromPhoton()
+	{
+		InitializeMultiplayerTimeTrialMode online = InitializeMultiplayerTimeTrialMode.instance;
+		if (online != null && online.enabled)
+			ProgressLoadingLevel.loadLevel(NetworkChecker.sceneToLoad);
+	}
+
 	// 3 bars under 100 ms, 2 under 200, 1 under 400, else (or unreached) none.
 	public static int GetSignalStrength(string regionCode)
 	{
@@ -196,13 +205,13 @@ public class NetworkLobby : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// The lobby's rooms whose name holds the filter, fullest first.
+	/// The lobby's rooms whose host's name (as the room publishes it) holds the filter, fullest first.
 	/// </summary>
 	public static void getSortedRoomsList(ref List<RoomInfo> rooms, string nameFilter = null)
 	{
 		rooms = new List<RoomInfo>(PhotonNetwork.GetRoomList());
 		if (!string.IsNullOrEmpty(nameFilter))
-			rooms.RemoveAll(r => r.name.IndexOf(nameFilter, StringComparison.OrdinalIgnoreCase) < 0);
+			rooms.RemoveAll(r => HostName(r, null).IndexOf(nameFilter, StringComparison.OrdinalIgnoreCase) < 0);
 		rooms.Sort((a, b) => a.playerCount != b.playerCount ? b.playerCount.CompareTo(a.playerCount) : string.CompareOrdinal(a.name, b.name));
 	}
 
@@ -210,8 +219,13 @@ public class NetworkLobby : Photon.MonoBehaviour
 	{
 		rooms = new List<WebRoomInfo>(webRoomList);
 		if (!string.IsNullOrEmpty(nameFilter))
-			rooms.RemoveAll(r => r.GameId.IndexOf(nameFilter, StringComparison.OrdinalIgnoreCase) < 0);
+			rooms.RemoveAll(r => HostName(null, r).IndexOf(nameFilter, StringComparison.OrdinalIgnoreCase) < 0);
 		rooms.Sort((a, b) => a.ActorNr != b.ActorNr ? b.ActorNr.CompareTo(a.ActorNr) : string.CompareOrdinal(a.GameId, b.GameId));
+	}
+
+	static string HostName(RoomInfo room, WebRoomInfo webRoom)
+	{
+		return Properties(room, webRoom)["playerName"] as string ?? string.Empty;
 	}
 
 	// Photon's messages: the lobby's room list changed.
@@ -315,7 +329,8 @@ public class NetworkLobby : Photon.MonoBehaviour
 		Hashtable properties = new Hashtable();
 		properties["version"] = version;
 		properties["gameTrack"] = track;
-		properties["RoomType"] = PlayerPrefsWrapper.GetString("RoomType", string.Empty);
+		// The soccer arena's room is a soccer room, whichever screen made it.
+		properties["RoomType"] = track == "SoccerDrift" ? "Soccer" : PlayerPrefsWrapper.GetString("RoomType", string.Empty);
 		properties["room_password"] = PlayerPrefsWrapper.GetString("room_password", string.Empty);
 		properties["playerName"] = PhotonNetwork.playerName;
 		properties["Country"] = EncryptedPlayerPrefs.GetString("Country", ConfigFile.defaultFlag);

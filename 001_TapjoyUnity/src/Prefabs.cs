@@ -805,6 +805,12 @@ public static class Prefabs
 		LeaderBoardItemIcon icon = row.AddComponent<LeaderBoardItemIcon>();
 		icon.avatar = Child(row, "avatar");
 		icon.avatar.AddComponent<UITexture>();
+		// Join or watch the race the player is in (shown by the board while it runs).
+		GameObject joinWatch = Child(row, "JoinWatch");
+		joinWatch.AddComponent<BoxCollider>();
+		icon.joinWatchButton = joinWatch.AddComponent<JoinWatchButton>();
+		icon.joinWatchButton.joinLabel = Label(joinWatch, "Join", "Join");
+		icon.joinWatchButton.watchLabel = Label(joinWatch, "Watch", "Watch");
 	}
 
 	/// <summary>
@@ -1313,7 +1319,10 @@ public static class Prefabs
 	static GameObject OnlineMenu()
 	{
 		GameObject go = new GameObject("photon_multiplayer_menu");
-		Button(go, "ShowAllRooms", null, false).AddComponent<PhotonShowAllRoomsButton>();
+		GameObject showAll = Button(go, "ShowAllRooms", null, false);
+		showAll.AddComponent<PhotonShowAllRoomsButton>();
+		// The menu's opening activates it (PhotonStartMultiPlayer).
+		showAll.AddComponent<UIRadioButton>();
 		Picker("Modes", System.Array.ConvertAll(ModeListData.Get().modes, m => m.name),
 			(item, i) => item.AddComponent<PhotonModeButton>().index = i).transform.parent = go.transform;
 

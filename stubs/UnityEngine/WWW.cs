@@ -1,12 +1,14 @@
 // Engine stand-in (UnityEngine): WWW and WWWForm over real HTTP, to loopback addresses only; a
 // request to any other host fails at once and sends nothing. A file:// URL reads the local file
-// at once. Ping sends nothing.
+// at once. Ping pings the host of the PING_HOST setting, never the address the code names.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -140,13 +142,50 @@ namespace UnityEngine
 		public void Dispose() { }
 	}
 
-	/// <summary>Sends nothing: the ping never completes.</summary>
+	/// <summary>
+	/// Pings the host of the PING_HOST setting (default this machine's loopback) in place of the
+	/// address the code names, and reports the measured round trip in milliseconds. Where ICMP may
+	/// not be sent (no root), the round trip is that of a TCP connection to the echo port, which the
+	/// host answers or refuses. The first look at isDone waits for the answer (at most a second), so
+	/// the frames of the virtual clock see it; an unanswered ping never completes.
+	/// </summary>
 	public sealed class Ping
 	{
-		public Ping(string address) { ip = address; }
-		public string ip { get; private set; }
-		public bool isDone { get { return false; } }
-		public int time { get { return -1; } }
+		const int Timeout = 1000;
+		readonly Task<int> reply;
+
+		public Ping(string address)
+		{
+			string host = Environment.GetEnvironmentVariable("PING_HOST") ?? "127.0.0.1";
+			reply = Task.Run(() => Measure(host));
+		}
+
+		public bool isDone { get { return reply.Result >= 0; } }
+		public int time { get { return reply.Result; } }
 		public void DestroyPing() { }
+
+		static int Measure(string host)
+		{
+			try
+			{
+				var answer = new System.Net.NetworkInformation.Ping().Send(host, Timeout);
+				return answer.Status == IPStatus.Success ? (int)answer.RoundtripTime : -1;
+			}
+			// No ICMP without root here: the ping utility is missing or may not send.
+			catch (Exception failed) when (failed is PingException || failed is PlatformNotSupportedException)
+			{
+				var clock = System.Diagnostics.Stopwatch.StartNew();
+				using (var socket = new Socket(SocketType.Stream, ProtocolType.Tcp))
+				{
+					try
+					{
+						if (!socket.ConnectAsync(host, 7).Wait(Timeout)) return -1;
+					}
+					catch (AggregateException e) when ((e.InnerException as SocketException)?.SocketErrorCode == SocketError.ConnectionRefused) { }
+					catch (AggregateException) { return -1; }
+				}
+				return (int)clock.ElapsedMilliseconds;
+			}
+		}
 	}
 }

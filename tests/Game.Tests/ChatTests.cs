@@ -11,7 +11,7 @@ using Xunit;
 public class ChatTests : GameTest
 {
 	// Another player's chat client in this process: it keeps the private messages it gets.
-	class OtherPlayer : IChatClientListener
+	internal class OtherPlayer : IChatClientListener
 	{
 		public readonly ChatClient client;
 		public readonly string name;

@@ -222,19 +222,23 @@ public class GarageTests : GameTest
 	}
 
 	[Fact]
-	public void OnlineDifficultyGivesUpWhenTheServerDoesNotAnswer()
+	public void OnlineDifficultyPingsTheMasterServerAndGoesOnToCreateTheRoom()
 	{
 		Host.Boot();
-		PlayerPrefsWrapper.SetString("gameType", "multiplayer");
+		EngineLoop.Run(0.5f);
+		// In the online lobby, whose region search pinged every region (PING_HOST answers at once).
+		Click("Multiplayer");
+		EngineLoop.Run(5f);
+		Assert.Equal(3, NetworkLobby.GetSignalStrength("eu"));
+		// The difficulty screen after a track in a multiplayer game takes the first difficulty.
+		PlayerPrefsWrapper.SetString("gameTrack", Levels.FreeRoamLevel);
 		Object.Instantiate(Resources.Load<GameObject>("select_difficulty_gui"));
 		EngineLoop.Frame();
 		Assert.Equal("Easy", PlayerPrefsWrapper.GetString("gameDifficulty"));
-		EngineLoop.Run(4f);
-		Assert.True(Shown("Messages/PleaseWait"));
-		EngineLoop.Run(3f);
-		Assert.False(Shown("Messages/PleaseWait"));
-		Assert.False(PhotonNetwork.inRoom);
-		Assert.Equal(0, PlayerPrefsWrapper.GetInt("gameTime"));
+		EngineLoop.Run(2f);
+		Assert.True(PhotonNetwork.isMasterClient);
+		Assert.Equal(Levels.FreeRoamLevel, PhotonNetwork.room.customProperties["gameTrack"]);
+		Assert.Equal(15 * 60, PlayerPrefsWrapper.GetInt("gameTime"));
 	}
 
 	[Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
@@ -61,7 +62,7 @@ public class LobbyTests : GameTest
 	}
 
 	// A room's properties as NetworkLobby.Create_Room publishes them.
-	static Hashtable RaceRoom(string host, double version = 1.0, string roomType = "", string password = "")
+	internal static Hashtable RaceRoom(string host, double version = 1.0, string roomType = "", string password = "")
 	{
 		var p = new Hashtable();
 		p["version"] = version;
@@ -99,6 +100,7 @@ public class LobbyTests : GameTest
 
 		Assert.Equal("Rami", PhotonNetwork.playerName);
 		Assert.True(Shown("photon_multiplayer_menu"));
+		Assert.True(Find("ShowAllRooms").GetComponent<UIRadioButton>().isActive);
 		// The fullest room comes first.
 		Assert.Equal("Sami", Text("Rooms/Room0/Host"));
 		Assert.Equal("2/6", Text("Rooms/Room0/Players"));
@@ -111,14 +113,43 @@ public class LobbyTests : GameTest
 		Assert.False(Shown("Rooms/Room1/Join"));
 		Assert.Single(Object.FindObjectsOfType<UILabel>(), l => l.name == "NewClient");
 
-		// A room that opens later is listed; the filter keeps the rooms whose name holds it.
+		// A room that opens later is listed; the filter keeps the rooms whose host's name holds it.
 		PhotonCloud.CreateRoom("late", 4, RaceRoom("Lina"), "Lina");
 		EngineLoop.Run(0.2f);
 		Assert.Equal("Lina", Text("Rooms/Room1/Host"));
-		Assert.True(Host.Execute("type Filter at"));
+		Assert.True(Host.Execute("type Filter lin"));
 		Click("Search");
 		Assert.Equal("Lina", Text("Rooms/Room0/Host"));
 		Assert.False(Shown("Rooms/Room1"));
+	}
+
+	// The host's online opens the room through the lobby, another player comes in with what its game
+	// publishes; the Main Menu button leaves for the garage, whose room list shows the room.
+	[Fact]
+	public void OnlineOpensARoomThroughTheLobby_MainMenuLeavesForTheGarageWhereTheListShowsIt()
+	{
+		PlayerPrefsWrapper.SetString("playerName", "Rami");
+		Host.Boot();
+		Assert.True(Host.Execute("online " + Levels.FreeRoamLevel + " Free"));
+		Assert.True(PhotonNetwork.isMasterClient);
+		Assert.Equal("Free", PhotonNetwork.room.customProperties["RoomType"]);
+		Assert.Equal(1.0, PhotonNetwork.room.customProperties["version"]);
+		Assert.Equal(true, PhotonNetwork.player.customProperties["levelIsLoaded"]);
+		Assert.True(Host.Execute("player Sami"));
+		var sami = PhotonNetwork.playerList.Single(p => p.name == "Sami").customProperties;
+		Assert.Equal(true, sami["gameStarted"]);
+		Assert.Equal("InGame", sami["state"]);
+		Assert.Equal(2, Object.FindObjectsOfType<NetworkRigidbody>().Length);
+
+		Click("UI Root/Main Menu Button");
+		RunUntilLoaded(NetworkChecker.sceneToLoad, 5f);
+		Assert.False(PhotonNetwork.connected);
+		EngineLoop.Run(0.5f);
+		Click("Multiplayer");
+		EngineLoop.Run(5f);
+		Assert.Equal("Rami", Text("Rooms/Room0/Host"));
+		Assert.Equal("1/6", Text("Rooms/Room0/Players"));
+		Assert.Equal("Started", Text("Rooms/Room0/State"));
 	}
 
 	[Fact]
@@ -266,6 +297,56 @@ public class LobbyTests : GameTest
 		Assert.Equal(true, room["gameIsPlaying"]);
 		HasSessionToken();
 		Assert.Equal("InGame", NetworkLobby.Instance.state);
+	}
+
+	[Fact]
+	public void ASoccerQuickMatchOpensASoccerRoomThatTheNextSoccerQuickMatchJoins()
+	{
+		GoogleIAB.SetPaidForTest(InAppProducts.SoccerArenaInApp);
+		Host.Boot();
+		EngineLoop.Run(0.5f);
+		Click("SoccerPlay");
+		Click("Messages/YouDontHaveSoccerArena/Buy");
+		RunUntilLoaded(Levels.SoccerLevel, 30f);
+		Assert.True(PhotonNetwork.isMasterClient);
+		Assert.Equal("Soccer", PhotonNetwork.room.customProperties["RoomType"]);
+		string soccer = PhotonNetwork.room.name;
+		EngineLoop.Run(1f);
+		Assert.True(Host.Execute("player Sami"));
+		Click("UI Root/Main Menu Button");
+		RunUntilLoaded(NetworkChecker.sceneToLoad, 5f);
+
+		EngineLoop.Run(0.5f);
+		Click("SoccerPlay");
+		RunUntilLoaded(Levels.SoccerLevel, 10f);
+		Assert.Equal(soccer, PhotonNetwork.room.name);
+		Assert.False(PhotonNetwork.isMasterClient);
+	}
+
+	[Fact]
+	public void TheMasterClosesItsRoomTwoMinutesBeforeTheEndAndShowsItOverAtTheEnd()
+	{
+		// The length the online screens save.
+		PlayerPrefsWrapper.SetInt("gameTime", 130);
+		Host.Boot();
+		Assert.True(Host.Execute("online " + Levels.FreeRoamLevel));
+		Assert.True(Host.Execute("player Sami"));
+		var room = PhotonNetwork.room;
+		EngineLoop.Run(12f);
+		Assert.Equal(false, room.customProperties["sessionIsBlocked"]);
+		EngineLoop.Run(10f);
+		Assert.Equal(true, room.customProperties["sessionIsBlocked"]);
+		Assert.Equal(true, room.customProperties["gameIsPlaying"]);
+		EngineLoop.Run(120f);
+		Assert.Equal(false, room.customProperties["gameIsPlaying"]);
+
+		// Joining it again is refused with the notice.
+		Click("UI Root/Main Menu Button");
+		RunUntilLoaded(NetworkChecker.sceneToLoad, 5f);
+		EngineLoop.Run(0.5f);
+		Assert.True(Host.Execute("online " + Levels.FreeRoamLevel));
+		Assert.True(Dialog("LessThanTwoMinutesLeft"));
+		Assert.False(PhotonNetwork.inRoom);
 	}
 
 	[Fact]

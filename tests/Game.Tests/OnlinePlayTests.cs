@@ -195,7 +195,12 @@ public class OnlinePlayTests : GameTest
 	[Fact]
 	public void ABallInAGoalScoresForTheOtherTeamAndComesBackToTheCentre()
 	{
+		// The soccer arena is bought first.
+		GoogleIAB.SetPaidForTest(InAppProducts.SoccerArenaInApp);
 		Host.Boot();
+		Assert.True(Host.Execute("online " + Levels.SoccerLevel));
+		Assert.True(Host.Execute("click Messages/YouDontHaveSoccerArena/Buy"));
+		Assert.True(Host.Execute("wait 0.5"));
 		var mode = Online(Levels.SoccerLevel, "Soccer");
 		var football = FootballGameController.Instance;
 		Assert.Equal(FootballTeam.Red, mode.rigidPlayer.footballTeam);
@@ -226,9 +231,17 @@ public class OnlinePlayTests : GameTest
 	[Fact]
 	public void TheWatcherFollowsTheConeThenEachCarInTurn()
 	{
+		// Bob's race, which this player left, is watched; Bob leaves and this player leads the race.
 		Host.Boot();
+		Online(Levels.FreeRoamLevel, null);
+		Assert.True(Host.Execute("player Bob"));
+		Assert.True(Host.Execute("click UI Root/Main Menu Button"));
+		Assert.True(Host.Execute("wait 2"));
 		var mode = Online(Levels.FreeRoamLevel, "watch");
 		Assert.Null(mode.PlayerCar);
+		Assert.Null(Object.FindObjectOfType<WatcherGui>());
+		Assert.True(Host.Execute("leave Bob"));
+		Assert.True(PhotonNetwork.isMasterClient);
 		Assert.True(Host.Execute("player Bob"));
 		Assert.True(Host.Execute("player Cat"));
 		var gui = Object.FindObjectOfType<WatcherGui>();

@@ -228,6 +228,41 @@ public class ProfileTests : GameTest
 		Assert.Null(GameObject.Find("DriftKingBoard"));
 	}
 
+	// A12.4: a player on the board plays in a race whose racers are all in; its row offers to watch
+	// the race, and the click joins it as a watcher.
+	[Fact]
+	public void ABoardRowOfAPlayerInARaceOffersToWatchIt()
+	{
+		Rival("2000", "Rival", "MYXP", "900", "week_xp", "900");
+		var properties = LobbyTests.RaceRoom("Rival");
+		properties["gameIsPlaying"] = true;
+		properties["Full"] = true;
+		properties["PlayersCount"] = 2;
+		properties["MaxPlayers"] = 2;
+		var race = PhotonCloud.CreateRoom("race", 6, properties);
+		PhotonCloud.AddPlayer(race, "Rival").customProperties["gameStarted"] = true;
+		PhotonCloud.AddPlayer(race, "Sami");
+		Host.Boot();
+		EngineLoop.Run(0.5f);
+		new ChatTests.OtherPlayer("2000", "Rival").client.SetOnlineStatus(ExitGames.Client.Photon.Chat.ChatUserStatus.Playing, "race");
+
+		Click("Leaderboard");
+		EngineLoop.Run(5f);
+		const string row = "DriftKingBoard/Pages/Overall/player_0";
+		Assert.Equal("Rival", Text(row + "/playerlabel"));
+		var button = Find(row).GetComponent<LeaderBoardItemIcon>().joinWatchButton;
+		Assert.True(button.gameObject.activeInHierarchy);
+		Assert.True(button.watchLabel.gameObject.activeSelf);
+		Assert.False(button.joinLabel.gameObject.activeSelf);
+		Click(row + "/JoinWatch");
+		EngineLoop.Run(8f);
+		Assert.Equal(Levels.FreeRoamLevel, Application.loadedLevelName);
+		Assert.Equal("race", PhotonNetwork.room.name);
+		Assert.Equal(true, PhotonNetwork.player.customProperties["watcher"]);
+		Assert.True(InitializeMultiplayerTimeTrialMode.instance.isWatcher);
+		Assert.Null(InitializeMultiplayerTimeTrialMode.instance.PlayerCar);
+	}
+
 	// A7.3
 	[Fact]
 	public void ConeBoardRanksThePlayersConesPerDifficulty()
