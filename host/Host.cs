@@ -70,8 +70,13 @@ public static class Host
 				Input.Release(key);
 				EngineLoop.Frame();
 				break;
+			case "hold":
+				int last = line.Trim().LastIndexOf(' ');
+				if (last < 5) break;
+				Hold(line.Trim().Substring(5, last - 5).Trim(), float.Parse(line.Trim().Substring(last + 1), System.Globalization.CultureInfo.InvariantCulture));
+				break;
 			case "click":
-				var clicked = Target(line.Trim().Substring(5).Trim());
+				var clicked = Target(line.Trim().Substring(5).Trim(), true);
 				if (clicked == null) break;
 				UICamera.selectedObject = clicked;
 				clicked.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
@@ -80,7 +85,7 @@ public static class Host
 				EngineLoop.Frame();
 				break;
 			case "type":
-				var typed = Target(arg);
+				var typed = Target(arg, true);
 				var input = typed == null ? null : typed.GetComponent<UIInput>();
 				if (input == null) { Console.WriteLine("no input " + arg); break; }
 				input.text = rest ?? string.Empty;
@@ -91,9 +96,17 @@ public static class Host
 				var receiver = Target(arg);
 				if (receiver == null || rest == null) break;
 				string[] message = rest.Split(new[] { ' ' }, 2);
+				if (Array.IndexOf(Sendable, message[0]) < 0) { Console.WriteLine("can't send " + message[0] + ": only the engine's messages are sent"); break; }
 				object value = message.Length > 1 ? Argument(message[1]) : null;
 				if (message[0].StartsWith("OnCollision") && value is Collider) value = new Collision { collider = (Collider)value };
 				receiver.SendMessage(message[0], value, SendMessageOptions.DontRequireReceiver);
+				EngineLoop.Frame();
+				break;
+			case "slide":
+				var slid = Target(arg, true);
+				var slider = slid == null ? null : slid.GetComponent<UISlider>();
+				if (slider == null) { Console.WriteLine("no slider " + arg); break; }
+				slider.sliderValue = float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture);
 				EngineLoop.Frame();
 				break;
 			case "online":
@@ -105,7 +118,7 @@ public static class Host
 			case "labels":
 				// A label scaled to nothing (a collapsed row) isn't drawn.
 				foreach (var label in Object.FindObjectsOfType<UILabel>())
-					if (label.transform.lossyScale.y != 0f)
+					if (Shown(label.gameObject))
 						Console.WriteLine(PathOf(label.transform) + ": " + label.text);
 				break;
 			default:
@@ -154,13 +167,48 @@ public static class Host
 		EngineLoop.Frame();
 	}
 
-	// An object by name or path, as `labels` prints paths (names may hold slashes).
-	static GameObject Target(string name)
+	// The messages `send` delivers: the engine's own, and the game's few whose senders are not in
+	// the game (the ad countdown, the replay recorder, more games).
+	static readonly string[] Sendable = { "OnTriggerEnter", "OnTriggerStay", "OnTriggerExit", "OnCollisionEnter", "OnCollisionExit", "OnMouseDown", "OnMouseUp",
+		"OnBecameVisible", "OnBecameInvisible", "StartTimer", "startRecording", "stopRecording", "playRecording", "saveRecording",
+		"loadRecording", "ShowMoreGames" };
+
+	// A key (a KeyCode name) held down for that long, else the named object pressed that long.
+	static void Hold(string name, float seconds)
 	{
-		var go = GameObject.Find(name) ?? Object.FindObjectsOfType<Transform>()
-			.Select(t => t.gameObject).FirstOrDefault(g => PathOf(g.transform) == name || PathOf(g.transform).EndsWith("/" + name));
-		if (go == null) Console.WriteLine("no object " + name);
+		KeyCode key;
+		if (Enum.GetNames(typeof(KeyCode)).Contains(name, StringComparer.OrdinalIgnoreCase) && Enum.TryParse(name, true, out key))
+		{
+			Input.Press(key);
+			EngineLoop.Run(seconds);
+			Input.Release(key);
+			EngineLoop.Frame();
+			return;
+		}
+		var pressed = Target(name, true);
+		if (pressed == null) return;
+		UICamera.selectedObject = pressed;
+		pressed.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		EngineLoop.Run(seconds);
+		pressed.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		EngineLoop.Frame();
+	}
+
+	// An object by name or path, as `labels` prints paths (names may hold slashes); with shownOnly,
+	// as NGUI's camera reaches them, only one that is drawn.
+	static GameObject Target(string name, bool shownOnly = false)
+	{
+		var found = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+			.Where(g => g.name == name || PathOf(g.transform) == name || PathOf(g.transform).EndsWith("/" + name)).ToList();
+		var go = found.FirstOrDefault(g => !shownOnly || Shown(g));
+		if (go == null) Console.WriteLine(found.Count > 0 ? "nothing to click at " + name : "no object " + name);
 		return go;
+	}
+
+	// Active and not scaled to nothing (a collapsed row isn't drawn).
+	static bool Shown(GameObject go)
+	{
+		return go.activeInHierarchy && go.transform.lossyScale.y != 0f;
 	}
 
 	// An engine message's argument: the collider of a named object, the object itself, else the text.
@@ -181,7 +229,7 @@ public static class Host
 		Boot();
 		string line;
 		while (!Application.quitRequested && (line = Console.ReadLine()) != null && Execute(line)) { }
-		PlayerPrefs.Save();
+		EngineLoop.Quit();
 		return 0;
 	}
 }

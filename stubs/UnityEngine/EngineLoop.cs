@@ -343,6 +343,14 @@ namespace UnityEngine
 			return copy;
 		}
 
+		/// <summary>Ends the run as Unity quits: OnApplicationQuit to every script, the live objects destroyed (OnDisable, OnDestroy), then PlayerPrefs saved.</summary>
+		public static void Quit()
+		{
+			foreach (var mb in Live()) mb.Call("OnApplicationQuit");
+			foreach (var go in GameObject.sceneObjects.ToArray()) if (go.transform.parent == null && !go.destroyed) go.DestroyNow();
+			PlayerPrefs.Save();
+		}
+
 		/// <summary>Ends the world: every object, pending call and coroutine is gone, the clock is at zero.</summary>
 		public static void Reset()
 		{
@@ -358,6 +366,7 @@ namespace UnityEngine
 			pendingLevel = nextLevel = null;
 			Time.time = Time.realtimeSinceStartup = 0; fixedLag = 0; Time.fixedDeltaTime = 0.02f; Time.frameCount = 0; Time.timeScale = 1; levelLoadTime = 0;
 			Application.loadedLevelName = string.Empty;
+			Application.quitRequested = false;
 			Input.Clear();
 			Physics.hits.Clear();
 			PlayerPrefs.Reload();

@@ -50,7 +50,8 @@ namespace UnityEngine
 		}
 		public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(EngineLoop.levelNames[index]); }
 		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
-		public static void Quit() { PlayerPrefs.Save(); quitRequested = true; }
+		// The run ends after this frame: the host then calls EngineLoop.Quit.
+		public static void Quit() { quitRequested = true; }
 		public static bool quitRequested;
 	}
 

@@ -10,7 +10,9 @@ public class CoreTests : GameTest
 	class ClickReceiver : MonoBehaviour
 	{
 		public List<string> got = new List<string>();
-		void OnPress(bool down) { got.Add("press " + down); }
+		public float pressedFor;
+		float downAt;
+		void OnPress(bool down) { got.Add("press " + down); if (down) downAt = Time.time; else pressedFor = Time.time - downAt; }
 		void OnClick() { got.Add("click"); }
 	}
 
@@ -27,10 +29,64 @@ public class CoreTests : GameTest
 		var receiver = scene.AddComponent<ClickReceiver>();
 		Assert.True(Host.Execute("click _Inst_GarageScene"));
 		Assert.Equal(new[] { "press True", "press False", "click" }, receiver.got);
+		Assert.True(Host.Execute("hold _Inst_GarageScene 1"));
+		Assert.Equal(new[] { "press True", "press False", "click", "press True", "press False" }, receiver.got);
+		Assert.InRange(receiver.pressedFor, 0.99f, 1.01f);
 
 		Assert.True(Host.Execute("load Garage"));
 		Assert.NotNull(NetworkChecker.Instance);
 		Assert.False(Host.Execute("quit"));
+	}
+
+	class ThrottleProbe : MonoBehaviour
+	{
+		public CarControl car;
+		public float first = -1f, last;
+		void Update() { if (car.motorInput <= 0f) return; if (first < 0f) first = Time.time; last = Time.time; }
+	}
+
+	[Fact]
+	public void HoldKeepsAKeyDownForItsSeconds()
+	{
+		Host.Boot();
+		PlayerPrefsWrapper.SetString("gameLogicType", "free");
+		Assert.True(Host.Execute("load " + Levels.FreeRoamLevel));
+		EngineLoop.Run(13f);
+		var probe = new GameObject("probe").AddComponent<ThrottleProbe>();
+		probe.car = UnityEngine.Object.FindObjectOfType<InitializeFreeMode>().playerCar.GetComponent<CarControl>();
+		Assert.True(Host.Execute("hold UpArrow 2"));
+		Assert.InRange(probe.last - probe.first, 1.9f, 2.1f);
+	}
+
+	// Like NGUI's camera, the host clicks only what is drawn: a collapsed row is not.
+	[Fact]
+	public void ClickReachesOnlyWhatIsDrawn()
+	{
+		Host.Boot();
+		Assert.True(Host.Execute("click DriftClubButton"));
+		EngineLoop.Run(1f);
+		string output = ServicesTests.Output(() => Host.Execute("click DriftClub/JoinClub/List/Row1/Join"));
+		Assert.Contains("nothing to click", output);
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	// Quitting destroys the scene, whose OnDestroy saves the groups, and then saves the prefs.
+	[Fact]
+	public void AGroupMadeIsListedAgainAfterQuitAndANewStart()
+	{
+		InboxUIHandler.isVisible = false;
+		Console.SetIn(new StringReader("wait 11\nclick InboxButton\nwait 0.2\nclick GlobalChat/NewGroup\ntype CreateGroup/Input Drifters\n"
+			+ "click CreateGroup/Create\nclick Inbox/Camera/Close\nclick Exit\nclick Messages/Quit/OK\n"));
+		Assert.Equal(0, Host.Main());
+		Assert.Contains("1000_Drifters", File.ReadAllText(Path.Combine(dataDir, "PlayerPrefs.txt")));
+
+		EngineLoop.Reset();
+		InboxUIHandler.isVisible = false;
+		Host.Boot();
+		EngineLoop.Run(11f);
+		Assert.True(Host.Execute("click InboxButton"));
+		EngineLoop.Run(0.2f);
+		Assert.Equal("Drifters", GameObject.Find("GlobalChat/Groups/1000_Drifters/label").GetComponent<UILabel>().text);
 	}
 
 	public static IEnumerable<object[]> Records()

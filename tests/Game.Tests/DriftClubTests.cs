@@ -162,6 +162,9 @@ public class DriftClubTests : GameTest
 		Assert.False(DriftClubManager.boughtClub);
 		Assert.False(Active("CreateClub/Form"));
 		Assert.True(Active("CreateClub/Info/Buy"));
+		// The host can't forge the purchase's reply.
+		Assert.True(Host.Execute("send DriftClub/CreateClub OnBuyClubSucceed"));
+		Assert.False(Active("CreateClub/Form"));
 
 		GoogleIAB.SetPaidForTest(InAppProducts.clubInApp);
 		Click("DriftClub/CreateClub/Info/Buy");

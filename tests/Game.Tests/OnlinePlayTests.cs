@@ -49,7 +49,7 @@ public class OnlinePlayTests : GameTest
 		var control = car.GetComponent<CarControl>();
 		Assert.False(copy.transform.Find("Siren").gameObject.activeSelf);
 		Assert.True(Host.Execute("key L"));
-		Assert.True(Host.Execute("send MAIN ToggleSiren"));
+		Assert.True(Host.Execute("click Anchor - Bottom Right - CarControls/Siren"));
 		Input.Press(KeyCode.UpArrow);
 		Input.Press(KeyCode.LeftArrow);
 		EngineLoop.Run(2f);

@@ -22,7 +22,7 @@ public class ServicesTests : GameTest
 		base.Dispose();
 	}
 
-	static string Output(Action action)
+	internal static string Output(Action action)
 	{
 		var output = new StringWriter();
 		var console = Console.Out;

@@ -47,7 +47,7 @@ public class SettingsTests : GameTest
 		Assert.True(settings.bloom.isChecked);
 		Assert.False(settings.weather.isChecked);
 
-		settings.musicVolume.sliderValue = 0.9f;
+		Assert.True(Host.Execute("slide MusicVolume 0.9"));
 		Assert.Equal(0.9f, PlayerPrefsWrapper.GetFloat("MusicVolume"));
 		Assert.Equal(0.9f, Settings.MusicVolume);
 
