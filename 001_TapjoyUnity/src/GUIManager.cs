@@ -331,7 +331,7 @@ public class GUIManager : MonoBehaviour
             GameObject mainMenuButton = GameObject.Find("Main Menu Button");
             if (mainMenuButton)
             {
-                mainMenuButton.SendMessage("OnClick");
+                mainMenuButton.SendMessage("OnPress", true);
             }
         }
     }

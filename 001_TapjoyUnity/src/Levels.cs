@@ -124,6 +124,9 @@ public static class Levels
 		intro.sprite1 = Prefabs.Label(ui, "1", "1").gameObject;
 		intro.spriteGo = Prefabs.Label(ui, "Go", "Go").gameObject;
 		intro.spriteGoFootball = Prefabs.Label(ui, "GoFootball", "Go").gameObject;
+		// Hidden until the countdown shows them.
+		foreach (GameObject count in new GameObject[] { intro.sprite3, intro.sprite2, intro.sprite1, intro.spriteGo, intro.spriteGoFootball })
+			count.SetActive(false);
 
 		mode.skipIntroButton = Add<UIImageButton>(ui, "Skip Intro");
 		mode.startMultButton = Add<UIImageButton>(ui, "Start Multiplayer");
@@ -251,11 +254,22 @@ public static class Levels
 
 	/// <summary>
 	/// The race against AI cars: RacingSystem with its HUD (racingHUD, whose UI Root (3D) shows
-	/// the race and UI Root (2D) the result), the player's car and two AI cars, and the racing line
-	/// they follow round the loop.
+	/// the race and UI Root (2D) the result, which leaves or runs the race again), the player's car
+	/// and two AI cars, and the racing line they follow round the loop. It stands in the free-roam
+	/// scene, whose MAIN takes the player's input and pauses, but runs no mode and no fly-by of its
+	/// own: the race hands its car to the input.
 	/// </summary>
 	static void Race()
 	{
+		FreeRoam();
+		GameObject main = GameObject.Find("MAIN");
+		main.GetComponent<SetGameMode>().enabled = false;
+		main.GetComponent<PlayMakerProxy>().enabled = false;
+		main.GetComponent<PlayMakerProxy>().SkipIntroButton.SetActive(false);
+		// The ground beside the road.
+		GameObject offRoad = new GameObject("OffRoad");
+		offRoad.layer = LayerMask.NameToLayer("Groundouter");
+		offRoad.AddComponent<BoxCollider>();
 		GameObject line = new GameObject("RacingLine");
 		line.AddComponent<RacingLine>();
 		for (int i = 0; i < 8; i++)
@@ -311,6 +325,8 @@ public static class Levels
 		hud.finalOutOfTrackLabel = Prefabs.Label(hud.finalResultHud, "OutOfTrack", string.Empty);
 		hud.finalSpeedFinesLabel = Prefabs.Label(hud.finalResultHud, "SpeedFines", string.Empty);
 		hud.finalScoreValue = Prefabs.Label(hud.finalResultHud, "Score", string.Empty);
+		Calls(Prefabs.Button(hud.finalResultHud, "Exit", null, false), system, "Exit");
+		Calls(Prefabs.Button(hud.finalResultHud, "Restart", null, false), system, "Restart");
 		system.SetActive(true);
 		racing.aiCars.Add(RaceCar("AICar1", new Vector3(-4f, 0f, -48f), true));
 		racing.aiCars.Add(RaceCar("AICar2", new Vector3(4f, 0f, -52f), true));
@@ -324,7 +340,11 @@ public static class Levels
 		car.transform.position = position;
 		car.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
 		car.AddComponent<Rigidbody>();
-		car.AddComponent<CarControl>();
+		CarControl control = car.AddComponent<CarControl>();
+		control.WheelFL = Prefabs.Wheel(car, "WheelFL");
+		control.WheelFR = Prefabs.Wheel(car, "WheelFR");
+		control.WheelRL = Prefabs.Wheel(car, "WheelRL");
+		control.WheelRR = Prefabs.Wheel(car, "WheelRR");
 		AI4EdyVehiclePhysics physics = car.AddComponent<AI4EdyVehiclePhysics>();
 		physics.AI = car.AddComponent<ProRacingAI>();
 		physics.applyInput = ai;
@@ -408,11 +428,17 @@ public static class Levels
 		scene.AddComponent<CameraRotate>().cameraObject = camera;
 		Prefabs.Button(scene, "Exit", null, false).AddComponent<PopGuiButton>();
 		Prefabs.Button(scene, "PrivacyPolicyButton", null, false).AddComponent<PrivacyPolicyButton>();
-		// The garage's photo mode: its buttons open and close it and zoom the camera in steps.
+		// The garage's photo mode: its buttons open and close it and zoom the camera in steps; the
+		// zoom buttons show while it is open.
 		GameObject photo = Prefabs.Child(scene, "PhotoMode");
 		photo.AddComponent<DirectorGarage>();
 		foreach (string function in new string[] { "Open", "ZoomIn", "ZoomOut", "Close" })
 			Calls(Prefabs.Button(photo, function, null, false), photo, function);
+		GameObject[] zoom = { photo.transform.Find("ZoomIn").gameObject, photo.transform.Find("ZoomOut").gameObject };
+		Shows(photo.transform.Find("Open").gameObject, zoom, true);
+		Shows(photo.transform.Find("Close").gameObject, zoom, false);
+		foreach (GameObject button in zoom)
+			button.SetActive(false);
 		Prefabs.Button(scene, "SinglePlayer", null, false).AddComponent<SinglePlayerButton>();
 		Prefabs.Button(scene, "SettingsButton", null, false).AddComponent<SettingsButton>();
 		// Online: the lobby's menu and the quick matches.
@@ -456,6 +482,16 @@ public static class Levels
 		// Decorations shown during Ramadan, and during the scheduled national day.
 		Decoration(scene, "RamadanLights", string.Empty);
 		Decoration(scene, "NationalDayFlags", "NationalDay");
+	}
+
+	// Clicking the button shows (or hides) the objects.
+	static void Shows(GameObject button, GameObject[] objects, bool show)
+	{
+		button.AddComponent<EventListener>().OnClicked += (listener, data) =>
+		{
+			foreach (GameObject go in objects)
+				go.SetActive(show);
+		};
 	}
 
 	// A button that opens a screen of the main menu.

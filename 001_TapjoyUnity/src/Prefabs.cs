@@ -165,7 +165,7 @@ public static class Prefabs
 		return car;
 	}
 
-	static CarWheel Wheel(GameObject car, string name)
+	public static CarWheel Wheel(GameObject car, string name)
 	{
 		GameObject wheel = Child(car, name);
 		wheel.AddComponent<WheelCollider>();
@@ -421,24 +421,41 @@ public static class Prefabs
 		return go;
 	}
 
-	// The tracks: each is a level of Levels.
+	// The tracks: each is a level of Levels. The path level and the race take one player.
 	static Object TrackList()
 	{
 		TrackListData list = ScriptableObject.CreateInstance<TrackListData>();
-		TrackData desert = new TrackData();
-		desert.name = Levels.FreeRoamLevel;
-		desert.readableName = "Desert Drift";
-		desert.icon = "track_" + Levels.FreeRoamLevel;
-		desert.maxPlayers = 8;
-		list.tracks = new TrackData[] { desert };
+		list.tracks = new TrackData[] { Track(Levels.FreeRoamLevel, "Desert Drift", 8), Track(Levels.PathLevel, "Desert Path", 1), Track(Levels.RaceLevel, "Race", 1) };
 		return list;
+	}
+
+	static TrackData Track(string name, string readableName, int maxPlayers)
+	{
+		TrackData track = new TrackData();
+		track.name = name;
+		track.readableName = readableName;
+		track.icon = "track_" + name;
+		track.maxPlayers = maxPlayers;
+		return track;
 	}
 
 	static Object ModeList()
 	{
 		ModeListData list = ScriptableObject.CreateInstance<ModeListData>();
-		list.modes = new ModeData[] { Mode("Free Mode", "Free Roam", "free"), Mode("Time Trial", "Time Trial", "time") };
+		list.modes = new ModeData[] { Mode("Free Mode", "Free Roam", "free"), Mode("Time Trial", "Time Trial", "time"), Mode("Path", "Path", "path") };
 		return list;
+	}
+
+	// What an online game runs: hangouts and cone races, on the tracks that take more than one
+	// player; the others' names are null.
+	static string[] OnlineTracks()
+	{
+		return System.Array.ConvertAll(TrackListData.Get().tracks, t => t.maxPlayers > 1 ? t.name : null);
+	}
+
+	static string[] OnlineModes()
+	{
+		return System.Array.ConvertAll(ModeListData.Get().modes, m => m.logicType == "free" || m.logicType == "time" ? m.name : null);
 	}
 
 	static ModeData Mode(string name, string readableName, string logicType)
@@ -463,8 +480,8 @@ public static class Prefabs
 		return list;
 	}
 
-	// A picker screen: its items, named after their entries, are dragged by the camera whose grid
-	// holds the selected one.
+	// A picker screen: its items, named after their entries (none for a null name), are dragged by
+	// the camera whose grid holds the selected one.
 	static GameObject Picker(string name, string[] items, System.Action<GameObject, int> addButton)
 	{
 		GameObject go = new GameObject(name);
@@ -473,6 +490,8 @@ public static class Prefabs
 		camera.AddComponent<UIGridSelected>();
 		for (int i = 0; i < items.Length; i++)
 		{
+			if (items[i] == null)
+				continue;
 			GameObject item = Button(go, items[i], null, false);
 			item.AddComponent<UIDragCamera>().draggableCamera = draggable;
 			addButton(item, i);
@@ -1314,7 +1333,7 @@ public static class Prefabs
 	{
 		GameObject go = new GameObject("photon_multiplayer_menu");
 		Button(go, "ShowAllRooms", null, false).AddComponent<PhotonShowAllRoomsButton>();
-		Picker("Modes", System.Array.ConvertAll(ModeListData.Get().modes, m => m.name),
+		Picker("Modes", OnlineModes(),
 			(item, i) => item.AddComponent<PhotonModeButton>().index = i).transform.parent = go.transform;
 
 		GameObject form = Child(go, "CreateGame");
@@ -1324,8 +1343,8 @@ public static class Prefabs
 		create.privateGame = Checkbox(form, "PrivateGame", "room_private", "OnPrivateGame");
 		create.cycleMaps = Checkbox(form, "CycleMaps", "room_cycle_maps", "OnCycleMaps");
 		create.proMode = Checkbox(form, "ProMode", "room_pro_mode", string.Empty);
-		create.arena = FormGrid(form, "Arena", System.Array.ConvertAll(TrackListData.Get().tracks, t => t.name));
-		create.mode = FormGrid(form, "Mode", System.Array.ConvertAll(ModeListData.Get().modes, m => m.name));
+		create.arena = FormGrid(form, "Arena", OnlineTracks());
+		create.mode = FormGrid(form, "Mode", OnlineModes());
 		// A free-roam room has no maps to cycle.
 		foreach (IndexValue mode in create.mode.GetComponentsInChildren<IndexValue>(true))
 			if (mode.name == "Free Mode")
@@ -1338,14 +1357,16 @@ public static class Prefabs
 		return go;
 	}
 
-	// A grid of a form: a click selects an item, whose IndexValue holds its place, and the form
-	// hears the selection.
+	// A grid of a form: a click selects an item (none for a null name), whose IndexValue holds its
+	// place, and the form hears the selection.
 	static UIGridSelected FormGrid(GameObject form, string name, string[] items)
 	{
 		UIGridSelected grid = Child(form, name).AddComponent<UIGridSelected>();
 		grid.targets = new GameObject[] { form };
 		for (int i = 0; i < items.Length; i++)
 		{
+			if (items[i] == null)
+				continue;
 			GameObject item = Button(grid.gameObject, items[i], null, false);
 			item.AddComponent<IndexValue>().index = i;
 			UIButtonMessageObject select = item.AddComponent<UIButtonMessageObject>();
@@ -1435,7 +1456,7 @@ public static class Prefabs
 		multiplayer_changeModeButton mode = modeButton.AddComponent<multiplayer_changeModeButton>();
 		mode.label = modeButton.GetComponentInChildren<UILabel>();
 		mode.pref = "gameMode";
-		mode.modes = System.Array.ConvertAll(ModeListData.Get().modes, m => new multiplayer_changeModeButton.Mode { name = m.name });
+		mode.modes = System.Array.ConvertAll(System.Array.FindAll(OnlineModes(), m => m != null), m => new multiplayer_changeModeButton.Mode { name = m });
 		GameObject difficultyButton = Button(go, "Difficulty", null, false);
 		multiplayer_changeDifficultyButton difficulty = difficultyButton.AddComponent<multiplayer_changeDifficultyButton>();
 		difficulty.label = difficultyButton.GetComponentInChildren<UILabel>();
@@ -1471,7 +1492,7 @@ public static class Prefabs
 	// The online track screen: its pages are the tracks.
 	static GameObject OnlineTrackScreen()
 	{
-		GameObject go = Picker("photon_select_track_gui", System.Array.ConvertAll(TrackListData.Get().tracks, t => t.name),
+		GameObject go = Picker("photon_select_track_gui", OnlineTracks(),
 			(item, i) => item.AddComponent<PhotonTrackButton>().index = i);
 		go.AddComponent<UIGridPaging>().icons = Child(go, "Pages").transform;
 		return go;

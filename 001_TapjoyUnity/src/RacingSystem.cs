@@ -63,6 +63,14 @@ public class RacingSystem : MonoBehaviour {
 	void Start() {
 		
 		carControl = carObject.GetComponent<CarControl>();
+		// The player's input drives the car: the race hands it over as each mode's start does.
+		RelayGUIInput input = RelayGUIInput.instance;
+		if (input != null) {
+			CarMain carMain = input.GetComponent<CarMain>();
+			carMain.Cars[0] = carControl;
+			carMain.SelectCar(carControl);
+			input.callStart();
+		}
 		materialsName = new string[4];
 		
 		if(carControl == null) {
@@ -92,6 +100,7 @@ public class RacingSystem : MonoBehaviour {
 		if(!raceStarted && elapsed > 3){
 			raceStarted = true;
 			if(carControl) carControl.enabled = true;
+			if(RelayGUIInput.instance != null) RelayGUIInput.instance.enableControls = true;
 
 
 			foreach(GameObject aiCar in aiCars){

@@ -33,10 +33,10 @@ public class TrackListData : ScriptableObject
 		return null;
 	}
 
-	/// <summary>The level name of a track picked at random.</summary>
+	/// <summary>The level name of a track picked at random among those an online room can hold.</summary>
 	public static string GetRandom()
 	{
-		TrackData[] tracks = Get().tracks;
+		TrackData[] tracks = System.Array.FindAll(Get().tracks, t => t.maxPlayers > 1);
 		return tracks[Random.Range(0, tracks.Length)].name;
 	}
 }

@@ -11,7 +11,7 @@ public class GarageTests : GameTest
 	}
 
 	// Runs frames until the level is loaded, noting each level passed through.
-	static List<string> RunUntilLoaded(string level)
+	internal static List<string> RunUntilLoaded(string level)
 	{
 		var passed = new List<string>();
 		for (int i = 0; i < 100 && Application.loadedLevelName != level; i++)
@@ -75,6 +75,59 @@ public class GarageTests : GameTest
 		EngineLoop.Run(1f);
 		Assert.True(shutter == null);
 		Assert.False(ProgressLoadingLevel.progressBar.activeSelf);
+	}
+
+	// A2.6: the back key.
+	[Fact]
+	public void BackKeyClosesTheTopScreenAndInALevelPausesThenLeaves()
+	{
+		Host.Boot();
+		Click("SettingsButton");
+		Assert.True(Shown("UI Root (2D)(settings)"));
+		Assert.True(Host.Execute("key Escape"));
+		Assert.False(Shown("UI Root (2D)(settings)"));
+
+		PlayerPrefsWrapper.SetString("gameLogicType", "free");
+		Assert.True(Host.Execute("load " + Levels.FreeRoamLevel));
+		EngineLoop.Run(12f);
+		Assert.True(Host.Execute("key Escape"));
+		Assert.True(GUIManager.instance.pauseGame);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.True(Host.Execute("key Escape"));
+		RunUntilLoaded(NetworkChecker.sceneToLoad);
+		Assert.NotNull(GameObject.Find("_Inst_GarageScene/SinglePlayer"));
+	}
+
+	// A4.1: path mode and the race are single-player games.
+	[Fact]
+	public void PathModeIsChosenFromTheMenusButOnlineGamesOfferOnlyWhatTheyRun()
+	{
+		Host.Boot();
+		Click("SinglePlayer");
+		Click("select_mode_gui/Path");
+		Click("select_mode_gui/Path");
+		Assert.Equal("path", PlayerPrefsWrapper.GetString("gameLogicType"));
+		Click("select_track_gui/" + Levels.PathLevel);
+		Click("select_track_gui/" + Levels.PathLevel);
+		Click("select_difficulty_gui/Easy");
+		Click("select_difficulty_gui/Easy");
+		RunUntilLoaded(Levels.PathLevel);
+		EngineLoop.Run(1f);
+		Assert.Equal("Curve", GameObject.Find("MAIN").GetComponent<InitializeSystem>().pfPathScript.path.name);
+
+		var menu = Object.Instantiate(Resources.Load<GameObject>("photon_multiplayer_menu")).transform;
+		var tracks = Object.Instantiate(Resources.Load<GameObject>("photon_select_track_gui")).transform;
+		Assert.NotNull(menu.Find("CreateGame/Arena/" + Levels.FreeRoamLevel));
+		foreach (var track in new[] { Levels.PathLevel, Levels.RaceLevel })
+		{
+			Assert.Null(menu.Find("CreateGame/Arena/" + track));
+			Assert.Null(tracks.Find(track));
+		}
+		for (int i = 0; i < 10; i++)
+			Assert.Equal(Levels.FreeRoamLevel, TrackListData.GetRandom());
+		Assert.NotNull(menu.Find("Modes/Time Trial"));
+		Assert.Null(menu.Find("Modes/Path"));
+		Assert.Null(menu.Find("CreateGame/Mode/Path"));
 	}
 
 	[Fact]
@@ -215,7 +268,7 @@ public class GarageTests : GameTest
 		Assert.True(GameObject.Find("MAIN").GetComponent<InitializeFreeMode>().enabled);
 
 		var track = Object.Instantiate(Resources.Load<GameObject>("select_track_gui")).GetComponentInChildren<TrackButton>();
-		track.index = 1;
+		track.index = TrackListData.Get().tracks.Length;
 		EngineLoop.Frame();
 		Assert.False(track.gameObject.activeSelf);
 		Assert.NotNull(track.GetComponent<PageInfo>());

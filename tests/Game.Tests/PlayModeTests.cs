@@ -158,6 +158,41 @@ public class PlayModeTests : GameTest
 		Assert.False(racing.transform.Find("racingHUD/UI Root (3D)").gameObject.activeSelf);
 		Assert.Equal("1", GameObject.Find("racingHUD/UI Root (2D)/Result/Place").GetComponent<UILabel>().text);
 		Assert.Equal(racing.finalScore.ToString("0"), GameObject.Find("racingHUD/UI Root (2D)/Result/Score").GetComponent<UILabel>().text);
+
+		Assert.True(Host.Execute("click Result/Restart"));
+		EngineLoop.Frame();
+		Assert.Equal(Levels.RaceLevel, Application.loadedLevelName);
+		Assert.NotSame(racing, Object.FindObjectOfType<RacingSystem>());
+	}
+
+	// The race from the menus: the player's keys drive the car, and the result screen leaves.
+	[Fact]
+	public void RaceChosenFromTheMenusTakesThePlayersInputAndItsResultLeaves()
+	{
+		Host.Boot();
+		Assert.True(Host.Execute("click SinglePlayer"));
+		foreach (var item in new[] { "select_mode_gui/Time Trial", "select_track_gui/" + Levels.RaceLevel, "select_difficulty_gui/Easy" })
+		{
+			Assert.True(Host.Execute("click " + item));
+			Assert.True(Host.Execute("click " + item));
+		}
+		GarageTests.RunUntilLoaded(Levels.RaceLevel);
+		var player = GameObject.Find("PlayerCar");
+		EngineLoop.Run(3.5f);
+		Input.Press(KeyCode.UpArrow);
+		EngineLoop.Run(1f);
+		Assert.True(player.GetComponent<CarControl>().motorInput > 0.5f);
+		Input.Release(KeyCode.UpArrow);
+
+		for (float t = 0.1f; t <= 2.01f; t += 0.1f)
+		{
+			player.transform.position = OnRacingLine(t);
+			EngineLoop.Run(0.1f);
+		}
+		Assert.NotNull(GameObject.Find("racingHUD/UI Root (2D)/Result"));
+		Assert.True(Host.Execute("click Result/Exit"));
+		EngineLoop.Frame();
+		Assert.Equal(NetworkChecker.sceneToLoad, Application.loadedLevelName);
 	}
 
 	[Fact]
@@ -187,10 +222,19 @@ public class PlayModeTests : GameTest
 		Assert.Equal(2, racing.wrongWayFinesNumber);
 		Assert.Equal("2", GameObject.Find("racingHUD/UI Root (3D)/WrongWayCount").GetComponent<UILabel>().text);
 
-		GameObject.Find("RacingSystem").SendMessage("OnCarOutTheRoad");
+		// A wheel on the ground beside the road: one fine each time the car leaves the road.
+		var wheel = player.GetComponent<CarControl>().WheelRL.getWheelCollider();
+		var offRoad = new WheelHit { collider = GameObject.Find("OffRoad").collider };
+		wheel.groundHit = offRoad;
+		EngineLoop.Run(0.5f);
 		Assert.Equal(1, racing.outOfRoadFinesNumber);
+		wheel.groundHit = null;
 		EngineLoop.Frame();
-		Assert.Equal("1", GameObject.Find("racingHUD/UI Root (3D)/OutOfTrackCount").GetComponent<UILabel>().text);
+		wheel.groundHit = offRoad;
+		EngineLoop.Frame();
+		wheel.groundHit = null;
+		EngineLoop.Frame();
+		Assert.Equal("2", GameObject.Find("racingHUD/UI Root (3D)/OutOfTrackCount").GetComponent<UILabel>().text);
 
 		for (float t = 0.3f; t <= 2.01f; t += 0.1f)
 		{
@@ -198,8 +242,8 @@ public class PlayModeTests : GameTest
 			EngineLoop.Run(0.1f);
 		}
 		Assert.Equal(2, racing.finalWrongWayCount);
-		Assert.Equal(1, racing.finalOutOfTrackCount);
-		Assert.Equal((int)(30000 - 200 - 10 - racing.finalTime * 10), (int)racing.finalScore);
+		Assert.Equal(2, racing.finalOutOfTrackCount);
+		Assert.Equal((int)(30000 - 200 - 20 - racing.finalTime * 10), (int)racing.finalScore);
 	}
 
 	[Fact]
@@ -240,8 +284,9 @@ public class PlayModeTests : GameTest
 		var car = main.GetComponent<InitializeFreeMode>().playerCar.transform;
 		var intro = main.GetComponent<PlayMakerProxy>();
 		EngineLoop.Run(2f);
-		// Half way from the start point to the car after 3 of the 6 s.
+		// Half way from the start point to the car after 3 of the 6 s, with no count shown yet.
 		Assert.True(Vector3.Distance(rig.position, new Vector3(0f, 15f, -40f)) < 2f);
+		Assert.DoesNotContain(new[] { intro.sprite3, intro.sprite2, intro.sprite1, intro.spriteGo, intro.spriteGoFootball }, s => s.activeSelf);
 		EngineLoop.Run(3.2f);
 		Assert.Equal(car.position, rig.position);
 		Assert.True(intro.sprite3.activeSelf);
@@ -331,6 +376,11 @@ public class PlayModeTests : GameTest
 		Host.Boot();
 		var camera = GameObject.Find("_Inst_GarageScene/Camera").transform;
 		camera.localPosition = new Vector3(0f, 1f, -6f);
+		// The zoom shows only while the photo mode is open.
+		var zoomIn = GameObject.Find("_Inst_GarageScene").transform.Find("PhotoMode/ZoomIn").gameObject;
+		Assert.False(zoomIn.activeSelf);
+		Assert.True(Host.Execute("click PhotoMode/ZoomIn"));
+		Assert.Equal(-6f, camera.localPosition.z);
 		Assert.True(Host.Execute("click PhotoMode/Open"));
 		Assert.True(Host.Execute("click PhotoMode/ZoomIn"));
 		Assert.Equal(-3.5f, camera.localPosition.z);
@@ -344,6 +394,7 @@ public class PlayModeTests : GameTest
 
 		Assert.True(Host.Execute("click PhotoMode/Close"));
 		Assert.Equal(-6f, camera.localPosition.z);
+		Assert.False(zoomIn.activeSelf);
 	}
 
 	// A6.6

@@ -82,6 +82,20 @@ public class GuiManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The back key: a level's in-race GUIManager takes it (pause, then the main menu); elsewhere it
+	/// goes back.
+	/// </summary>
+	void Update()
+	{
+		if (!Input.GetKeyDown(KeyCode.Escape))
+			return;
+		if (GUIManager.instance != null)
+			GUIManager.instance.SendMessage("OnEscape");
+		else
+			OnEscape();
+	}
+
+	/// <summary>
 	/// Back: closes the top screen, else undoes the last menu command.
 	/// </summary>
 	public static void OnEscape()
