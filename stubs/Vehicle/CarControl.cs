@@ -1,6 +1,7 @@
-// Vehicle stand-in (Edy's Vehicle Physics): plain state holder, simulates nothing.
+// Vehicle stand-in (Edy's Vehicle Physics): plain state holder with the plainest motion.
 // CarControl holds the driver's inputs, the switches the game added (horn, flag, lights, siren,
-// hazards, stability) and the contact flags the physics would report; nothing reads them here.
+// hazards, stability) and the contact flags the physics would report; each fixed step its speed
+// goes toward throttle times a top speed, steer turns its heading and its position advances.
 using UnityEngine;
 
 public enum CarType { RWD }
@@ -34,6 +35,31 @@ public class CarControl : MonoBehaviour
 
 	public CarWheelFriction ForwardWheelFriction = new CarWheelFriction { grip = 1f };
 	public CarWheelFriction SidewaysWheelFriction = new CarWheelFriction { grip = 1f };
+
+	const float TopSpeed = 50f;       // m/s at full throttle
+	const float Acceleration = 5f;    // m/s² toward the speed the throttle asks
+	const float Braking = 10f;        // m/s² more at full brake (or handbrake)
+	const float WheelBase = 2.8f;     // m between the axles: sets how sharply steer turns the car
+
+	/// <summary>
+	/// The plainest motion: the speed along the heading goes toward gear times throttle times the
+	/// top speed (the brakes slow it to a stop), the heading turns by the steer angle as a wheel
+	/// base would while moving, and the position advances. The wheels stay on the ground; a
+	/// kinematic body is moved by its owner only.
+	/// </summary>
+	void FixedUpdate()
+	{
+		Rigidbody body = rigidbody;
+		if (body == null || body.isKinematic) return;
+		float dt = Time.fixedDeltaTime;
+		float speed = Vector3.Dot(body.velocity, transform.forward);
+		speed = Mathf.MoveTowards(speed, gearInput * motorInput * TopSpeed, Acceleration * dt);
+		speed = Mathf.MoveTowards(speed, 0f, Mathf.Max(brakeInput, handbrakeInput) * Braking * dt);
+		float yawRate = speed * (float)System.Math.Tan(getSteerL() * Mathf.Deg2Rad) / WheelBase;
+		transform.Rotate(0f, yawRate * Mathf.Rad2Deg * dt, 0f);
+		body.velocity = transform.forward * speed;
+		transform.position += body.velocity * dt;
+	}
 
 	/// <summary>The centre of mass belongs to the physics, which is not simulated: nothing to apply.</summary>
 	public void FixCenterOfMass() { }

@@ -170,7 +170,7 @@ public class DrivingTests : GameTest
 		Assert.Equal("1", input.nosButton.GetComponentInChildren<UILabel>().text);
 		Assert.Equal(1, GameData.Current.NosUsedCount);
 		EngineLoop.Run(1f);
-		Assert.True(Vector3.Dot(car.rigidbody.velocity, car.transform.forward) > 5f);
+		Assert.True(Vector3.Dot(car.rigidbody.velocity, car.transform.forward) > 2f);
 		Assert.True(Host.Execute("click Nos"));
 		Assert.Equal(1, input.consumedNos);
 
@@ -179,7 +179,7 @@ public class DrivingTests : GameTest
 		EngineLoop.Run(0.4f);
 		float speed = car.rigidbody.velocity.magnitude;
 		EngineLoop.Run(1f);
-		Assert.Equal(speed, car.rigidbody.velocity.magnitude);
+		Assert.True(car.rigidbody.velocity.magnitude < speed);
 		Assert.True(Host.Execute("click Nos"));
 		Assert.Equal(1, input.consumedNos);
 
@@ -300,7 +300,9 @@ public class DrivingTests : GameTest
 		needle.maxAngle = 270;
 		needle.maxSpeed = 200;
 		needle.axis = SpeedoMeter.Axis.Z;
-		car.rigidbody.velocity = car.transform.forward * 20f + Vector3.up * 9f;
+		// Two fifths of the throttle hold the car at 20 m/s.
+		car.GetComponent<CarControl>().motorInput = 0.4f;
+		car.rigidbody.velocity = car.transform.forward * 20f;
 		EngineLoop.Frame();
 		Assert.Equal(72f, speedo.speed, 3);
 		Assert.Equal(72, gauge.speedValue);
@@ -343,6 +345,8 @@ public class DrivingTests : GameTest
 			collider.groundHit = new WheelHit { force = 5000f, normal = Vector3.up };
 		}
 		CarVisuals.tyreBurstable = true;
+		// A sideways slide is beyond the car's plain motion: the test holds the body and slides it.
+		car.rigidbody.isKinematic = true;
 		car.rigidbody.velocity = car.transform.right * 5f;
 
 		EngineLoop.Run(3f);
@@ -364,11 +368,12 @@ public class DrivingTests : GameTest
 		var fuel = car.AddComponent<CarFuel>();
 		fuel.currentLiter = 0.05f;
 		fuel.spendRate = 0.5f;
-		control.motorInput = 1f;
+		// Two fifths of the throttle hold the car at 20 m/s.
+		control.motorInput = 0.4f;
 		car.rigidbody.velocity = car.transform.forward * 20f;
 		EngineLoop.Run(4f);
 		Assert.Equal(0.01f, fuel.currentLiter, 3);
-		Assert.Equal(1f, control.motorInput);
+		Assert.Equal(0.4f, control.motorInput);
 		EngineLoop.Run(1.5f);
 		Assert.Equal(0f, fuel.currentLiter);
 		Assert.Equal(0f, control.motorInput);
@@ -601,7 +606,7 @@ public class DrivingTests : GameTest
 	{
 		var main = Drive();
 		var car = PlayerCar(main);
-		car.rigidbody.velocity = car.transform.forward * 5f;
+		Hold(KeyCode.UpArrow, 0.5f);
 		car.wheelFlOnGround = car.wheelFrOnGround = false;
 		EngineLoop.Run(2f);
 		car.wheelFlOnGround = car.wheelFrOnGround = true;
@@ -620,7 +625,8 @@ public class DrivingTests : GameTest
 		Assert.Equal(1f, GameData.Current.WheelieSideTime, 2);
 		Assert.Equal(3.5f, car.GetComponent<WheelieTime>().getFinalScore(), 2);
 
-		car.rigidbody.velocity = Vector3.zero;
+		Input.Release(KeyCode.UpArrow);
+		Hold(KeyCode.B, 3f);
 		car.wheelFlOnGround = car.wheelFrOnGround = false;
 		EngineLoop.Run(2f);
 		Assert.Equal(0f, car.GetComponent<WheelieTime>().currentFrontWheelieTime);
@@ -647,6 +653,8 @@ public class DrivingTests : GameTest
 		near.transform.position = new Vector3(0f, 0f, 15f);
 		var far = Car();
 		far.transform.position = new Vector3(0f, 0f, 30f);
+		// Parked (not driven, as CarMain leaves them), the cars keep the push they are given.
+		foreach (var parked in new[] { car, near, far }) parked.GetComponent<CarControl>().enabled = false;
 		car.AddComponent<PreloadEffects>();
 
 		EngineLoop.Frame();

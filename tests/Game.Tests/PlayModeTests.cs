@@ -126,6 +126,8 @@ public class PlayModeTests : GameTest
 		Assert.Equal(1f, ai.GetComponent<CarControl>().motorInput);
 		Assert.Equal(0f, player.GetComponent<CarControl>().motorInput);
 
+		// The test moves the player's car by hand: its body is held (kinematic).
+		player.rigidbody.isKinematic = true;
 		player.transform.position = OnRacingLine(0.25f);
 		player.rigidbody.velocity = new Vector3(0f, 0f, 20.1f);
 		EngineLoop.Run(1f);
@@ -138,13 +140,9 @@ public class PlayModeTests : GameTest
 		// The HUD camera keeps its place while the car is on the road.
 		Assert.Equal(new Vector3(0f, 2f, -6f), camera.localPosition);
 
-		// The AI cars lap the player once: it falls to last.
-		foreach (var car in new[] { ai, GameObject.Find("AICar2") })
-			for (float t = 0.1f; t <= 1.31f; t += 0.1f)
-			{
-				car.transform.position = OnRacingLine(t);
-				EngineLoop.Run(0.1f);
-			}
+		// The AI cars drive round the line by themselves and lap the player once: it falls to last.
+		EngineLoop.Run(15f);
+		Assert.Equal(1, ai.GetComponent<ProRacingAI>().lapNumber);
 		Assert.Equal(3, racing.order);
 
 		for (float t = 0.3f; t <= 2.41f; t += 0.1f)
