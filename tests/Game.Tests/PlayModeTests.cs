@@ -126,6 +126,8 @@ public class PlayModeTests : GameTest
 		Assert.Equal(1f, ai.GetComponent<CarControl>().motorInput);
 		Assert.Equal(0f, player.GetComponent<CarControl>().motorInput);
 
+		// The test moves the player's car by hand: its body is held (kinematic).
+		player.rigidbody.isKinematic = true;
 		player.transform.position = OnRacingLine(0.25f);
 		player.rigidbody.velocity = new Vector3(0f, 0f, 20.1f);
 		EngineLoop.Run(1f);
@@ -138,13 +140,9 @@ public class PlayModeTests : GameTest
 		// The HUD camera keeps its place while the car is on the road.
 		Assert.Equal(new Vector3(0f, 2f, -6f), camera.localPosition);
 
-		// The AI cars lap the player once: it falls to last.
-		foreach (var car in new[] { ai, GameObject.Find("AICar2") })
-			for (float t = 0.1f; t <= 1.31f; t += 0.1f)
-			{
-				car.transform.position = OnRacingLine(t);
-				EngineLoop.Run(0.1f);
-			}
+		// The AI cars drive round the line by themselves and lap the player once: it falls to last.
+		EngineLoop.Run(15f);
+		Assert.Equal(1, ai.GetComponent<ProRacingAI>().lapNumber);
 		Assert.Equal(3, racing.order);
 
 		for (float t = 0.3f; t <= 2.41f; t += 0.1f)
@@ -158,6 +156,42 @@ public class PlayModeTests : GameTest
 		Assert.False(racing.transform.Find("racingHUD/UI Root (3D)").gameObject.activeSelf);
 		Assert.Equal("1", GameObject.Find("racingHUD/UI Root (2D)/Result/Place").GetComponent<UILabel>().text);
 		Assert.Equal(racing.finalScore.ToString("0"), GameObject.Find("racingHUD/UI Root (2D)/Result/Score").GetComponent<UILabel>().text);
+
+		Assert.True(Host.Execute("click Result/Restart"));
+		EngineLoop.Frame();
+		Assert.Equal(Levels.RaceLevel, Application.loadedLevelName);
+		Assert.NotSame(racing, Object.FindObjectOfType<RacingSystem>());
+	}
+
+	// The race from the menus: the player's keys drive the car, and the result screen leaves.
+	[Fact]
+	public void RaceChosenFromTheMenusTakesThePlayersInputAndItsResultLeaves()
+	{
+		Host.Boot();
+		Assert.True(Host.Execute("click SinglePlayer"));
+		foreach (var item in new[] { "select_mode_gui/Time Trial", "select_track_gui/" + Levels.RaceLevel, "select_difficulty_gui/Easy" })
+		{
+			Assert.True(Host.Execute("click " + item));
+			Assert.True(Host.Execute("click " + item));
+		}
+		GarageTests.RunUntilLoaded(Levels.RaceLevel);
+		var player = GameObject.Find("PlayerCar");
+		EngineLoop.Run(3.5f);
+		Vector3 start = player.transform.position;
+		Assert.True(Host.Execute("hold UpArrow 2"));
+		Assert.True(Vector3.Dot(player.transform.position - start, player.transform.forward) > 5f);
+
+		// Then the test takes the car round by hand: its body is held (kinematic).
+		player.rigidbody.isKinematic = true;
+		for (float t = 0.1f; t <= 2.01f; t += 0.1f)
+		{
+			player.transform.position = OnRacingLine(t);
+			EngineLoop.Run(0.1f);
+		}
+		Assert.NotNull(GameObject.Find("racingHUD/UI Root (2D)/Result"));
+		Assert.True(Host.Execute("click Result/Exit"));
+		EngineLoop.Frame();
+		Assert.Equal(NetworkChecker.sceneToLoad, Application.loadedLevelName);
 	}
 
 	[Fact]
@@ -187,10 +221,19 @@ public class PlayModeTests : GameTest
 		Assert.Equal(2, racing.wrongWayFinesNumber);
 		Assert.Equal("2", GameObject.Find("racingHUD/UI Root (3D)/WrongWayCount").GetComponent<UILabel>().text);
 
-		GameObject.Find("RacingSystem").SendMessage("OnCarOutTheRoad");
+		// A wheel on the ground beside the road: one fine each time the car leaves the road.
+		var wheel = player.GetComponent<CarControl>().WheelRL.getWheelCollider();
+		var offRoad = new WheelHit { collider = GameObject.Find("OffRoad").collider };
+		wheel.groundHit = offRoad;
+		EngineLoop.Run(0.5f);
 		Assert.Equal(1, racing.outOfRoadFinesNumber);
+		wheel.groundHit = null;
 		EngineLoop.Frame();
-		Assert.Equal("1", GameObject.Find("racingHUD/UI Root (3D)/OutOfTrackCount").GetComponent<UILabel>().text);
+		wheel.groundHit = offRoad;
+		EngineLoop.Frame();
+		wheel.groundHit = null;
+		EngineLoop.Frame();
+		Assert.Equal("2", GameObject.Find("racingHUD/UI Root (3D)/OutOfTrackCount").GetComponent<UILabel>().text);
 
 		for (float t = 0.3f; t <= 2.01f; t += 0.1f)
 		{
@@ -198,8 +241,8 @@ public class PlayModeTests : GameTest
 			EngineLoop.Run(0.1f);
 		}
 		Assert.Equal(2, racing.finalWrongWayCount);
-		Assert.Equal(1, racing.finalOutOfTrackCount);
-		Assert.Equal((int)(30000 - 200 - 10 - racing.finalTime * 10), (int)racing.finalScore);
+		Assert.Equal(2, racing.finalOutOfTrackCount);
+		Assert.Equal((int)(30000 - 200 - 20 - racing.finalTime * 10), (int)racing.finalScore);
 	}
 
 	[Fact]
@@ -240,8 +283,9 @@ public class PlayModeTests : GameTest
 		var car = main.GetComponent<InitializeFreeMode>().playerCar.transform;
 		var intro = main.GetComponent<PlayMakerProxy>();
 		EngineLoop.Run(2f);
-		// Half way from the start point to the car after 3 of the 6 s.
+		// Half way from the start point to the car after 3 of the 6 s, with no count shown yet.
 		Assert.True(Vector3.Distance(rig.position, new Vector3(0f, 15f, -40f)) < 2f);
+		Assert.DoesNotContain(new[] { intro.sprite3, intro.sprite2, intro.sprite1, intro.spriteGo, intro.spriteGoFootball }, s => s.activeSelf);
 		EngineLoop.Run(3.2f);
 		Assert.Equal(car.position, rig.position);
 		Assert.True(intro.sprite3.activeSelf);
@@ -331,6 +375,11 @@ public class PlayModeTests : GameTest
 		Host.Boot();
 		var camera = GameObject.Find("_Inst_GarageScene/Camera").transform;
 		camera.localPosition = new Vector3(0f, 1f, -6f);
+		// The zoom shows only while the photo mode is open.
+		var zoomIn = GameObject.Find("_Inst_GarageScene").transform.Find("PhotoMode/ZoomIn").gameObject;
+		Assert.False(zoomIn.activeSelf);
+		Assert.True(Host.Execute("click PhotoMode/ZoomIn"));
+		Assert.Equal(-6f, camera.localPosition.z);
 		Assert.True(Host.Execute("click PhotoMode/Open"));
 		Assert.True(Host.Execute("click PhotoMode/ZoomIn"));
 		Assert.Equal(-3.5f, camera.localPosition.z);
@@ -344,6 +393,7 @@ public class PlayModeTests : GameTest
 
 		Assert.True(Host.Execute("click PhotoMode/Close"));
 		Assert.Equal(-6f, camera.localPosition.z);
+		Assert.False(zoomIn.activeSelf);
 	}
 
 	// A6.6
