@@ -340,7 +340,7 @@ public class LeaderBoardView2 : MonoBehaviour
     // updates to while it is visible.
     if (friends != null && friends.Count > 0)
     {
-      ChatManager.Instance.chatClient.RemoveFriends(friends.ToArray());
+      ChatManager.Instance.chatClient.RemoveFriends(friends.ConvertAll(ChatManager.ChatUserId).ToArray());
     }
   }
 
@@ -667,7 +667,7 @@ public class LeaderBoardView2 : MonoBehaviour
   {
     MemberStatus mStatus;
     // Players missing from playingOnline leave mStatus null and hide the button.
-    ChatManager.Instance.playingOnline.TryGetValue(score.getGuid(), out mStatus);
+    ChatManager.Instance.playingOnline.TryGetValue(ChatManager.ChatUserId(score.getGuid()), out mStatus);
     if (mStatus == null) 
     {
       if (gui.joinWatchButton)
@@ -958,7 +958,7 @@ public class LeaderBoardView2 : MonoBehaviour
 
       if (names.Count > 0)
       {
-        ChatManager.Instance.chatClient.AddFriends(names.ToArray());
+        ChatManager.Instance.chatClient.AddFriends(names.ConvertAll(ChatManager.ChatUserId).ToArray());
         friends.AddRange(names);
       }
     }

@@ -12,7 +12,7 @@ public class ChatTests : GameTest
 {
 	// Another player's chat client in this process, under the player's chat id (the id the game
 	// uses on the chat server): it keeps the private messages it gets.
-	class OtherPlayer : IChatClientListener
+	internal class OtherPlayer : IChatClientListener
 	{
 		public readonly ChatClient client;
 		public readonly string name;

@@ -8,8 +8,16 @@ using Xunit;
 
 public class ServicesTests : GameTest
 {
-	readonly string userId = ConfigFile.UserId, appId = ConfigFile.AdColonyAppId, zoneId = ConfigFile.AdColonyZoneId;
+	readonly string userId, appId, zoneId;
 	readonly List<string> bundleFiles = new List<string>();
+
+	// Read after the base has named the test server: ConfigFile takes its address when first used.
+	public ServicesTests()
+	{
+		userId = ConfigFile.UserId;
+		appId = ConfigFile.AdColonyAppId;
+		zoneId = ConfigFile.AdColonyZoneId;
+	}
 
 	public override void Dispose()
 	{
@@ -22,7 +30,7 @@ public class ServicesTests : GameTest
 		base.Dispose();
 	}
 
-	static string Output(Action action)
+	internal static string Output(Action action)
 	{
 		var output = new StringWriter();
 		var console = Console.Out;
