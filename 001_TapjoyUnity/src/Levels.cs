@@ -70,6 +70,8 @@ public static class Levels
 		decalLabel.AddComponent<Camera>().enabled = false;
 		decalLabel.AddComponent<DecalLabelRenderer>().Label = Prefabs.Label(decalLabel, "Label", string.Empty);
 		decalLabel.transform.Find("Label").localScale = new Vector3(40f, 40f, 1f);
+		// The cars' skid marks and the smoke of their tyres (CarVisuals).
+		Prefabs.Child(new GameObject("Skidmarks").AddComponent<Skidmarks>().gameObject, "SkidSmoke").AddComponent<ParticleEmitter>().gameObject.AddComponent<ParticleAnimator>();
 
 		GameObject main = new GameObject("MAIN");
 		main.SetActive(false);
@@ -92,6 +94,8 @@ public static class Levels
 		time.coneSpawnPoint = online.coneSpawnPoint = new GameObject("coneSpawnPoint").transform;
 		main.AddComponent<InitializeSystem>().enabled = false;
 		SetGameMode mode = main.AddComponent<SetGameMode>();
+		// Fires the effect that the Effect button asks for at the player's car.
+		main.AddComponent<EffectLauncher>();
 
 		GameObject ui = new GameObject("UI Root");
 		GUIManager gui = ui.AddComponent<GUIManager>();
@@ -132,12 +136,13 @@ public static class Levels
 		free.timeIcon = Prefabs.Child(ui, "TimeIcon");
 		free.coneIcone = Prefabs.Child(ui, "ConeIcon");
 
-		input.accelerateButton = Add<UIImageButton>(hud, "Accelerate");
-		input.reverseButton = Add<UIImageButton>(hud, "Reverse");
-		input.leftButton = Add<UIImageButton>(hud, "Left");
-		input.rightButton = Add<UIImageButton>(hud, "Right");
-		input.handbrakeButton = Add<UIImageButton>(hud, "Handbrake");
-		input.tilthandbrakeButton = Add<UIImageButton>(hud, "TiltHandbrake");
+		// The pad: each button held down drives through RelayGUIInput until it is let go.
+		input.accelerateButton = Pad(hud, "Accelerate", input.doAccelerate);
+		input.reverseButton = Pad(hud, "Reverse", input.doReverse);
+		input.leftButton = Pad(hud, "Left", input.doTurnLeft);
+		input.rightButton = Pad(hud, "Right", input.doTurnRight);
+		input.handbrakeButton = Pad(hud, "Handbrake", input.doHandbrake);
+		input.tilthandbrakeButton = Pad(hud, "TiltHandbrake", input.doHandbrake);
 		input.boostButton = Add<UIImageButton>(hud, "Boost");
 		input.accelerateSlider = Add<UISlider>(hud, "AccelerateSlider");
 		input.steeringSlider = Add<UISlider>(hud, "SteeringSlider");
@@ -166,6 +171,9 @@ public static class Levels
 		new GameObject("DroneCamera").AddComponent<HoverCem>().gameObject.AddComponent<Camera>().enabled = false;
 		input.ppGuiDrone = Meter(hud, "DroneMeter");
 		input.axleButton = Prefabs.Button(hud, "Axle", null, false);
+		// The icon of the drive in use: four-wheel (icon) or rear-wheel (icon_d).
+		Prefabs.Child(input.axleButton, "icon");
+		Prefabs.Child(input.axleButton, "icon_d");
 		input.supplyButton = Boost(hud, "Supply").gameObject;
 		Calls(input.supplyButton, main, "ToggleSupply");
 		input.add10NosEffect = Prefabs.Child(hud, "Add10Nos");
@@ -186,6 +194,15 @@ public static class Levels
 
 		OnlinePieces();
 		main.SetActive(true);
+	}
+
+	// A pad button: pressing and letting go call press with true and false.
+	static UIImageButton Pad(GameObject hud, string name, System.Action<bool> press)
+	{
+		UIImageButton button = Add<UIImageButton>(hud, name);
+		button.gameObject.AddComponent<BoxCollider>();
+		UIEventListener.Get(button.gameObject).onPress = (go, pressed) => press(pressed);
+		return button;
 	}
 
 	// Clicking the button calls function on target.

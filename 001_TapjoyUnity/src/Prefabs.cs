@@ -162,7 +162,98 @@ public static class Prefabs
 		Child(car, "nostank");
 		NameDecal(car);
 		OnlineParts(car);
+		DrivingParts(car, control);
 		return car;
+	}
+
+	// The car's own scripts, each with the parts its code looks up: gauges, visuals, fuel, roll,
+	// sand and water, brake light, axle, detail, flag, ghutra, interior, speaker and effects.
+	static void DrivingParts(GameObject car, CarControl control)
+	{
+		// AttachSpeedo writes the speed into the gauge, which shows it; the dash needle reads the car.
+		car.AddComponent<AttachSpeedo>();
+		GameObject speedo = Child(car, "Speedo");
+		speedo.AddComponent<speedMeterGUI>().speedLabel = Label(speedo, "Speed", "0");
+		CarVisuals visuals = car.AddComponent<CarVisuals>();
+		visuals.PivotFL = WheelVisual(car, "FL", out visuals.MeshFL);
+		visuals.PivotFR = WheelVisual(car, "FR", out visuals.MeshFR);
+		visuals.PivotRL = WheelVisual(car, "RL", out visuals.MeshRL);
+		visuals.PivotRR = WheelVisual(car, "RR", out visuals.MeshRR);
+		// Put at a tyre that bursts.
+		visuals.puncheredTyre = new GameObject("PuncturedTyre");
+		CarFuel fuel = car.AddComponent<CarFuel>();
+		fuel.maxLiter = fuel.currentLiter = 60f;
+		fuel.spendRate = 0.1f;
+		CarAntiRollBar2 roll = car.AddComponent<CarAntiRollBar2>();
+		roll.centerOffMass = Child(car, "CenterOfMass").transform;
+		roll.rollThreshold = 10f;
+		roll.maxRoll = 30f;
+		roll.sideRange = 1f;
+		roll.downRange = 0.5f;
+		Child(Child(car, "Sand"), "Dust").AddComponent<ParticleEmitter>().transform.parent.gameObject.AddComponent<CarSand>();
+		Child(Child(car, "Water"), "Spray").AddComponent<ParticleSystem>().transform.parent.gameObject.AddComponent<CarWater>();
+		// The second material of the body is the brake light's.
+		BrakeLight brakeLight = car.AddComponent<BrakeLight>();
+		brakeLight.carBody = Child(car, "Body");
+		brakeLight.brakeMaterials = new Material[] { new Material(Shader.Find("Diffuse")), new Material(Shader.Find("Self-Illumin/Diffuse")) };
+		brakeLight.carBody.AddComponent<MeshRenderer>().materials = new Material[] { new Material(Shader.Find("Diffuse")), brakeLight.brakeMaterials[0] };
+		brakeLight.brakeMaterialIndex = 1;
+		AxleSupport axle = car.AddComponent<AxleSupport>();
+		axle.ActivateOnRearWheel = new GameObject[] { Child(car, "RWD") };
+		axle.ActivateOnFourWheel = new GameObject[] { Child(car, "4WD") };
+		CarLOD lod = car.AddComponent<CarLOD>();
+		lod.visual = visuals;
+		lod.projectors = new System.Collections.Generic.List<Projector> { Child(car, "Projector_Shadow").AddComponent<Projector>() };
+		lod.projectorDisableDistance = 100f;
+
+		// The flag waves with speed and shows the driver's chosen flag.
+		GameObject flag = car.transform.Find("flag").gameObject;
+		flag.AddComponent<Animation>();
+		flag.AddComponent<FlagAnimation>();
+		flag.AddComponent<SetTextureFromPlayerPref>().key = "driver_flag_texture";
+		GhutraAnimation ghutra = Child(car, "Ghutra").AddComponent<GhutraAnimation>();
+		ghutra.anim = ghutra.gameObject.AddComponent<Animation>();
+
+		// The interior, seen from the dash (pro mode): its cone arrow and speedometer needle.
+		CarInterior interior = car.AddComponent<CarInterior>();
+		interior.Interior_hi = Child(car, "Interior_hi");
+		interior.coneDir = Child(interior.Interior_hi, "ConeArrow").AddComponent<LookAtTheTarget>();
+		interior.Interior_lo = Child(car, "Interior_lo");
+		interior.incarSpeedometer = Child(car, "Speedometer");
+		SpeedoMeter needle = Child(interior.incarSpeedometer, "Needle").AddComponent<SpeedoMeter>();
+		needle.car = car;
+		needle.maxAngle = 270;
+		needle.maxSpeed = 200;
+		needle.axis = SpeedoMeter.Axis.Z;
+
+		// The speaker plays music when clicked; its cone shows while it plays.
+		GameObject speaker = Child(car, "Speaker");
+		speaker.AddComponent<BoxCollider>();
+		SlamJam slamJam = speaker.AddComponent<SlamJam>();
+		slamJam.audiosrc = speaker.AddComponent<AudioSource>();
+		slamJam.speaker = Child(speaker, "Cone");
+
+		// An effect child for each effect the garage can choose (TNT, the default): the copy that
+		// fires breaks into its pieces and pushes the cars near it.
+		car.AddComponent<PreloadEffects>();
+		GameObject tnt = Child(car, "TNT");
+		tnt.SetActive(false);
+		tnt.AddComponent<BoxCollider>();
+		tnt.AddComponent<AudioSource>().clip = (AudioClip)Resources.Load("TNT", typeof(AudioClip));
+		ShatterScreen shatter = tnt.AddComponent<ShatterScreen>();
+		shatter.shatter = Child(tnt, "Whole");
+		shatter.breakableShatter = Child(tnt, "Pieces");
+		shatter.breakableShatter.SetActive(false);
+		shatter.pieces = new MeshRenderer[] { Child(shatter.breakableShatter, "Piece").AddComponent<MeshRenderer>() };
+		shatter.tntEfeect = true;
+	}
+
+	// A wheel's pivot (it steers) holding its mesh (it spins).
+	static Transform WheelVisual(GameObject car, string wheel, out Transform mesh)
+	{
+		GameObject pivot = Child(car, "Pivot" + wheel);
+		mesh = Child(pivot, "Mesh" + wheel).transform;
+		return pivot.transform;
 	}
 
 	static CarWheel Wheel(GameObject car, string name)

@@ -1,4 +1,4 @@
-// NGUI replacement (NGUI 2.x buttons): buttons enable and disable through their collider, image buttons swap sprites when pressed, button sounds play on click; nothing is drawn.
+// NGUI replacement (NGUI 2.x buttons): buttons enable and disable through their collider, image buttons swap sprites when pressed, button sounds play on click, event listeners pass presses to their delegate; nothing is drawn.
 using UnityEngine;
 
 public class UIButton : MonoBehaviour
@@ -58,5 +58,26 @@ public class UIButtonSound : MonoBehaviour
 		AudioSource source = listener.GetComponent<AudioSource>();
 		if (source == null) source = listener.gameObject.AddComponent<AudioSource>();
 		source.PlayOneShot(audioClip);
+	}
+}
+
+// Passes the presses its object receives to the delegate a script sets.
+public class UIEventListener : MonoBehaviour
+{
+	public delegate void BoolDelegate(GameObject go, bool state);
+
+	public BoolDelegate onPress;
+
+	void OnPress(bool isPressed)
+	{
+		if (onPress != null) onPress(gameObject, isPressed);
+	}
+
+	/// <summary>The listener of this object, added the first time it is asked for.</summary>
+	public static UIEventListener Get(GameObject go)
+	{
+		UIEventListener listener = go.GetComponent<UIEventListener>();
+		if (listener == null) listener = go.AddComponent<UIEventListener>();
+		return listener;
 	}
 }

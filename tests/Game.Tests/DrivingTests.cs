@@ -135,22 +135,30 @@ public class DrivingTests : GameTest
 	}
 
 	[Fact]
-	public void PadButtonsTurnAndAccelerate()
+	public void PadButtonsDriveWhileTheyAreHeld()
 	{
 		var main = Drive("Joypad");
 		var car = PlayerCar(main);
-		Assert.True(main.GetComponent<RelayGUIInput>().leftButton.gameObject.activeInHierarchy);
-		main.SendMessage("doTurnLeft", true);
-		main.SendMessage("doAccelerate", true);
+		GameObject accelerate = GameObject.Find("Accelerate"), left = GameObject.Find("Left"), reverse = GameObject.Find("Reverse");
+		Vector3 start = car.transform.position;
+		left.SendMessage("OnPress", true);
+		accelerate.SendMessage("OnPress", true);
 		EngineLoop.Run(1f);
 		Assert.Equal(-1f, car.steerInput, 2);
 		Assert.Equal(1f, car.motorInput);
 		Assert.Equal(1, car.gearInput);
-		main.SendMessage("doTurnLeft", false);
-		main.SendMessage("doReverse", true);
+		Assert.True(Vector3.Distance(start, car.transform.position) > 1f);
+		left.SendMessage("OnPress", false);
+		reverse.SendMessage("OnPress", true);
 		EngineLoop.Run(1f);
 		Assert.Equal(0f, car.steerInput, 2);
 		Assert.Equal(1f, car.brakeInput);
+		accelerate.SendMessage("OnPress", false);
+		reverse.SendMessage("OnPress", false);
+		GameObject.Find("Handbrake").SendMessage("OnPress", true);
+		EngineLoop.Frame();
+		Assert.Equal(1f, car.handbrakeInput);
+		Assert.Equal(0f, car.motorInput);
 	}
 
 	// ---- A5.2 boosts ----
@@ -287,64 +295,39 @@ public class DrivingTests : GameTest
 	// ---- A5.3 gauges ----
 
 	[Fact]
-	public void SpeedoAndNeedleReadTheCarsGroundSpeed()
+	public void HeldThrottleDrivesTheCarAndItsSpeedoAndDashNeedleShowTheSpeed()
 	{
-		Host.Boot();
-		var car = Car();
-		var gauge = Prefabs.Child(car, "Speedo").AddComponent<speedMeterGUI>();
-		car.AddComponent<CarSound>().engineRPM = 6500f;
-		var speedo = car.AddComponent<AttachSpeedo>();
-		var needle = new GameObject("Needle").AddComponent<SpeedoMeter>();
-		needle.transform.localEulerAngles = new Vector3(0f, 0f, 10f);
-		needle.car = car;
-		needle.maxAngle = 270;
-		needle.maxSpeed = 200;
-		needle.axis = SpeedoMeter.Axis.Z;
-		// Two fifths of the throttle hold the car at 20 m/s.
-		car.GetComponent<CarControl>().motorInput = 0.4f;
-		car.rigidbody.velocity = car.transform.forward * 20f;
+		var car = PlayerCar(Drive());
+		Vector3 start = car.transform.position;
+		Hold(KeyCode.UpArrow, 3f);
+		Input.Release(KeyCode.UpArrow);
+		Assert.True(Vector3.Distance(start, car.transform.position) > 10f);
+		float kmh = car.rigidbody.velocity.magnitude * 3.6f;
+		Assert.True(kmh > 36f);
+		Assert.Equal(((int)kmh).ToString(), car.transform.Find("Speedo/Speed").GetComponent<UILabel>().text);
+
+		// From the dash (pro mode) the needle turns 270 degrees at 200 km/h.
+		car.GetComponent<CarInterior>().ShowInterior(true);
 		EngineLoop.Frame();
-		Assert.Equal(72f, speedo.speed, 3);
-		Assert.Equal(72, gauge.speedValue);
-		Assert.Equal(65, gauge.rpmValue);
-		Assert.Equal(10f + 97.2f, needle.transform.localEulerAngles.z, 2);
+		kmh = car.rigidbody.velocity.magnitude * 3.6f;
+		Assert.Equal(270f * kmh / 200f, car.transform.Find("Speedometer/Needle").localEulerAngles.z, 2);
 	}
 
 	// ---- A5.4 the car's scripts ----
 
-	// The wheel meshes and pivots CarVisuals moves, one of each per wheel.
-	static CarVisuals Visuals(GameObject car)
-	{
-		var visuals = car.AddComponent<CarVisuals>();
-		visuals.PivotFL = Prefabs.Child(car, "PivotFL").transform;
-		visuals.PivotFR = Prefabs.Child(car, "PivotFR").transform;
-		visuals.PivotRL = Prefabs.Child(car, "PivotRL").transform;
-		visuals.PivotRR = Prefabs.Child(car, "PivotRR").transform;
-		visuals.MeshFL = Prefabs.Child(car, "MeshFL").transform;
-		visuals.MeshFR = Prefabs.Child(car, "MeshFR").transform;
-		visuals.MeshRL = Prefabs.Child(car, "MeshRL").transform;
-		visuals.MeshRR = Prefabs.Child(car, "MeshRR").transform;
-		return visuals;
-	}
-
 	[Fact]
 	public void TyresBurstOnceTheirHealthRunsOut()
 	{
-		Host.Boot();
-		var car = Car();
-		var control = car.GetComponent<CarControl>();
-		var visuals = Visuals(car);
-		visuals.puncheredTyre = new GameObject("Burst");
-		var skidmarks = new GameObject("Skidmarks").AddComponent<Skidmarks>();
-		Prefabs.Child(skidmarks.gameObject, "Smoke").AddComponent<ParticleEmitter>().gameObject.AddComponent<ParticleAnimator>();
-		var wheels = new[] { control.WheelFL, control.WheelFR, control.WheelRL, control.WheelRR };
+		var car = PlayerCar(Drive());
+		var visuals = car.GetComponent<CarVisuals>();
+		var wheels = new[] { car.WheelFL, car.WheelFR, car.WheelRL, car.WheelRR };
 		foreach (var wheel in wheels)
 		{
 			var collider = wheel.getWheelCollider();
 			collider.suspensionSpring = new JointSpring { spring = 5000f };
 			collider.groundHit = new WheelHit { force = 5000f, normal = Vector3.up };
 		}
-		CarVisuals.tyreBurstable = true;
+		Assert.True(CarVisuals.tyreBurstable);
 		// A sideways slide is beyond the car's plain motion: the test holds the body and slides it.
 		car.rigidbody.isKinematic = true;
 		car.rigidbody.velocity = car.transform.right * 5f;
@@ -355,7 +338,7 @@ public class DrivingTests : GameTest
 		EngineLoop.Run(6f);
 		Assert.Equal(4, visuals.explodedTyres);
 		Assert.True(wheels.All(w => w.getWheelCollider().radius == 0.375f));
-		Assert.NotNull(control.WheelRR.transform.Find("Burst(Clone)"));
+		Assert.NotNull(car.WheelRR.transform.Find("PuncturedTyre(Clone)"));
 		Assert.Null(car.GetComponent<carTyrePuncher>());
 	}
 
@@ -365,7 +348,7 @@ public class DrivingTests : GameTest
 		Host.Boot();
 		var car = Car();
 		var control = car.GetComponent<CarControl>();
-		var fuel = car.AddComponent<CarFuel>();
+		var fuel = car.GetComponent<CarFuel>();
 		fuel.currentLiter = 0.05f;
 		fuel.spendRate = 0.5f;
 		// Two fifths of the throttle hold the car at 20 m/s.
@@ -387,13 +370,8 @@ public class DrivingTests : GameTest
 	{
 		Host.Boot();
 		var car = Car();
-		var centre = Prefabs.Child(car, "CenterOfMass").transform;
-		var bar = car.AddComponent<CarAntiRollBar2>();
-		bar.centerOffMass = centre;
-		bar.rollThreshold = 10f;
-		bar.maxRoll = 30f;
-		bar.sideRange = 1f;
-		bar.downRange = 0.5f;
+		var bar = car.GetComponent<CarAntiRollBar2>();
+		var centre = bar.centerOffMass;
 		car.transform.rotation = Quaternion.Euler(0f, 0f, 20f);
 		EngineLoop.Frame();
 		Assert.Equal(20f, bar.currentAngleZ, 2);
@@ -419,31 +397,24 @@ public class DrivingTests : GameTest
 		var main = Drive();
 		var car = main.GetComponent<InitializeFreeMode>().playerCar;
 		var camera = main.GetComponent<RelayGUIInput>().mainCamera.transform;
-		var shadow = Prefabs.Child(car, "Projector_Shadow").AddComponent<Projector>();
-		var lod = car.AddComponent<CarLOD>();
-		lod.visual = Visuals(car);
-		lod.projectors.Add(shadow);
-		lod.projectorDisableDistance = 100f;
-		lod.playerName = Prefabs.Label(car, "PlayerName", "me");
+		var lod = car.GetComponent<CarLOD>();
+		var shadow = car.transform.Find("Projector_Shadow").GetComponent<Projector>();
 
 		car.transform.position = camera.position + Vector3.forward * 25f;
 		EngineLoop.Frame();
 		Assert.Equal(4.5f, shadow.farClipPlane, 2);
 		Assert.Equal(1f - 10f / 35f, lod.visual.smokeFactor, 3);
 		Assert.Equal(717, lod.SparksLODCount);
-		Assert.Equal(0.882f, lod.playerName.alpha, 3);
 
 		car.transform.position = camera.position + Vector3.forward * 150f;
 		EngineLoop.Frame();
 		Assert.False(shadow.gameObject.activeSelf);
-		Assert.False(lod.playerName.gameObject.activeSelf);
 		Assert.Equal(0f, lod.visual.smokeFactor);
 		Assert.Equal(10, lod.SparksLODCount);
 
 		car.transform.position = camera.position + Vector3.forward * 10f;
 		EngineLoop.Frame();
 		Assert.True(shadow.gameObject.activeSelf);
-		Assert.True(lod.playerName.gameObject.activeSelf);
 		Assert.Equal(1f, lod.visual.smokeFactor);
 	}
 
@@ -453,10 +424,8 @@ public class DrivingTests : GameTest
 		Host.Boot();
 		var car = Car();
 		var control = car.GetComponent<CarControl>();
-		var sand = Prefabs.Child(Prefabs.Child(car, "Sand"), "Dust").AddComponent<ParticleEmitter>();
-		sand.transform.parent.gameObject.AddComponent<CarSand>();
-		var water = Prefabs.Child(Prefabs.Child(car, "Water"), "Spray").AddComponent<ParticleSystem>();
-		water.transform.parent.gameObject.AddComponent<CarWater>();
+		var sand = car.transform.Find("Sand/Dust").GetComponent<ParticleEmitter>();
+		var water = car.transform.Find("Water/Spray").GetComponent<ParticleSystem>();
 
 		control.motorInput = 1f;
 		car.rigidbody.velocity = Vector3.forward * 25f;
@@ -485,13 +454,9 @@ public class DrivingTests : GameTest
 		var main = Drive();
 		var input = main.GetComponent<RelayGUIInput>();
 		var car = PlayerCar(main);
-		var body = Prefabs.Child(car.gameObject, "Body").AddComponent<MeshRenderer>();
-		Material paint = new Material((Shader)null), off = new Material((Shader)null), on = new Material((Shader)null);
-		body.materials = new[] { paint, off };
-		var brakeLight = car.gameObject.AddComponent<BrakeLight>();
-		brakeLight.carBody = body.gameObject;
-		brakeLight.brakeMaterials = new[] { off, on };
-		brakeLight.brakeMaterialIndex = 1;
+		var brakeLight = car.GetComponent<BrakeLight>();
+		var body = brakeLight.carBody.renderer;
+		Material paint = body.materials[0], off = brakeLight.brakeMaterials[0], on = brakeLight.brakeMaterials[1];
 		Hold(KeyCode.B, 0.1f);
 		Assert.Same(on, body.materials[1]);
 		Input.Release(KeyCode.B);
@@ -511,20 +476,21 @@ public class DrivingTests : GameTest
 		Assert.True(car.sirenOn);
 		Assert.True(input.sirenButton.transform.Find("active").gameObject.activeSelf);
 
-		var axle = car.gameObject.AddComponent<AxleSupport>();
-		GameObject rear = new GameObject("RearBadge"), four = new GameObject("FourBadge");
-		axle.ActivateOnRearWheel = new[] { rear };
-		axle.ActivateOnFourWheel = new[] { four };
-		GameObject icon = Prefabs.Child(input.axleButton, "icon"), iconD = Prefabs.Child(input.axleButton, "icon_d");
-		main.SendMessage("ToggleAxle");
+		// The car starts in four-wheel drive; the Axle button toggles it.
+		var axle = car.GetComponent<AxleSupport>();
+		GameObject rear = axle.ActivateOnRearWheel[0], four = axle.ActivateOnFourWheel[0];
+		GameObject icon = input.axleButton.transform.Find("icon").gameObject, iconD = input.axleButton.transform.Find("icon_d").gameObject;
+		Assert.True(input.axleButton.activeSelf);
+		Assert.Equal(2, car.GetComponent<CarSettings>().tractionAxle);
+		Assert.True(Host.Execute("click Axle"));
+		Assert.Equal(1, car.GetComponent<CarSettings>().tractionAxle);
+		Assert.True(rear.activeSelf && !four.activeSelf);
+		Assert.True(iconD.activeSelf && !icon.activeSelf);
+		Assert.True(Host.Execute("click Axle"));
 		Assert.Equal(2, car.GetComponent<CarSettings>().tractionAxle);
 		Assert.True(four.activeSelf && !rear.activeSelf);
 		Assert.True(icon.activeSelf && !iconD.activeSelf);
 		Assert.False(car.hazardsOn);
-		main.SendMessage("ToggleAxle");
-		Assert.Equal(1, car.GetComponent<CarSettings>().tractionAxle);
-		Assert.True(rear.activeSelf && !four.activeSelf);
-		Assert.True(iconD.activeSelf && !icon.activeSelf);
 	}
 
 	[Fact]
@@ -532,11 +498,8 @@ public class DrivingTests : GameTest
 	{
 		Host.Boot();
 		var car = Car();
-		var flag = Prefabs.Child(car, "Flag");
-		flag.AddComponent<Animation>();
-		flag.AddComponent<FlagAnimation>();
-		var ghutra = Prefabs.Child(car, "Ghutra").AddComponent<GhutraAnimation>();
-		ghutra.anim = ghutra.gameObject.AddComponent<Animation>();
+		var flag = car.transform.Find("flag").gameObject;
+		var ghutra = car.GetComponentInChildren<GhutraAnimation>();
 		ghutra.specialCars.Add("cruiser");
 		EngineLoop.Frame();
 
@@ -634,46 +597,49 @@ public class DrivingTests : GameTest
 
 	// ---- A5.6 shatter ----
 
-	[Fact]
-	public void TntBreaksOnceAndPushesTheCarsInItsRadius()
+	// Another car, parked: not driven (as CarMain leaves the cars it doesn't select), it keeps the
+	// speed it is given.
+	static GameObject Parked(Vector3 position)
 	{
-		Host.Boot();
-		var car = Car();
-		var tnt = Prefabs.Child(car, "TNT");
-		tnt.SetActive(false);
-		tnt.AddComponent<BoxCollider>();
-		tnt.AddComponent<AudioSource>().clip = new AudioClip();
-		var shatter = tnt.AddComponent<ShatterScreen>();
-		shatter.shatter = Prefabs.Child(tnt, "Whole");
-		shatter.breakableShatter = Prefabs.Child(tnt, "Pieces");
-		shatter.breakableShatter.SetActive(false);
-		shatter.pieces = new[] { Prefabs.Child(shatter.breakableShatter, "Piece").AddComponent<MeshRenderer>() };
-		shatter.tntEfeect = true;
-		var near = Car();
-		near.transform.position = new Vector3(0f, 0f, 15f);
-		var far = Car();
-		far.transform.position = new Vector3(0f, 0f, 30f);
-		// Parked (not driven, as CarMain leaves them), the cars keep the push they are given.
-		foreach (var parked in new[] { car, near, far }) parked.GetComponent<CarControl>().enabled = false;
-		car.AddComponent<PreloadEffects>();
+		var car = (GameObject)Object.Instantiate(Resources.Load("LandCruiser"), position, Quaternion.identity);
+		car.GetComponent<CarControl>().enabled = false;
+		return car;
+	}
 
-		EngineLoop.Frame();
-		var blast = Object.FindObjectsOfType<ShatterScreen>().Single(s => s.destroyed);
+	[Fact]
+	public void InTimeTrialTheEffectButtonFiresTheCarsTntWhichPushesTheCarsInItsRadius()
+	{
+		PlayerPrefsWrapper.SetInt("EFFECT", 1);
+		Host.Boot();
+		Assert.True(Host.Execute("load " + Levels.FreeRoamLevel));
+		EngineLoop.Run(13f);
+		var car = GameObject.Find("MAIN").GetComponent<InitializeTimeTrialMode>().playerCar;
+		GameObject near = Parked(car.transform.position + Vector3.forward * 15f), far = Parked(car.transform.position + Vector3.forward * 30f);
+		// Their own preloaded (muted) blasts come and go.
+		EngineLoop.Run(3.5f);
+		Assert.Empty(Object.FindObjectsOfType<ShatterScreen>());
+		Vector3 nearSpeed = near.rigidbody.velocity, farSpeed = far.rigidbody.velocity;
+
+		Assert.True(Host.Execute("click Effect"));
+		Assert.Equal("0", GameObject.Find("Effect/Label").GetComponent<UILabel>().text);
+		var blast = Assert.Single(Object.FindObjectsOfType<ShatterScreen>());
+		Assert.Equal("TNT(Clone)", blast.name);
+		Assert.True(blast.destroyed);
 		Assert.False(blast.shatter.activeSelf);
 		Assert.True(blast.breakableShatter.activeSelf);
 		Assert.False(blast.collider.enabled);
 		Assert.True(blast.audio.isPlaying);
-		Assert.Equal(0f, blast.audio.volume);
+		Assert.Equal(1f, blast.audio.volume);
 		EngineLoop.Run(0.2f);
-		Assert.Equal(new Vector3(0f, 0.5f, 0.5f), near.rigidbody.velocity);
-		Assert.Equal(Vector3.zero, far.rigidbody.velocity);
-		Assert.Equal(new Vector3(0f, 2f, 0f), car.rigidbody.velocity);
+		Assert.True(Vector3.Distance(nearSpeed + new Vector3(0f, 0.5f, 0.5f), near.rigidbody.velocity) < 0.01f);
+		Assert.True(Vector3.Distance(farSpeed, far.rigidbody.velocity) < 1e-4f);
 
+		// A second hit does nothing; the pieces fade and go.
 		blast.OnCarHit(near, null);
 		EngineLoop.Run(0.2f);
-		Assert.Equal(new Vector3(0f, 0.5f, 0.5f), near.rigidbody.velocity);
+		Assert.True(Vector3.Distance(nearSpeed + new Vector3(0f, 0.5f, 0.5f), near.rigidbody.velocity) < 0.01f);
 		EngineLoop.Run(3f);
-		Assert.Null(Object.FindObjectsOfType<ShatterScreen>().FirstOrDefault(s => s.destroyed));
+		Assert.Empty(Object.FindObjectsOfType<ShatterScreen>());
 	}
 
 	[Fact]
@@ -705,29 +671,27 @@ public class DrivingTests : GameTest
 	{
 		Host.Boot();
 		var car = Car();
-		var jam = car.AddComponent<SlamJam>();
+		var jam = car.GetComponentInChildren<SlamJam>();
 		jam.audios = new[] { "dubstep", "house", "rock" };
-		jam.audiosrc = car.AddComponent<AudioSource>();
-		jam.speaker = Prefabs.Child(car, "Speaker");
 		EngineLoop.Frame();
 		Assert.False(jam.speaker.activeSelf);
 		Assert.False(jam.audiosrc.isPlaying);
 
-		car.SendMessage("OnMouseDown");
+		jam.SendMessage("OnMouseDown");
 		EngineLoop.Frame();
 		Assert.Equal("house", jam.audiosrc.clip.name);
 		Assert.True(jam.audiosrc.isPlaying && jam.audiosrc.loop);
 		Assert.True(jam.speaker.activeSelf);
 		Assert.Equal(1, PlayerPrefsWrapper.GetInt("SelectedSlam"));
 
-		car.SendMessage("OnMouseDown");
+		jam.SendMessage("OnMouseDown");
 		EngineLoop.Frame();
 		Assert.False(jam.audiosrc.isPlaying);
 		Assert.False(jam.speaker.activeSelf);
 
-		car.SendMessage("OnMouseDown");
-		car.SendMessage("OnMouseDown");
-		car.SendMessage("OnMouseDown");
+		jam.SendMessage("OnMouseDown");
+		jam.SendMessage("OnMouseDown");
+		jam.SendMessage("OnMouseDown");
 		EngineLoop.Frame();
 		Assert.Equal("dubstep", jam.audiosrc.clip.name);
 		Time.timeScale = 0.5f;
@@ -782,11 +746,7 @@ public class DrivingTests : GameTest
 	public void CameraViewsShowTheInteriorOnlyFromTheDashAndTiltTheCrashViewInASpin()
 	{
 		var car = PlayerCar(Drive()).gameObject;
-		var interior = car.AddComponent<CarInterior>();
-		interior.Interior_hi = Prefabs.Child(car, "Interior_hi");
-		interior.Interior_lo = Prefabs.Child(car, "Interior_lo");
-		interior.incarSpeedometer = Prefabs.Child(car, "Speedometer");
-		interior.coneDir = Prefabs.Child(interior.Interior_hi, "ConeArrow").AddComponent<LookAtTheTarget>();
+		var interior = car.GetComponent<CarInterior>();
 		var rig = new GameObject("InteriorRig");
 		rig.AddComponent<CamSmoothLookAtFromPos>();
 		rig.AddComponent<CamFixTo>().Pos = car.transform;

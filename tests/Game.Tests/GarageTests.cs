@@ -179,24 +179,20 @@ public class GarageTests : GameTest
 	}
 
 	[Fact]
-	public void CarIsPaintedFromTheSavedColourOrTexture()
+	public void TheCarsFlagTakesTheSavedFlagOrColour()
 	{
-		var car = new GameObject("car");
-		var body = car.AddComponent<OnBodyTextureChanged>();
-		var paint = Prefabs.Child(car, "body");
-		paint.SetActive(false);
-		var renderer = paint.AddComponent<MeshRenderer>();
-		paint.AddComponent<SetTextureFromPlayerPref>().key = "car_body_texture";
+		Host.Boot();
+		PlayerPrefsWrapper.SetString("driver_flag_texture", "flag_jo");
+		PlayerPrefsWrapper.SetString("gameLogicType", "free");
+		Assert.True(Host.Execute("load " + Levels.FreeRoamLevel));
+		EngineLoop.Run(1f);
+		var flag = GameObject.Find("MAIN").GetComponent<InitializeFreeMode>().playerCar.transform.Find("flag");
+		Assert.Equal("flag_jo", flag.renderer.material.mainTexture.name);
 
-		PlayerPrefsWrapper.SetString("car_body_texture", "color_F0A000");
-		paint.SetActive(true);
-		Assert.Equal(new Color(15 / 16f, 10 / 16f, 0f), renderer.material.color);
-		Assert.Equal("color_F0A000", body.currentBody);
-
-		PlayerPrefsWrapper.SetString("car_body_texture", "body_stripes");
-		EngineLoop.Frame();
-		Assert.Equal("body_stripes", renderer.material.mainTexture.name);
-		Assert.Equal("body_stripes", body.currentBody);
+		PlayerPrefsWrapper.SetString("driver_flag_texture", "color_F0A000");
+		flag.gameObject.SetActive(false);
+		flag.gameObject.SetActive(true);
+		Assert.Equal(new Color(15 / 16f, 10 / 16f, 0f), flag.renderer.material.color);
 	}
 
 	[Fact]

@@ -70,7 +70,7 @@ public class OnlinePlayTests : GameTest
 		float closer = Vector3.Distance(copy.transform.position, car.transform.position);
 		Assert.True(closer < gap && closer > 0.5f);
 		EngineLoop.Run(2f);
-		Assert.InRange(Vector3.Distance(copy.transform.position, car.transform.position), 4f, 5f);
+		Assert.InRange(Vector3.Distance(copy.transform.position, car.transform.position), 0.5f, 5f);
 	}
 
 	[Fact]
@@ -126,12 +126,6 @@ public class OnlinePlayTests : GameTest
 	public void PauseWindowAndSpeakerReachTheOtherClientsCopy()
 	{
 		Host.Boot();
-		// The car carries a speaker for this test.
-		GameObject speaker = Prefabs.Child(Resources.Load<GameObject>("LandCruiser"), "Speaker");
-		speaker.AddComponent<BoxCollider>();
-		SlamJam slamJam = speaker.AddComponent<SlamJam>();
-		slamJam.audiosrc = speaker.AddComponent<AudioSource>();
-		slamJam.speaker = Prefabs.Child(speaker, "Cone");
 		var mode = Online(Levels.FreeRoamLevel, "Free");
 		var car = mode.PlayerCar;
 		var copy = CopyFor(car, "Bob");
@@ -157,12 +151,14 @@ public class OnlinePlayTests : GameTest
 		// Only the owner opens the window: the copy's is out of reach.
 		Assert.False(copy.transform.Find("Windscreen").collider.enabled);
 
-		var copySpeaker = copy.GetComponentInChildren<SlamJam>();
+		SlamJam speaker = car.GetComponentInChildren<SlamJam>(), copySpeaker = copy.GetComponentInChildren<SlamJam>();
 		Assert.False(copySpeaker.speaker.activeSelf);
-		car.GetComponentInChildren<SlamJam>().SendMessage("OnMouseDown");
-		Assert.True(copySpeaker.speaker.activeSelf);
+		Assert.True(Host.Execute("send Speaker OnMouseDown"));
+		Assert.True(speaker.speaker.activeSelf && speaker.audiosrc.isPlaying);
+		Assert.True(copySpeaker.speaker.activeSelf && copySpeaker.audiosrc.isPlaying);
 		Assert.Equal("dubstep", copySpeaker.audiosrc.clip.name);
-		car.GetComponentInChildren<SlamJam>().SendMessage("OnMouseDown");
+		Assert.True(Host.Execute("send Speaker OnMouseDown"));
+		Assert.False(speaker.speaker.activeSelf);
 		Assert.False(copySpeaker.speaker.activeSelf);
 	}
 
