@@ -139,15 +139,18 @@ public class DrivingTests : GameTest
 	{
 		var main = Drive("Joypad");
 		var car = PlayerCar(main);
-		GameObject accelerate = GameObject.Find("Accelerate"), left = GameObject.Find("Left"), reverse = GameObject.Find("Reverse");
 		Vector3 start = car.transform.position;
+		Assert.True(Host.Execute("hold Accelerate 2"));
+		Assert.True(Vector3.Dot(car.transform.position - start, car.transform.forward) > 5f);
+		Assert.Equal(0f, car.motorInput);
+
+		GameObject accelerate = GameObject.Find("Accelerate"), left = GameObject.Find("Left"), reverse = GameObject.Find("Reverse");
 		left.SendMessage("OnPress", true);
 		accelerate.SendMessage("OnPress", true);
 		EngineLoop.Run(1f);
 		Assert.Equal(-1f, car.steerInput, 2);
 		Assert.Equal(1f, car.motorInput);
 		Assert.Equal(1, car.gearInput);
-		Assert.True(Vector3.Distance(start, car.transform.position) > 1f);
 		left.SendMessage("OnPress", false);
 		reverse.SendMessage("OnPress", true);
 		EngineLoop.Run(1f);
@@ -299,8 +302,7 @@ public class DrivingTests : GameTest
 	{
 		var car = PlayerCar(Drive());
 		Vector3 start = car.transform.position;
-		Hold(KeyCode.UpArrow, 3f);
-		Input.Release(KeyCode.UpArrow);
+		Assert.True(Host.Execute("hold UpArrow 3"));
 		Assert.True(Vector3.Distance(start, car.transform.position) > 10f);
 		float kmh = car.rigidbody.velocity.magnitude * 3.6f;
 		Assert.True(kmh > 36f);

@@ -395,6 +395,13 @@ public class LobbyTests : GameTest
 		Assert.Equal(true, PhotonNetwork.room.customProperties["gameIsPlaying"]);
 		Assert.Equal(true, PhotonNetwork.player.customProperties["gameStarted"]);
 		Assert.Equal("InGame", NetworkLobby.Instance.state);
+
+		// Pro mode: after the fly-by the car is driven from its interior, without the director.
+		EngineLoop.Run(13f);
+		var car = InitializeMultiplayerTimeTrialMode.instance.PlayerCar;
+		Assert.True(car.GetComponent<CarInterior>().Interior_hi.activeSelf);
+		Assert.True(Shown("UI Root/ProMode Button"));
+		Assert.False(Shown("UI Root/Director Button"));
 	}
 
 	// Enters the lobby and joins the room of this host from its row.
