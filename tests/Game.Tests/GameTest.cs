@@ -23,16 +23,22 @@ public abstract class GameTest : IDisposable
 	static string serverUrl;
 
 	// The game server stand-in serves the tests of this process on a free loopback port, named
-	// through GAME_SERVER_URL before ConfigFile first reads it; each test starts it empty.
+	// through GAME_SERVER_URL when the tests load: compiling a test's constructor may already read
+	// ConfigFile's URLs from it. Each test starts the server empty.
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void NameTheServer()
+	{
+		var free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/");
+		free.Stop();
+	}
+
 	static void ServeGame()
 	{
 		if (serverUrl == null)
 		{
-			var free = new TcpListener(IPAddress.Loopback, 0);
-			free.Start();
-			serverUrl = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
-			free.Stop();
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl);
+			serverUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 			GameServer.Start(serverUrl);
 		}
 		GameServer.Reset();
