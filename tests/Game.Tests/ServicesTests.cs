@@ -8,16 +8,8 @@ using Xunit;
 
 public class ServicesTests : GameTest
 {
-	readonly string userId, appId, zoneId;
+	readonly string userId = ConfigFile.UserId, appId = ConfigFile.AdColonyAppId, zoneId = ConfigFile.AdColonyZoneId;
 	readonly List<string> bundleFiles = new List<string>();
-
-	// Read after the base has named the test server: ConfigFile takes its address when first used.
-	public ServicesTests()
-	{
-		userId = ConfigFile.UserId;
-		appId = ConfigFile.AdColonyAppId;
-		zoneId = ConfigFile.AdColonyZoneId;
-	}
 
 	public override void Dispose()
 	{
