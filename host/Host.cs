@@ -170,8 +170,11 @@ public static class Host
 		return online != null && online.enabled;
 	}
 
+	// The user id of each other player, its own for each name.
+	static readonly System.Collections.Generic.Dictionary<string, string> playerIds = new System.Collections.Generic.Dictionary<string, string>();
+
 	// Another player of the cloud joins the room with the properties its game publishes there: its
-	// version and, when the room's game is on (its game then follows into the level), its start,
+	// version, user id and bundle and, when the room's game is on (its game then follows into the level), its start,
 	// state and football team (the smaller one). Only while this player is in the level does its car
 	// drive in, the default car, whose owner and name its client tells.
 	static void Player(string name)
@@ -182,6 +185,10 @@ public static class Host
 		bool playing = true.Equals(room.customProperties["gameIsPlaying"]);
 		var published = new ExitGames.Client.Photon.Hashtable();
 		published["version"] = NetworkLobby.version;
+		if (!playerIds.ContainsKey(name))
+			playerIds[name] = (2000 + playerIds.Count).ToString();
+		published["ID"] = playerIds[name];
+		published["bundle"] = GameConfig.bundleIdentifier;
 		if (playing)
 		{
 			published["gameStarted"] = true;

@@ -305,6 +305,13 @@ public class InitializeMultiplayerTimeTrialMode : MonoBehaviour
 		GameData.Upload();
 	}
 
+	/// <summary>Leaving the game (GoToFirstScene) saves what it spent of the stock.</summary>
+	public void RegisterStats()
+	{
+		if (enabled == false) return;
+		GetComponent<RelayGUIInput>().SaveConsumed();
+	}
+
 	void OnDestroy()
 	{
 		// A game left any other way than the exit button (a lost connection) still closes its session.

@@ -149,6 +149,13 @@ public class InitializeTimeTrialMode : MonoBehaviour
 			interior.coneDir.target = portal.transform;
 	}
 
+	/// <summary>Leaving the level (GoToFirstScene) saves what it spent of the stock.</summary>
+	public void RegisterStats()
+	{
+		if (enabled == false) return;
+		GetComponent<RelayGUIInput>().SaveConsumed();
+	}
+
 	public void ShowStyleGuiForGoal()
 	{
 		if (enabled == false) return;

@@ -709,7 +709,7 @@ public static class Prefabs
 		mobile.weather = Checkbox(go, "Weather", "OnWeather", "OnWeather");
 		mobile.reflections = Checkbox(go, "Reflections", "Reflections", "OnReflections");
 
-		// Each scheme's button shows its panel only; the keyboard's panel maps the keys.
+		// Each scheme's button shows its panel and saves the scheme; the keyboard's panel maps the keys.
 		GameObject controls = Child(go, "Controls");
 		ActivateControl schemes = controls.AddComponent<ActivateControl>();
 		schemes.keyboard = KeyMapping(controls);
@@ -719,7 +719,13 @@ public static class Prefabs
 		foreach (GameObject scheme in new[] { schemes.joypad, schemes.joystick, schemes.accelerometer })
 			scheme.SetActive(false);
 		foreach (string scheme in new[] { "Keyboard", "Joypad", "Joystick", "Accelerometer" })
-			Send(Button(controls, scheme + "Button", null, false), controls, "activate" + scheme, null);
+		{
+			GameObject button = Button(controls, scheme + "Button", null, false);
+			Send(button, controls, "activate" + scheme, null);
+			UIButtonSetPlayerPref save = button.AddComponent<UIButtonSetPlayerPref>();
+			save.key = "ControlType";
+			save.val = scheme;
+		}
 
 		// A click selects an item of the grid, which tells PushNotificationSettings.
 		GameObject push = Child(go, "PushNotifications");

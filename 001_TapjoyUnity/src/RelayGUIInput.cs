@@ -1993,6 +1993,28 @@ public class RelayGUIInput : MonoBehaviour
         mainCamera.SendMessage("_BoostCamera", someBoostBool, SendMessageOptions.DontRequireReceiver);
     }
 
+    bool consumedSaved;
+
+    /// <summary>
+    /// Saves what this level spent of the bought stock, once a level, as InitializeFreeMode's
+    /// RegisterStats does: a consumed count is saved only while it stays within its stock.
+    /// </summary>
+    public void SaveConsumed()
+    {
+        if (consumedSaved) return;
+        consumedSaved = true;
+        SaveConsumed("NOS", "ConsumedNos", consumedNos);
+        SaveConsumed("SMOKE", "ConsumedSmoke", consumedSmoke);
+        SaveConsumed("EFFECT", "ConsumedEffect", consumedEffect);
+    }
+
+    static void SaveConsumed(string stock, string key, int used)
+    {
+        int consumed = PlayerPrefsWrapper.GetInt(key) + used;
+        if (consumed <= PlayerPrefsWrapper.GetInt(stock))
+            PlayerPrefsWrapper.SetInt(key, consumed);
+    }
+
     [HideInInspector]
     public int availableNos;
     public int consumedNos;

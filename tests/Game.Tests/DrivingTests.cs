@@ -14,7 +14,8 @@ public class DrivingTests : GameTest
 	// The free-roam level after its intro, when the controls are on.
 	static GameObject Drive(string controlType = null)
 	{
-		Host.Boot();
+		if (GameObject.Find("_Boot") == null)
+			Host.Boot();
 		PlayerPrefsWrapper.SetString("gameLogicType", "free");
 		if (controlType != null)
 			PlayerPrefsWrapper.SetString("ControlType", controlType);
@@ -135,9 +136,13 @@ public class DrivingTests : GameTest
 	}
 
 	[Fact]
-	public void PadButtonsDriveWhileTheyAreHeld()
+	public void PadButtonsChosenInTheSettingsDriveWhileTheyAreHeld()
 	{
-		var main = Drive("Joypad");
+		Host.Boot();
+		Assert.True(Host.Execute("click SettingsButton"));
+		Assert.True(Host.Execute("click JoypadButton"));
+		Assert.Equal("Joypad", PlayerPrefsWrapper.GetString("ControlType"));
+		var main = Drive();
 		var car = PlayerCar(main);
 		Vector3 start = car.transform.position;
 		Assert.True(Host.Execute("hold Accelerate 2"));
@@ -201,6 +206,23 @@ public class DrivingTests : GameTest
 		Assert.Equal("0", input.nosButton.GetComponentInChildren<UILabel>().text);
 		EngineLoop.Run(6f);
 		Assert.False(input.nosButton.collider.enabled);
+	}
+
+	[Fact]
+	public void TimeTrialSavesTheSpentEffectOnLeavingAndTheNextLevelShowsWhatIsLeft()
+	{
+		PlayerPrefsWrapper.SetInt("EFFECT", 2);
+		Host.Boot();
+		PlayerPrefsWrapper.SetString("gameLogicType", "time");
+		Assert.True(Host.Execute("load " + Levels.FreeRoamLevel));
+		EngineLoop.Run(13f);
+		Assert.True(Host.Execute("click Effect"));
+		Assert.True(Host.Execute("click UI Root/Main Menu Button"));
+		Assert.Equal(1, PlayerPrefsWrapper.GetInt("ConsumedEffect"));
+		EngineLoop.Run(1f);
+		Assert.True(Host.Execute("load " + Levels.FreeRoamLevel));
+		EngineLoop.Run(13f);
+		Assert.Equal("1", GameObject.Find("Effect/Label").GetComponent<UILabel>().text);
 	}
 
 	[Fact]

@@ -189,6 +189,17 @@ public class OnlinePlayTests : GameTest
 	}
 
 	[Fact]
+	public void NosSpentOnlineIsSavedOnLeaving()
+	{
+		PlayerPrefsWrapper.SetInt("NOS", 2);
+		Host.Boot();
+		Online(Levels.FreeRoamLevel, "Free");
+		Assert.True(Host.Execute("click Nos"));
+		Assert.True(Host.Execute("click UI Root/Main Menu Button"));
+		Assert.Equal(1, PlayerPrefsWrapper.GetInt("ConsumedNos"));
+	}
+
+	[Fact]
 	public void ABallInAGoalScoresForTheOtherTeamAndComesBackToTheCentre()
 	{
 		// The soccer arena is bought first.
@@ -253,14 +264,14 @@ public class OnlinePlayTests : GameTest
 		Assert.True(Vector3.Dot(rig.rigidbody.angularVelocity, towards) > 0.5f);
 		Assert.True(gui.LikeButton.activeSelf);
 		// Bob's game publishes his id and bundle; the like is recorded for him.
-		var bob = new ExitGames.Client.Photon.Hashtable { { "ID", "2000" }, { "bundle", GameConfig.bundleIdentifier } };
-		gui.TargetCar.owner.SetCustomProperties(bob);
+		string bob = (string)gui.TargetCar.owner.customProperties["ID"];
+		Assert.NotEmpty(bob);
 		Assert.True(Host.Execute("click WatcherGui(Clone)/Like"));
 		Assert.Equal(1, gui.TargetCar.likes);
 		Assert.False(gui.LikeButton.activeSelf);
 		var session = (SessionV0)typeof(GameData).GetField("session", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GameData.Current);
 		LikeUsedV0 like = session.actions.OfType<LikeUsedV0>().Single();
-		Assert.Equal("2000 " + GameConfig.bundleIdentifier, like.id + " " + like.bundle);
+		Assert.Equal(bob + " " + GameConfig.bundleIdentifier, like.id + " " + like.bundle);
 
 		Assert.True(Host.Execute("click WatcherGui(Clone)/Next"));
 		Assert.Equal("Cat", gui.TargetLabel.text);
