@@ -10,7 +10,6 @@ public static class Levels
 	{
 		EngineLoop.RegisterLevel(NetworkChecker.sceneToLoad, Garage);
 		EngineLoop.RegisterLevel(FreeRoamLevel, FreeRoam);
-		EngineLoop.RegisterLevel(PathLevel, PathMode);
 		EngineLoop.RegisterLevel(RaceLevel, Race);
 		// Passed through while loading, so the old level goes before the new one comes.
 		EngineLoop.RegisterLevel("EmptyScene", () => { });
@@ -18,7 +17,6 @@ public static class Levels
 	}
 
 	public const string FreeRoamLevel = "DesertDrift";
-	public const string PathLevel = "DesertPath";
 	// RacingSystem's Restart loads it by this name.
 	public const string RaceLevel = "track1";
 	public const string SoccerLevel = "SoccerDrift";
@@ -48,7 +46,8 @@ public static class Levels
 
 	/// <summary>
 	/// The free-roam level: MAIN runs the mode chosen in "gameLogicType", the car spawns at
-	/// carSpawnPoint, and the HUD holds the controls, boosts and notices that MAIN's scripts use.
+	/// carSpawnPoint, and the HUD holds the controls, boosts and notices that MAIN's scripts use;
+	/// it holds the path game too, so each track runs each mode.
 	/// </summary>
 	static void FreeRoam()
 	{
@@ -197,6 +196,7 @@ public static class Levels
 
 		OnlinePieces();
 		main.SetActive(true);
+		PathGame();
 	}
 
 	// A pad button: pressing and letting go call press with true and false.
@@ -217,14 +217,13 @@ public static class Levels
 	}
 
 	/// <summary>
-	/// The path-mode level: the free-roam scene, whose MAIN runs InitializeSystem when
+	/// The path game of the free-roam scene, whose MAIN runs InitializeSystem when
 	/// "gameLogicType" is "path", with PathGame holding the paths (each with its waypoints named
-	/// after it, SpawnPoint and StartMarker), the path HUD and the board the camera shows a good
-	/// score on.
+	/// after it, SpawnPoint and StartMarker), the path HUD (hidden until the path mode shows it)
+	/// and the board the camera shows a good score on.
 	/// </summary>
-	static void PathMode()
+	static void PathGame()
 	{
-		FreeRoam();
 		GameObject main = GameObject.Find("MAIN");
 		InitializeSystem system = main.GetComponent<InitializeSystem>();
 		GameObject rig = GameObject.Find("CameraRig");
@@ -253,6 +252,8 @@ public static class Levels
 		Calls(system.continueButton.gameObject, main, "enableNextPath");
 		system.restartButton = Prefabs.Button(ui, "Restart", null, false).AddComponent<UIImageButton>();
 		Calls(system.restartButton.gameObject, main, "resetCarToMarker");
+		foreach (Component part in new Component[] { system.highScoreLabel, system.finalScoreLabel, system.currentScoreLabel, system.currentTimeLabel, system.isInsidePathLabel, system.pathSprite, system.continueButton, system.restartButton })
+			part.gameObject.SetActive(false);
 	}
 
 	// A path: the waypoints under an object named after the path, where the car spawns a little
@@ -404,8 +405,6 @@ public static class Levels
 		BallSpawnPoint ball = Add<BallSpawnPoint>(pitch, "BallSpawnPoint");
 		ball.prefab = "SoccerBall";
 		ball.transform.position = football.CenterSpawn.position;
-		GameObject rig = GameObject.Find("CameraRig");
-		rig.GetComponent<CameraControl>().m_scrSmoothLookAtFromPos = rig.AddComponent<CamSmoothLookAtFromPos>();
 
 		GameObject ui = GameObject.Find("UI Root");
 		football.ScoreCard = Prefabs.Child(ui, "ScoreCard");

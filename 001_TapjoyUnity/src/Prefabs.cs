@@ -512,11 +512,11 @@ public static class Prefabs
 		return go;
 	}
 
-	// The tracks: each is a level of Levels. The path level and the race take one player.
+	// The tracks: each is a level of Levels. The race takes one player.
 	static Object TrackList()
 	{
 		TrackListData list = ScriptableObject.CreateInstance<TrackListData>();
-		list.tracks = new TrackData[] { Track(Levels.FreeRoamLevel, "Desert Drift", 8), Track(Levels.PathLevel, "Desert Path", 1), Track(Levels.RaceLevel, "Race", 1) };
+		list.tracks = new TrackData[] { Track(Levels.FreeRoamLevel, "Desert Drift", 8), Track(Levels.RaceLevel, "Race", 1) };
 		return list;
 	}
 

@@ -24,6 +24,8 @@ public class FreeRoamTests : GameTest
 		Assert.Same(free.playerCar.GetComponent<CarControl>(), main.GetComponent<CarMain>().getSelectedCar());
 		Assert.NotNull(free.playerCar.transform.Find("nostank/NOS_kit(Clone)"));
 		Assert.Equal("Highest Score: 1200", free.highScoreLabel.text);
+		// The path game's HUD stays hidden out of path mode.
+		Assert.Null(GameObject.Find("UI Root/Continue"));
 
 		var car = free.playerCar.GetComponent<CarControl>();
 		EngineLoop.Run(12f);

@@ -107,22 +107,19 @@ public class GarageTests : GameTest
 		Click("select_mode_gui/Path");
 		Click("select_mode_gui/Path");
 		Assert.Equal("path", PlayerPrefsWrapper.GetString("gameLogicType"));
-		Click("select_track_gui/" + Levels.PathLevel);
-		Click("select_track_gui/" + Levels.PathLevel);
+		Click("select_track_gui/" + Levels.FreeRoamLevel);
+		Click("select_track_gui/" + Levels.FreeRoamLevel);
 		Click("select_difficulty_gui/Easy");
 		Click("select_difficulty_gui/Easy");
-		RunUntilLoaded(Levels.PathLevel);
+		RunUntilLoaded(Levels.FreeRoamLevel);
 		EngineLoop.Run(1f);
 		Assert.Equal("Curve", GameObject.Find("MAIN").GetComponent<InitializeSystem>().pfPathScript.path.name);
 
 		var menu = Object.Instantiate(Resources.Load<GameObject>("photon_multiplayer_menu")).transform;
 		var tracks = Object.Instantiate(Resources.Load<GameObject>("photon_select_track_gui")).transform;
 		Assert.NotNull(menu.Find("CreateGame/Arena/" + Levels.FreeRoamLevel));
-		foreach (var track in new[] { Levels.PathLevel, Levels.RaceLevel })
-		{
-			Assert.Null(menu.Find("CreateGame/Arena/" + track));
-			Assert.Null(tracks.Find(track));
-		}
+		Assert.Null(menu.Find("CreateGame/Arena/" + Levels.RaceLevel));
+		Assert.Null(tracks.Find(Levels.RaceLevel));
 		for (int i = 0; i < 10; i++)
 			Assert.Equal(Levels.FreeRoamLevel, TrackListData.GetRandom());
 		Assert.NotNull(menu.Find("Modes/Time Trial"));

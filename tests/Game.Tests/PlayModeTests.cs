@@ -28,8 +28,8 @@ public class PlayModeTests : GameTest
 	[Fact]
 	public void PathModeScoresTheRunKeepsTheBestAndUnlocksTheNextPath()
 	{
-		PlayerPrefsWrapper.SetFloat(Levels.PathLevel + "_Snake_Score", 900f);
-		var main = Load(Levels.PathLevel, "path");
+		PlayerPrefsWrapper.SetFloat(Levels.FreeRoamLevel + "_Snake_Score", 900f);
+		var main = Load(Levels.FreeRoamLevel, "path");
 		var system = main.GetComponent<InitializeSystem>();
 		Assert.True(system.enabled);
 		Assert.Equal("Curve", system.pfPathScript.path.name);
@@ -44,8 +44,8 @@ public class PlayModeTests : GameTest
 		float score = float.Parse(system.finalScoreLabel.text.Substring("Final Score: ".Length));
 		// 20 s is the time a run should take; this one took about 4 s, on the line all the way.
 		Assert.InRange(score, 400f, 600f);
-		Assert.Equal(score, PlayerPrefsWrapper.GetFloat(Levels.PathLevel + "_Curve_Score"));
-		Assert.Equal("unlocked", PlayerPrefsWrapper.GetString(Levels.PathLevel + "_Snake_Status"));
+		Assert.Equal(score, PlayerPrefsWrapper.GetFloat(Levels.FreeRoamLevel + "_Curve_Score"));
+		Assert.Equal("unlocked", PlayerPrefsWrapper.GetString(Levels.FreeRoamLevel + "_Snake_Status"));
 		Assert.True(system.continueButton.gameObject.activeSelf);
 
 		Assert.True(Host.Execute("click UI Root/Continue"));
@@ -59,8 +59,8 @@ public class PlayModeTests : GameTest
 	public void ALowerScoreLeavesTheBestAndTheLastPathUnlocksNothing()
 	{
 		PlayerPrefsWrapper.SetString("PathToLoad", "Snake");
-		PlayerPrefsWrapper.SetFloat(Levels.PathLevel + "_Snake_Score", 5000f);
-		var main = Load(Levels.PathLevel, "path");
+		PlayerPrefsWrapper.SetFloat(Levels.FreeRoamLevel + "_Snake_Score", 5000f);
+		var main = Load(Levels.FreeRoamLevel, "path");
 		var system = main.GetComponent<InitializeSystem>();
 		Assert.Equal("Snake", system.pfPathScript.path.name);
 		Assert.Equal(GameObject.Find("PathGame/Snake/SpawnPoint").transform.position, system.playerCar.transform.position);
@@ -69,15 +69,15 @@ public class PlayModeTests : GameTest
 
 		Drive(system.playerCar.transform, new Vector3(100, 0, 0), new Vector3(110, 0, 25), new Vector3(90, 0, 50), new Vector3(110, 0, 75));
 		Assert.StartsWith("Final Score: ", system.finalScoreLabel.text);
-		Assert.Equal(5000f, PlayerPrefsWrapper.GetFloat(Levels.PathLevel + "_Snake_Score"));
-		Assert.Equal(string.Empty, PlayerPrefsWrapper.GetString(Levels.PathLevel + "_Curve_Status"));
+		Assert.Equal(5000f, PlayerPrefsWrapper.GetFloat(Levels.FreeRoamLevel + "_Snake_Score"));
+		Assert.Equal(string.Empty, PlayerPrefsWrapper.GetString(Levels.FreeRoamLevel + "_Curve_Status"));
 		Assert.False(system.continueButton.gameObject.activeSelf);
 	}
 
 	[Fact]
 	public void LeavingThePathLosesTheRunUntilTheCarIsBackAtTheStart()
 	{
-		var main = Load(Levels.PathLevel, "path");
+		var main = Load(Levels.FreeRoamLevel, "path");
 		var system = main.GetComponent<InitializeSystem>();
 		EngineLoop.Run(11f);
 		var car = system.playerCar.transform;
