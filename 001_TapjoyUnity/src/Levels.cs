@@ -283,10 +283,14 @@ public static class Levels
 		main.GetComponent<SetGameMode>().enabled = false;
 		main.GetComponent<PlayMakerProxy>().enabled = false;
 		main.GetComponent<PlayMakerProxy>().SkipIntroButton.SetActive(false);
-		// The ground beside the road.
+		// The ground beside the road: inside the loop, and outside it at the first bend, where a
+		// car that goes straight on from the start drives.
 		GameObject offRoad = new GameObject("OffRoad");
 		offRoad.layer = LayerMask.NameToLayer("Groundouter");
-		offRoad.AddComponent<BoxCollider>();
+		offRoad.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 50f);
+		BoxCollider bend = offRoad.AddComponent<BoxCollider>();
+		bend.center = new Vector3(60f, 0f, -60f);
+		bend.size = new Vector3(60f, 1f, 28f);
 		GameObject line = new GameObject("RacingLine");
 		line.AddComponent<RacingLine>();
 		for (int i = 0; i < 8; i++)
@@ -354,14 +358,15 @@ public static class Levels
 	{
 		GameObject car = new GameObject(name);
 		car.SetActive(false);
-		car.transform.position = position;
-		car.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
 		car.AddComponent<Rigidbody>();
 		CarControl control = car.AddComponent<CarControl>();
 		control.WheelFL = Prefabs.Wheel(car, "WheelFL");
 		control.WheelFR = Prefabs.Wheel(car, "WheelFR");
 		control.WheelRL = Prefabs.Wheel(car, "WheelRL");
 		control.WheelRR = Prefabs.Wheel(car, "WheelRR");
+		// Placed once its wheels are on it, so they stand where it stands.
+		car.transform.position = position;
+		car.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
 		AI4EdyVehiclePhysics physics = car.AddComponent<AI4EdyVehiclePhysics>();
 		physics.AI = car.AddComponent<ProRacingAI>();
 		physics.applyInput = ai;

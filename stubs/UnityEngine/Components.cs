@@ -421,7 +421,7 @@ namespace UnityEngine
 	public struct JointSpring { public float spring, damper, targetPosition; }
 	public struct WheelHit { public float force, forwardSlip, sidewaysSlip; public Vector3 point, normal; public Collider collider; }
 
-	/// <summary>No ground: a wheel touches nothing unless a test sets groundHit.</summary>
+	/// <summary>The ground under the wheel, groundHit, is what the vehicle stand-in (CarControl) or a test sets.</summary>
 	public class WheelCollider : Collider
 	{
 		public float radius = 0.5f, suspensionDistance = 0.1f, rpm, steerAngle, motorTorque, brakeTorque, mass = 1;

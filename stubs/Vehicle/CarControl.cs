@@ -44,8 +44,8 @@ public class CarControl : MonoBehaviour
 	/// <summary>
 	/// The plainest motion: the speed along the heading goes toward gear times throttle times the
 	/// top speed (the brakes slow it to a stop), the heading turns by the steer angle as a wheel
-	/// base would while moving, and the position advances. The wheels stay on the ground; a
-	/// kinematic body is moved by its owner only.
+	/// base would while moving, and the position advances. The wheels stay on the ground: each
+	/// stands on the level's box under it, if any. A kinematic body is moved by its owner only.
 	/// </summary>
 	void FixedUpdate()
 	{
@@ -59,6 +59,25 @@ public class CarControl : MonoBehaviour
 		transform.Rotate(0f, yawRate * Mathf.Rad2Deg * dt, 0f);
 		body.velocity = transform.forward * speed;
 		transform.position += body.velocity * dt;
+		BoxCollider[] boxes = FindObjectsOfType<BoxCollider>();
+		foreach (CarWheel wheel in new CarWheel[] { WheelFL, WheelFR, WheelRL, WheelRR })
+			if (wheel != null)
+				wheel.getWheelCollider().groundHit = Ground(boxes, wheel.transform.position);
+	}
+
+	/// <summary>
+	/// The ground under a point: the first box of the level (no trigger, no part of a body) whose
+	/// extent in x and z holds it; none if no box does.
+	/// </summary>
+	static WheelHit? Ground(BoxCollider[] boxes, Vector3 point)
+	{
+		foreach (BoxCollider box in boxes)
+		{
+			Vector3 local = box.transform.InverseTransformPoint(point) - box.center;
+			if (box.enabled && !box.isTrigger && box.attachedRigidbody == null && Mathf.Abs(local.x) <= box.size.x / 2f && Mathf.Abs(local.z) <= box.size.z / 2f)
+				return new WheelHit { collider = box, point = point, normal = Vector3.up };
+		}
+		return null;
 	}
 
 	/// <summary>The centre of mass belongs to the physics, which is not simulated: nothing to apply.</summary>

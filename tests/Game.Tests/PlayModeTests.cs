@@ -221,18 +221,12 @@ public class PlayModeTests : GameTest
 		Assert.Equal(2, racing.wrongWayFinesNumber);
 		Assert.Equal("2", GameObject.Find("racingHUD/UI Root (3D)/WrongWayCount").GetComponent<UILabel>().text);
 
-		// A wheel on the ground beside the road: one fine each time the car leaves the road.
-		var wheel = player.GetComponent<CarControl>().WheelRL.getWheelCollider();
-		var offRoad = new WheelHit { collider = GameObject.Find("OffRoad").collider };
-		wheel.groundHit = offRoad;
+		// The ground beside the road, outside the first bend and inside the loop: one fine each
+		// time the car leaves the road.
+		player.position = new Vector3(40f, 0f, -55f);
 		EngineLoop.Run(0.5f);
 		Assert.Equal(1, racing.outOfRoadFinesNumber);
-		wheel.groundHit = null;
-		EngineLoop.Frame();
-		wheel.groundHit = offRoad;
-		EngineLoop.Frame();
-		wheel.groundHit = null;
-		EngineLoop.Frame();
+		Drive(player, OnRacingLine(0.2f), new Vector3(20f, 0f, -5f), OnRacingLine(0.2f));
 		Assert.Equal("2", GameObject.Find("racingHUD/UI Root (3D)/OutOfTrackCount").GetComponent<UILabel>().text);
 
 		for (float t = 0.3f; t <= 2.01f; t += 0.1f)
