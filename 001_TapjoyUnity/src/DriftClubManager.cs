@@ -130,7 +130,7 @@ public class DriftClubManager : MonoBehaviour
 
     public int GetUserStatus(string u)
     {
-        return ChatManager.Instance.GetUserStatus(u);
+        return ChatManager.Instance.GetUserStatus(ChatManager.ChatUserId(u));
     }
 
     public void SetUserStatus(string u, int s)

@@ -63,6 +63,9 @@ public class MyClub : MonoBehaviour
 			eventButton.SetActive(club.club_info.ownerId == ConfigFile.UserId);
 			members = new List<DriftClubMember>(club.members);
 			members.Sort((a, b) => b.xp.CompareTo(a.xp));
+			// The members are followed on the chat, so their states and rooms reach playingOnline.
+			if (ChatManager.Instance != null && ChatManager.Instance.chatClient != null)
+				ChatManager.Instance.chatClient.AddFriends(members.ConvertAll(m => ChatManager.ChatUserId(m.profileID)).ToArray());
 			foreach (DriftClubMember member in members)
 				FindRoom(member);
 		}
@@ -77,7 +80,7 @@ public class MyClub : MonoBehaviour
 		if (ChatManager.Instance == null)
 			return;
 		MemberStatus status;
-		if (!ChatManager.Instance.playingOnline.TryGetValue(member.profileID, out status) || status.status != ExitGames.Client.Photon.Chat.ChatUserStatus.Playing)
+		if (!ChatManager.Instance.playingOnline.TryGetValue(ChatManager.ChatUserId(member.profileID), out status) || status.status != ExitGames.Client.Photon.Chat.ChatUserStatus.Playing)
 			return;
 		string roomName = status.message as string;
 		if (NetworkLobby.UseWebRooms)

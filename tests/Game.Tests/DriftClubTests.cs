@@ -284,6 +284,33 @@ public class DriftClubTests : GameTest
 		Assert.Null(GameObject.Find("Messages/ReportingPlayer"));
 	}
 
+	[Fact]
+	public void AMemberPlayingInARoomShowsOnlineAndPlayJoinsIt()
+	{
+		OwnClub("Crew", true);
+		Join("2001", Other("2001", "Ann", 300), "Crew", "Ann");
+		var room = new ExitGames.Client.Photon.Hashtable();
+		room["version"] = NetworkLobby.version;
+		PhotonCloud.CreateRoom("Ann's game", 4, room, "Ann");
+		// The page follows its members on the chat: Ann's state and room name reach the player.
+		OpenClubs();
+		new ChatTests.OtherPlayer("2001", "Ann").client.SetOnlineStatus(ExitGames.Client.Photon.Chat.ChatUserStatus.Playing, "Ann's game");
+		// Shown again once the leaderboard has entered the lobby, the page finds Ann's room in its list.
+		Click("DriftClub/Back");
+		Click("Leaderboard");
+		EngineLoop.Run(1f);
+		Click("Leaderboard");
+		Click("DriftClubButton");
+		EngineLoop.Run(1.5f);
+		Assert.True(Active("MyClub/List/Row1/Online") && Active("MyClub/List/Row1/Play"));
+		// Play asks for a session token and joins Ann's room.
+		Click("DriftClub/MyClub/List/Row1/Play");
+		EngineLoop.Run(2f);
+		Assert.Equal("Ann's game", PhotonNetwork.room.name);
+		Assert.Equal("Club", NetworkLobby.guiState);
+		Assert.Matches("^[0-9a-f]{32}$", (string)PhotonNetwork.player.customProperties["SessionToken"]);
+	}
+
 	// The rules the jobs rest on.
 
 	[Fact]
