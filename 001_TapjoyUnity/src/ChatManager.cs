@@ -199,6 +199,9 @@ public class ChatManager : MonoBehaviour, IChatClientListener
 		memberStatus.status = status;
 		if (gotMessage)
 			memberStatus.message = message;
+		// A shown club page looks up the room a member now plays in.
+		if (MyClub.instance != null)
+			MyClub.instance.FindRooms();
 		IMResponeFriend friend = InboxManager.instance != null ? InboxManager.instance.GetFriendById(user) : null;
 		if (friend != null && InboxManager.OnReceiveIMFriendOnline != null)
 		{

@@ -38,6 +38,8 @@ public class MyClub : MonoBehaviour
 
 	void OnEnable()
 	{
+		// The lobby's room list tells where the members play.
+		NetworkLobby.Connect();
 		Refresh();
 		if (DriftClubManager.instance != null)
 			DriftClubManager.instance.GetEventResult();
@@ -66,9 +68,23 @@ public class MyClub : MonoBehaviour
 			// The members are followed on the chat, so their states and rooms reach playingOnline.
 			if (ChatManager.Instance != null && ChatManager.Instance.chatClient != null)
 				ChatManager.Instance.chatClient.AddFriends(members.ConvertAll(m => ChatManager.ChatUserId(m.profileID)).ToArray());
-			foreach (DriftClubMember member in members)
-				FindRoom(member);
 		}
+		FindRooms();
+	}
+
+	// Photon's message: the rooms the members play in are looked up again.
+	void OnReceivedRoomListUpdate()
+	{
+		FindRooms();
+	}
+
+	/// <summary>Redraws the rows with the rooms the members play in now (a new room list or chat state).</summary>
+	public void FindRooms()
+	{
+		if (!gameObject.activeSelf || stopRefresh)
+			return;
+		foreach (DriftClubMember member in members)
+			FindRoom(member);
 		ReloadLeaderboard();
 	}
 

@@ -66,15 +66,16 @@ public class CarControl : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The ground under a point: the first box of the level (no trigger, no part of a body) whose
-	/// extent in x and z holds it; none if no box does.
+	/// The ground under a point: the first box of the level's ground (its layers "ground", "race" and
+	/// "Groundouter"; no trigger, no part of a body) whose extent in x and z holds it; none if no box does.
 	/// </summary>
 	static WheelHit? Ground(BoxCollider[] boxes, Vector3 point)
 	{
 		foreach (BoxCollider box in boxes)
 		{
+			string layer = LayerMask.LayerToName(box.gameObject.layer);
 			Vector3 local = box.transform.InverseTransformPoint(point) - box.center;
-			if (box.enabled && !box.isTrigger && box.attachedRigidbody == null && Mathf.Abs(local.x) <= box.size.x / 2f && Mathf.Abs(local.z) <= box.size.z / 2f)
+			if ((layer == "ground" || layer == "race" || layer == "Groundouter") && box.enabled && !box.isTrigger && box.attachedRigidbody == null && Mathf.Abs(local.x) <= box.size.x / 2f && Mathf.Abs(local.z) <= box.size.z / 2f)
 				return new WheelHit { collider = box, point = point, normal = Vector3.up };
 		}
 		return null;

@@ -295,12 +295,6 @@ public class DriftClubTests : GameTest
 		// The page follows its members on the chat: Ann's state and room name reach the player.
 		OpenClubs();
 		new ChatTests.OtherPlayer("2001", "Ann").client.SetOnlineStatus(ExitGames.Client.Photon.Chat.ChatUserStatus.Playing, "Ann's game");
-		// Shown again once the leaderboard has entered the lobby, the page finds Ann's room in its list.
-		Click("DriftClub/Back");
-		Click("Leaderboard");
-		EngineLoop.Run(1f);
-		Click("Leaderboard");
-		Click("DriftClubButton");
 		EngineLoop.Run(1.5f);
 		Assert.True(Active("MyClub/List/Row1/Online") && Active("MyClub/List/Row1/Play"));
 		// Play asks for a session token and joins Ann's room.
