@@ -45,7 +45,7 @@ public class CarControl : MonoBehaviour
 	/// The plainest motion: the speed along the heading goes toward gear times throttle times the
 	/// top speed (the brakes slow it to a stop), the heading turns by the steer angle as a wheel
 	/// base would while moving, and the position advances. The wheels stay on the ground: each
-	/// stands on the level's box under it, if any. A kinematic body is moved by its owner only.
+	/// stands on the level's ground box under it, if any. A kinematic body is moved by its owner only.
 	/// </summary>
 	void FixedUpdate()
 	{
