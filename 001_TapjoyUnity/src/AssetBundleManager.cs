@@ -29,9 +29,10 @@ public class  AssetBundleManager {
 	}
 	public static void Unload(string file) {
 		if (bundles.ContainsKey(file)) {
-			// Unload(true) also destroys objects loaded from the bundle, and the entry is removed
-			// so the next Get downloads it again.
-			bundles[file].assetBundle.Unload(true);
+			// Unload(true) also destroys objects loaded from the bundle (a failed or unfinished
+			// download has none), and the entry is removed so the next Get downloads it again.
+			if (bundles[file].assetBundle != null) bundles[file].assetBundle.Unload(true);
+			bundles[file].Dispose();
 			bundles.Remove(file);
 		}
 	}

@@ -46,6 +46,7 @@ public class BezierCurve
 			return;
 		}
 		points[index] = v;
+		pathLengthIsDirty = true;
 	}
 	
 	/// <summary>

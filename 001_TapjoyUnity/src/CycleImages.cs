@@ -17,15 +17,19 @@ public class CycleImages : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Starting at -1 makes the first call show image 0; past the last image it wraps to 0 even
-	/// when loopImages is false.
+	/// Starting at -1 makes the first call show image 0; past the last image it wraps to 0 when
+	/// loopImages is true, else it sends eventName and loads levelToLoad.
 	/// </summary>
 	public void NextImage() {
 		// increment by one
 		if ( imageIndex < allImages.Length - 1 ) {
 			imageIndex += 1;
-		} else {
+		} else if ( loopImages ) {
 			imageIndex = 0;
+		} else {
+			if ( !string.IsNullOrEmpty(eventName) ) SendMessage( eventName, SendMessageOptions.DontRequireReceiver );
+			if ( !string.IsNullOrEmpty(levelToLoad) ) Application.LoadLevel( levelToLoad );
+			return;
 		}
 		
 		// Everything is hidden first so exactly one image stays active.

@@ -45,8 +45,7 @@ public class EventListener : MonoBehaviour {
         }
         set
         {
-            // Deselecting raises OnUnselected here, so callers that also raise it themselves (as
-            // OnClick does) fire it twice.
+            // Deselecting raises OnUnselected here, so callers need not raise it themselves.
             if (value == false)
             {
                 if (selectedRadio == this)
@@ -163,8 +162,6 @@ public class EventListener : MonoBehaviour {
             if (IsActive && enableRadioUnselect)
             {
                 IsActive = false;
-                if (OnUnselected != null)
-                    OnUnselected(this, Data);
             }
             else
             {

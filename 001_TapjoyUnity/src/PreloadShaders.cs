@@ -49,8 +49,9 @@ public class PreloadShaders : MonoBehaviour
 		// One child object per shader name forces each shader to load when this object wakes.
 		for( int i = 0; i < shaders.Count; i++ )
 		{
-			// A name that is not found gives null, and shader.name then throws.
+			// A name that is not found gives null and is skipped.
 			Shader 	shader	= Shader.Find( shaders[ i ] );
+			if ( shader == null ) continue;
 			
 			GameObject go	= new GameObject( shader.name );
 			MeshFilter mf	= go.AddComponent<MeshFilter>();

@@ -14,13 +14,9 @@ public class UICheckboxDynamic : MonoBehaviour
     {
         if (!string.IsNullOrEmpty(this.checkKey))
         {
-            // Only a stored "true" checks the box. Any other value leaves isChecked as it was, so
-            // a true set in the inspector is not cleared.
+            // Only a stored "true" checks the box; any other value unchecks it.
             string @string = PlayerPrefsWrapper.GetString(this.checkKey, this.defaultValue);
-            if (@string == "true")
-            {
-                this.isChecked = true;
-            }
+            this.isChecked = (@string == "true");
         }
         else
         {
@@ -34,10 +30,7 @@ public class UICheckboxDynamic : MonoBehaviour
         if (!string.IsNullOrEmpty(this.checkKey))
         {
             string @string = PlayerPrefsWrapper.GetString(this.checkKey, this.defaultValue);
-            if (@string == "true")
-            {
-                this.isChecked = true;
-            }
+            this.isChecked = (@string == "true");
         }
         else
         {

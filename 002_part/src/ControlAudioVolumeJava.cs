@@ -102,12 +102,12 @@ public class ControlAudioVolumeJava : MonoBehaviour
     /// </summary>
     public virtual void Update()
     {
-        if (Time.timeScale == 0)
+        if ((this.audio != null) && (Time.timeScale == 0))
         {
             this.audio.volume = (float) 0;
             this.was_paused = true;
         }
-        else if (this.was_paused)
+        else if ((this.audio != null) && this.was_paused)
         {
             this.was_paused = false;
             this.audio.volume = this.init_volumes[0] * this.Volume;

@@ -168,5 +168,8 @@ public class CoreTests : GameTest
 		curve.UpdatePoint(5, Vector3.one);
 		Assert.Equal(new Vector3(0, 0, 16), curve.GetPoint(2));
 		Assert.InRange(curve.PathLength, 17.2f, 17.25f);
+		// Moving a point changes the length read next.
+		curve.UpdatePoint(2, Vector3.zero);
+		Assert.InRange(curve.PathLength, 6.1f, 6.2f);
 	}
 }

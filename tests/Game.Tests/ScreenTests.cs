@@ -159,6 +159,32 @@ public class ScreenTests : GameTest
 		Click(box.gameObject);
 		Assert.Equal("true", PlayerPrefsWrapper.GetString("sound"));
 		Assert.Equal("toggled True", target.got[target.got.Count - 1]);
+		// A box checked in the inspector comes back unchecked once "false" is stored.
+		var saved = new GameObject("saved");
+		saved.SetActive(false);
+		var kept = saved.AddComponent<UICheckboxDynamic>();
+		kept.checkKey = "sound";
+		kept.isChecked = true;
+		kept.target = target.gameObject;
+		kept.functionName = "OnToggled";
+		PlayerPrefsWrapper.SetString("sound", "false");
+		saved.SetActive(true);
+		Assert.False(kept.isChecked);
+		Assert.Equal("toggled False", target.got[target.got.Count - 1]);
+
+		// A selected radio button clicked again, with unselect allowed, is unselected once.
+		var radio = new GameObject("radio");
+		radio.SetActive(false);
+		var listener = radio.AddComponent<EventListener>();
+		listener.radiobuttonGroup = 7;
+		listener.enableRadioUnselect = true;
+		radio.SetActive(true);
+		int unselected = 0;
+		listener.OnUnselected += (self, data) => unselected++;
+		Click(radio);
+		Click(radio);
+		Assert.False(listener.IsActive);
+		Assert.Equal(1, unselected);
 
 		var holder = new GameObject("holder");
 		var wanted = holder.AddComponent<TimerLabel>();
@@ -243,6 +269,7 @@ public class ScreenTests : GameTest
 		images.NextImage();
 		Assert.True(images.allImages[1].activeSelf);
 		Assert.Equal("continue", images.cycleButton.GetComponentInChildren<UILabel>().text);
+		images.loopImages = true;
 		images.NextImage();
 		Assert.Equal(0, images.imageIndex);
 
@@ -258,5 +285,16 @@ public class ScreenTests : GameTest
 		EngineLoop.Run(1.2f);
 		Assert.False(shower.allObjects[0].activeSelf);
 		Assert.True(shower.mainButtonCollider.activeSelf);
+
+		// Not looping, a press on the last image sends the event and loads the level.
+		images.loopImages = false;
+		images.eventName = "Paint";
+		images.levelToLoad = "EmptyScene";
+		var painted = images.gameObject.AddComponent<Receiver>();
+		images.NextImage();
+		images.NextImage();
+		Assert.Equal(1, images.imageIndex);
+		Assert.Equal(new[] { "paint" }, painted.got);
+		Assert.Equal("EmptyScene", Application.loadedLevelName);
 	}
 }

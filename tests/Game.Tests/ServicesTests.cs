@@ -179,5 +179,7 @@ public class ServicesTests : GameTest
 		EngineLoop.Frame();
 		Assert.StartsWith("Couldn't open file", missing.error);
 		Assert.Null(missing.assetBundle);
+		AssetBundleManager.Unload("nothing");
+		Assert.False(AssetBundleManager.bundles.ContainsKey("nothing"));
 	}
 }

@@ -208,12 +208,14 @@ public class SettingsTests : GameTest
 		Host.Boot();
 		EngineLoop.Frame();
 		var sfx = Source(0.8f, AudioTypeJava.SFX);
+		new GameObject("no source").AddComponent<ControlAudioVolumeJava>();
 		Time.timeScale = 0f;
-		EngineLoop.Frame();
+		string log = ServicesTests.Output(EngineLoop.Frame);
 		Assert.Equal(0f, sfx.volume);
 		Time.timeScale = 1f;
-		EngineLoop.Frame();
+		log += ServicesTests.Output(EngineLoop.Frame);
 		Assert.Equal(0.4f, sfx.volume, 4);
+		Assert.DoesNotContain("Exception", log);
 
 		// A track that ends is followed by the next one, wrapping to the first.
 		var radio = GameObject.Find("_Inst_GarageScene/Radio");
