@@ -30,13 +30,22 @@ public class ChatFilter : MonoBehaviour
 	{
         Instance = this;
         // The cache is written encrypted by getWords, so it has to be decrypted before parsing;
-        // without a cache the filter stays empty until the server answers.
+        // without a cache, or with a damaged one, the filter stays empty until the server answers,
+        // and a damaged one's timestamp is dropped so the whole list is asked for.
         if (System.IO.File.Exists(filePath))
         {
-            string text = System.IO.File.ReadAllText(filePath);
-            string text1 = Encrypt.DecryptString(text);
-            Filter wordList = JsonMapper.ToObject<Filter>(text1);
-            filter = new Dictionary<string, string>(wordList.filter_list);
+            try
+            {
+                string text = System.IO.File.ReadAllText(filePath);
+                string text1 = Encrypt.DecryptString(text);
+                Filter wordList = JsonMapper.ToObject<Filter>(text1);
+                filter = new Dictionary<string, string>(wordList.filter_list);
+            }
+            catch (Exception exeption)
+            {
+                Debug.LogException(exeption);
+                PlayerPrefs.DeleteKey("filter_list_timestamp");
+            }
         }
         StartCoroutine(getWords());
     }
@@ -51,17 +60,16 @@ public class ChatFilter : MonoBehaviour
         // Splits on single spaces only, so a word joined to punctuation or a tab does not match a
         // key.
         string[] words = input.Split(' ');
-        foreach (string word in words)
+        for (int i = 0; i < words.Length; i++)
         {
-            string lowerWord = word.ToLower();
+            string lowerWord = words[i].ToLower();
             if (filter.ContainsKey(lowerWord))
             {
-                // Replace swaps every occurrence of the word's exact casing in the whole string,
-                // including occurrences inside longer words.
-                input = input.Replace(word, filter[lowerWord]);
+                // Only the listed word itself is swapped, not the same letters inside longer words.
+                words[i] = filter[lowerWord];
             }
         }
-        return input;
+        return string.Join(" ", words);
     }
     IEnumerator getWords()
     {

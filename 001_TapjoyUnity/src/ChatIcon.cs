@@ -621,13 +621,14 @@ public class ChatIcon : MonoBehaviour
     /// </summary>
     public void TakeTheToken(TokenReply tokenReply)
     {
-        // A version of -1 is handled as offline and stops before the request flag is cleared.
+        // The request flag is cleared first, so a later join asks again; a version of -1 is
+        // handled as offline.
+        tokenRequested = false;
         if (NetworkLobby.version == -1)
         {
             GuiManager.ShowDriftClubIsNotAvailableInOffline();
             return;
         }
-        tokenRequested = false;
         if (string.IsNullOrEmpty(tokenReply.Error) || ConfigFile.underDebugging)
         {
             ExitGames.Client.Photon.Hashtable sessionTokenTable = new ExitGames.Client.Photon.Hashtable();
@@ -719,6 +720,10 @@ public class ChatIcon : MonoBehaviour
         ChatManager.Instance.playingOnline.TryGetValue(currentChatMessage.SenderId, out status);
         if (status == null)
         {
+            if (Currect.join)
+            {
+                Currect.join.SetActive(false);
+            }
             currentChatMessage.RefreshJoinMessage(false,inThisRoom);
             Currect.messageName.text = currentChatMessage.Message;
             return;

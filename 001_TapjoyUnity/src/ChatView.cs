@@ -382,9 +382,8 @@ public class ChatView : MonoBehaviour
                                 newMessage.Type = messageToAdd.Type;
                                 newMessage.RefreshJoinMessage(false, false);
 
-                                // Comparing against the unsuffixed id here means the suffixed own
-                                // id is not excluded in that bundle.
-                                if (messageToAdd.Type == MessageType.AddFriendMessage && messageToAdd.SenderId != ConfigFile.UserId)
+                                // The own id, suffixed in that bundle, is not added as a friend.
+                                if (messageToAdd.Type == MessageType.AddFriendMessage && messageToAdd.SenderId != userId)
                                 {
                                     ChatManager.Instance.chatClient.AddFriends(new string[] { messageToAdd.SenderId });
                                 }

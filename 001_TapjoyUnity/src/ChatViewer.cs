@@ -16,9 +16,10 @@ public class ChatViewer : MonoBehaviour
         ChatManager.OnReceiveChatMessage += new ChatManager._OnReceiveChatMessage(OnReceiveChatMessage);
         ChatManager.OnSubscribeChannel += new ChatManager._OnSubscribeChannel(OnSubscribeChannel);
         channel = room.ToString();
-        // The game room view reads and stores its history under the global channel key.
+        // The game room view reads and stores its history under its own key, apart from the
+        // global channel's.
         if (room == ChatRoom.RoomType.Game)
-            channel = ChatRoom.RoomType.Global.ToString();
+            channel = ChatRoom.RoomType.Game.ToString();
         LoadChat();
     }
 

@@ -34,8 +34,7 @@ public class FriendsManager : MonoBehaviour
 
     void OnDestroy()
     {
-        // Friends are saved only when this object is destroyed, so changes made before an abrupt
-        // exit are lost.
+        // Friends are also saved as they are added or removed, so an abrupt exit keeps them.
         Save();
     }
 
@@ -147,6 +146,7 @@ public class FriendsManager : MonoBehaviour
             _friend = new Friend() { FriendId = friend.Sender, ChannelName = friend.ChannelName, LastUpdated = NetworkLobby.ServerTime.ToString() };
 
             MyFriends.Add(friend.Sender, _friend);
+            Save();
 
             // OnFriendAdded has no null check and throws when nobody has subscribed, before the
             // button is created.
@@ -168,6 +168,7 @@ public class FriendsManager : MonoBehaviour
         if (MyFriends.TryGetValue(friendId, out friend))
         {
             MyFriends.Remove(friendId);
+            Save();
 
             // Same as OnFriendAdded: a null handler throws before the button is removed.
             OnFriendRemoved(friendId);

@@ -34,7 +34,7 @@ public class GroupsManager : MonoBehaviour
 
     void OnDestroy()
     {
-        // Groups, like friends, are saved only on destroy.
+        // Groups, like friends, are also saved as they are added or removed.
         Save();
     }
 
@@ -142,6 +142,7 @@ public class GroupsManager : MonoBehaviour
             }
 
             MyGroups.Add(group.GroupId, group);
+            Save();
 
             // OnGroupAdded must have a subscriber or this throws and the button is never created.
             OnGroupAdded(group.GroupId);
@@ -166,6 +167,7 @@ public class GroupsManager : MonoBehaviour
             }
 
             MyGroups.Remove(group.GroupId);
+            Save();
             Remove(group.GroupId);
             OnGroupRemoved(group.GroupId);
         }
@@ -188,10 +190,9 @@ public class GroupsManager : MonoBehaviour
         else
         {
             Debug.LogError("AddMember : group " + groupId + " doesn't exist");
+            return;
         }
 
-        // MyGroups is indexed again even when the lookup above failed, so an unknown id throws
-        // here after logging.
         string channelName = MyGroups[groupId].GroupId;
     }
 

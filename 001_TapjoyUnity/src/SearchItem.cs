@@ -22,6 +22,8 @@ public class SearchItem : BetterListItem
 	private bool onlineStatusUpdate = false;
 
 	static Material defaultAvatar = null;
+	// The row's own avatar material, made once and given each new picture.
+	private Material avatarMaterial;
 
 	void Awake ()
 	{
@@ -171,9 +173,10 @@ public class SearchItem : BetterListItem
 	void SetAvatar (Texture2D texture)
 	{
 		if(texture != null) {
-			Material mat = new Material(Shader.Find("Unlit/Transparent Colored"));
-			mat.mainTexture = texture;
-			avatar.material = mat;
+			if(avatarMaterial == null)
+				avatarMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
+			avatarMaterial.mainTexture = texture;
+			avatar.material = avatarMaterial;
 		} else {
 			avatar.material = defaultAvatar;
 		}

@@ -27,8 +27,8 @@ public class ChatTests : GameTest
 			client.Subscribe(new[] { "Global" });
 		}
 
-		// Publishes on the global channel what the game's ChatManager publishes for a player.
-		public void Say(string text, string type = "Text", string receiverId = null, MessageType kind = MessageType.Text)
+		// Publishes on the global channel (or another) what the game's ChatManager publishes for a player.
+		public void Say(string text, string type = "Text", string receiverId = null, MessageType kind = MessageType.Text, string channel = "Global")
 		{
 			var message = new Dictionary<string, object>();
 			message["SenderId"] = client.UserId;
@@ -41,7 +41,7 @@ public class ChatTests : GameTest
 				message["ReceiverId"] = receiverId;
 				message["MessageType"] = kind.ToString();
 			}
-			client.PublishMessage("Global", message);
+			client.PublishMessage(channel, message);
 		}
 
 		public void OnConnected() { }
@@ -163,6 +163,31 @@ public class ChatTests : GameTest
 		Assert.True(Row(view, "again").LeftToRight.mute.activeSelf);
 		Assert.False(Row(view, "me too").LeftToRight.mute.activeSelf);
 		Assert.False(Row(view, "me too").LeftToRight.pm.activeSelf);
+	}
+
+	[Fact]
+	public void GameRoomMessagesShowInTheGameViewAndStayOutOfTheGlobalChat()
+	{
+		Boot();
+		var view = OpenChat();
+		// The game room's chat view: a copy of the (still empty) chat page, set to the game room.
+		var game = (GameObject)Object.Instantiate(view.gameObject);
+		game.SetActive(false);
+		game.GetComponent<ChatViewer>().room = ChatRoom.RoomType.Game;
+		PhotonCloud.CreateRoom("Open", 4, new ExitGames.Client.Photon.Hashtable(), "Sami");
+		PhotonNetwork.JoinRoom("Open");
+		EngineLoop.Run(0.5f);
+		game.SetActive(true);
+		var sami = new OtherPlayer("2000", "Sami");
+		sami.client.Subscribe(new[] { "Open" });
+		sami.Say("gg", channel: "Open");
+		EngineLoop.Run(0.5f);
+		Assert.Equal(new[] { "gg" }, Texts(game.GetComponent<ChatView>()));
+
+		Assert.True(Host.Execute("click Inbox/Camera/Close"));
+		Assert.True(Host.Execute("click InboxButton"));
+		EngineLoop.Run(0.5f);
+		Assert.DoesNotContain("gg", Texts(view));
 	}
 
 	[Fact]
@@ -354,5 +379,14 @@ public class ChatTests : GameTest
 		var cached = JsonMapper.ToObject<Filter>(Encrypt.DecryptString(File.ReadAllText(Path.Combine(dataDir, "filter_list.txt"))));
 		Assert.Equal(new[] { "heck" }, cached.filter_list.Keys);
 		Assert.True(long.Parse(PlayerPrefs.GetString("filter_list_timestamp", "0")) > long.Parse(stamp));
+
+		// The cache is cut short (an interrupted write): the next run takes the whole list again.
+		string path = Path.Combine(dataDir, "filter_list.txt");
+		File.WriteAllText(path, File.ReadAllText(path).Substring(0, 20));
+		PlayerPrefs.Save();
+		EngineLoop.Reset();
+		Host.Boot();
+		EngineLoop.Run(0.5f);
+		Assert.Equal(new[] { "heck" }, ChatFilter.Instance.filter.Keys);
 	}
 }
