@@ -255,7 +255,7 @@ public class DriftClubManager : MonoBehaviour
 
         Debug.Log("get club info userID " + ConfigFile.UserId + " bundle " + GameConfig.bundleIdentifier + " NoAuth " + (!Social.localUser.authenticated).ToString().ToLower());
 
-        www = new WWW(ConfigFile.InAppVerificationServer + "club_info.jsp", form);
+        WWW www = this.www = new WWW(ConfigFile.InAppVerificationServer + "club_info.jsp", form);
         yield return www;
         GuiManager.DestroyLastProgress();
         if (www != null && www.isDone && string.IsNullOrEmpty(www.error))
@@ -358,7 +358,7 @@ public class DriftClubManager : MonoBehaviour
         form.AddField("bundle", GameConfig.bundleIdentifier);
         form.AddField("NoAuth", (!Social.localUser.authenticated).ToString().ToLower());
 
-        www = new WWW(ConfigFile.InAppVerificationServer + "club_create.jsp", form);
+        WWW www = this.www = new WWW(ConfigFile.InAppVerificationServer + "club_create.jsp", form);
         yield return www;
         string error = www.error;
 
@@ -419,7 +419,7 @@ public class DriftClubManager : MonoBehaviour
         }
         form.AddField("NoAuth", (!Social.localUser.authenticated).ToString().ToLower());
 
-        www = new WWW(ConfigFile.InAppVerificationServer + "event_create.jsp", form);
+        WWW www = this.www = new WWW(ConfigFile.InAppVerificationServer + "event_create.jsp", form);
         yield return www;
         string error = www.error;
 
@@ -473,7 +473,7 @@ public class DriftClubManager : MonoBehaviour
         }
         form.AddField("NoAuth", (!Social.localUser.authenticated).ToString().ToLower());
 
-        www = new WWW(ConfigFile.InAppVerificationServer + "event_upgrade.jsp", form);
+        WWW www = this.www = new WWW(ConfigFile.InAppVerificationServer + "event_upgrade.jsp", form);
         yield return www;
         string error = www.error;
 
@@ -540,13 +540,14 @@ public class DriftClubManager : MonoBehaviour
         form.AddField("NoAuth", (!Social.localUser.authenticated).ToString().ToLower());
         Debug.Log("try to join club : userID = (" + ConfigFile.UserId + ")\n club = (" + clubToJoin + ")\n name = (" + playerName + ")");
 
-		www = new WWW(ConfigFile.InAppVerificationServer + "club_join.jsp", form);
+		WWW www = this.www = new WWW(ConfigFile.InAppVerificationServer + "club_join.jsp", form);
 		yield return www;
 
-		// On a transport error the coroutine exits early. The joining progress screen pushed above
-		// is not removed on this path.
+		// On a transport error the coroutine exits early, removing the joining progress screen
+		// pushed above.
 		if (www != null && !string.IsNullOrEmpty(www.error))
 		{
+			GuiManager.DestroyLastProgress();
 			Debug.LogError(www.error);
 			yield break;
 		}
@@ -608,11 +609,12 @@ public class DriftClubManager : MonoBehaviour
 		form.AddField("bundle", GameConfig.bundleIdentifier);
         form.AddField("NoAuth", (!Social.localUser.authenticated).ToString().ToLower());
 
-		www = new WWW(ConfigFile.InAppVerificationServer + "club_leave.jsp", form);
+		WWW www = this.www = new WWW(ConfigFile.InAppVerificationServer + "club_leave.jsp", form);
 		yield return www;
 
 		if (www != null && !string.IsNullOrEmpty(www.error))
 		{
+			GuiManager.DestroyLastProgress();
 			success = false;
 			yield break;
 		}
@@ -629,6 +631,7 @@ public class DriftClubManager : MonoBehaviour
 			}
 			else
 			{
+				GuiManager.DestroyLastProgress();
 				success = false;
 			}
 		}
@@ -665,11 +668,12 @@ public class DriftClubManager : MonoBehaviour
 		form.AddField("bundle", GameConfig.bundleIdentifier);
         form.AddField("NoAuth", (!Social.localUser.authenticated).ToString().ToLower());
 
-		www = new WWW(ConfigFile.InAppVerificationServer + "club_lock.jsp", form);
+		WWW www = this.www = new WWW(ConfigFile.InAppVerificationServer + "club_lock.jsp", form);
 		yield return www;
 
 		if (www != null && !string.IsNullOrEmpty(www.error))
 		{
+			GuiManager.DestroyLastProgress();
 			GuiManager.ShowToggleLockClubError(www.error);
 			yield break;
 		}
@@ -826,7 +830,7 @@ public class DriftClubManager : MonoBehaviour
 
         // Event scores come from SERVER_URL, while every other call here uses
         // InAppVerificationServer.
-        www = new WWW(ConfigFile.SERVER_URL + "get_score_event.jsp", form);
+        WWW www = this.www = new WWW(ConfigFile.SERVER_URL + "get_score_event.jsp", form);
         yield return www;
 
         if (www != null && !string.IsNullOrEmpty(www.error))
@@ -873,11 +877,14 @@ public class DriftClubManager : MonoBehaviour
         form.AddField("bundle", GameConfig.bundleIdentifier);
         form.AddField("NoAuth", (!Social.localUser.authenticated).ToString().ToLower());
 
-        www = new WWW(ConfigFile.InAppVerificationServer + "club_kick.jsp", form);
+        WWW www = this.www = new WWW(ConfigFile.InAppVerificationServer + "club_kick.jsp", form);
         yield return www;
 
         if (www != null && !string.IsNullOrEmpty(www.error))
         {
+            GuiManager.DestroyLastProgress();
+            if (MyClub.instance != null)
+                MyClub.instance.stopRefresh = false;
             yield break;
         }
 
@@ -939,7 +946,7 @@ public class DriftClubManager : MonoBehaviour
         form.AddField("bundle", GameConfig.bundleIdentifier);
         form.AddField("NoAuth", (!Social.localUser.authenticated).ToString().ToLower());
 
-        www = new WWW(ConfigFile.InAppVerificationServer + "user_report.jsp", form);
+        WWW www = this.www = new WWW(ConfigFile.InAppVerificationServer + "user_report.jsp", form);
         yield return www;
 
         // The progress screen is removed before the error checks, so it closes even when the
@@ -977,7 +984,7 @@ public class DriftClubManager : MonoBehaviour
         form.AddField("bundle", GameConfig.bundleIdentifier);
         form.AddField("NoAuth", (!Social.localUser.authenticated).ToString().ToLower());
 
-        www = new WWW(ConfigFile.InAppVerificationServer + "club_member_name.jsp", form);
+        WWW www = this.www = new WWW(ConfigFile.InAppVerificationServer + "club_member_name.jsp", form);
         yield return www;
 
         if (www != null && www.isDone && string.IsNullOrEmpty(www.error))

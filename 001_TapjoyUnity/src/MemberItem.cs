@@ -304,11 +304,11 @@ public class MemberItem : BetterListItem {
 
     public void TakeTheToken(TokenReply tokenReply)
     {
+        tokenRequested = false;
         if (NetworkLobby.version == -1) {
             GuiManager.ShowDriftClubIsNotAvailableInOffline();
             return;
         }
-        tokenRequested = false;
         if (string.IsNullOrEmpty(tokenReply.Error) || ConfigFile.underDebugging)
         {
             ExitGames.Client.Photon.Hashtable dummy = new ExitGames.Client.Photon.Hashtable();

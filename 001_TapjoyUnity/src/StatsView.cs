@@ -91,9 +91,9 @@ public class StatsView : MonoBehaviour
 			{
 				if (stat.roundToDecimal)
 				{
-					// Parses the formatted text again, so a stat with no value (empty text) throws
-					// here when rounding is on.
-					labal.TextKey = float.Parse(parseStringFromValue(stat.value, stat.type)).ToString("0.00");
+					// Parses the formatted text again; a stat with no value (empty text) stays empty.
+					string text = parseStringFromValue(stat.value, stat.type);
+					labal.TextKey = text.Length == 0 ? text : float.Parse(text).ToString("0.00");
 				}
 				else
 				{

@@ -219,12 +219,12 @@ public class UserInfo : MonoBehaviour
 		int draw		= profileInfo.game_result[3];
 		int disconnect	= profileInfo.game_result[4];
 		
-		// Stays 0 when loss and crash are both zero, avoiding a divide by zero. Example: loss 3,
-		// crash 1 gives 3/4 = 75 %.
+		// Stays 0 when won, loss and crash are all zero, avoiding a divide by zero. Example: won 3,
+		// loss 0, crash 1 gives 3/4 = 75 %.
 		float ratios	= 0f;
-		int totalWinLoss = loss + crash;
+		int totalWinLoss = won + loss + crash;
 		if (totalWinLoss > 0)
-			ratios = (loss / (float)totalWinLoss) * 100f;
+			ratios = (won / (float)totalWinLoss) * 100f;
 		winloseRatio.text = mathUtiles.ToInt(ratios) + " %";
 		winlooseProgress.progress = Mathf.RoundToInt(ratios);
 			
@@ -524,7 +524,7 @@ public class UserInfo : MonoBehaviour
 		form.AddField("to",			to);
 		form.AddField("comment",	comment);
 		
-		WWW	www = new WWW(	"http://" + ConfigFile.REVIEW_DOMAIN + "/DubaiDriftReview/add_report.jsp",
+		WWW	www = new WWW(	ConfigFile.REVIEW_SERVER_URL + "add_report.jsp",
 							form);
 		
 		yield return www;

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Text.Json;
 using UnityEngine;
 using Xunit;
@@ -122,6 +124,12 @@ public class DriftClubTests : GameTest
 	{
 		Transform dialog = Object.FindObjectsOfType<Transform>().FirstOrDefault(t => t.name == "Messages/" + name);
 		return dialog == null ? null : dialog.Find("Label").GetComponent<UILabel>().text;
+	}
+
+	// Whether the screen "Messages/name" (a dialog or a progress) is up.
+	static bool Up(string name)
+	{
+		return Object.FindObjectsOfType<Transform>().Any(t => t.name == "Messages/" + name);
 	}
 
 	[Fact]
@@ -361,6 +369,67 @@ public class DriftClubTests : GameTest
 		Assert.Equal("None of them is a member of Crew.", Dialog("ClubKickError"));
 		Assert.False(MyClub.instance.stopRefresh);
 		Assert.Equal(new[] { MyRow(1) }, Rows("MyClub"));
+	}
+
+	// A club info refresh (as the poll for changes starts one) comes while a join is on its way: the
+	// join still reads its own reply.
+	[Fact]
+	public void ARefreshDuringAJoinLeavesTheJoinItsOwnReply()
+	{
+		OtherClub("2002", "Bob", 500, "Fast", false);
+		DriftClubManager clubs = OpenClubs();
+		Click("DriftClub/JoinClub/List/Row1/Join");
+		Assert.True(Host.Execute("type Messages/EnterPassword/Input 0000"));
+		Object.FindObjectsOfType<Transform>().First(t => t.name == "Messages/EnterPassword").Find("OK").SendMessage("OnClick");
+		clubs.Refresh();
+		EngineLoop.Run(0.5f);
+		Assert.Equal("Wrong password", Dialog("WrongPassword"));
+		Assert.Null(clubs.joinedClub);
+	}
+
+	// The server can't be reached: a kick, a lock, a leave and a join each close their progress screen.
+	[Fact]
+	public void ClubRequestsThatCannotReachTheServerCloseTheirProgress()
+	{
+		OwnClub("Crew", true);
+		Join("2002", Other("2002", "Bob", 100), "Crew", "Bob");
+		OtherClub("2001", "Ann", 300, "Dunes", true);
+		DriftClubManager clubs = OpenClubs();
+		string server = ConfigFile.InAppVerificationServer;
+		var closed = new TcpListener(IPAddress.Loopback, 0);
+		closed.Start();
+		string unreachable = "http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port + "/inapp/";
+		closed.Stop();
+		try
+		{
+			ConfigFile.InAppVerificationServer = unreachable;
+			Click("DriftClub/MyClub/Settings");
+			Click("DriftClub/MyClub/List/Row1/Select");
+			Click("DriftClub/MyClub/Kick");
+			Click("Messages/KickPlayerFromClub/OK");
+			Assert.False(Up("KickingPlayer"));
+			Assert.False(MyClub.instance.stopRefresh);
+
+			Click("DriftClub/MyClub/Lock");
+			Assert.False(Up("ChangingClubState"));
+			Click("Messages/ToggleLockClubError/OK");
+
+			Click("DriftClub/MyClub/Leave");
+			Assert.False(Up("LeavingClub"));
+			Assert.Equal("Crew", clubs.joinedClub.club_info.name);
+
+			ConfigFile.InAppVerificationServer = server;
+			Click("DriftClub/MyClub/Leave");
+			EngineLoop.Run(1.5f);
+			ConfigFile.InAppVerificationServer = unreachable;
+			Click("DriftClub/JoinClub/List/Row1/Join");
+			Assert.False(Up("JoiningClub"));
+			Assert.Null(clubs.joinedClub);
+		}
+		finally
+		{
+			ConfigFile.InAppVerificationServer = server;
+		}
 	}
 
 	[Fact]

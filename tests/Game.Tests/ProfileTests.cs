@@ -91,8 +91,9 @@ public class ProfileTests : GameTest
 		EngineLoop.Run(1f);
 		Assert.Equal("2", Text("ProfilePage/OverallRank"));
 		Assert.Equal((GameData.Current.MYXP + 10).ToString(), Text("ProfilePage/XP"));
-		Assert.Equal("100 %", Text("ProfilePage/WinLoseRatio"));
-		Assert.Equal("1", Text("ProfilePage/RatedGames"));
+		// One game won of two.
+		Assert.Equal("50 %", Text("ProfilePage/WinLoseRatio"));
+		Assert.Equal("2", Text("ProfilePage/RatedGames"));
 		Assert.Equal(DateTime.Now.ToShortDateString(), Text("ProfilePage/JoinDate"));
 		Assert.True(GameObject.Find("ProfilePage/Online").GetComponent<UILabel>().enabled);
 		Assert.Equal("flags/flag_ae", GameObject.Find("ProfilePage/Flag").GetComponent<UITextureDynamic>().File);
@@ -154,7 +155,8 @@ public class ProfileTests : GameTest
 		Click("FriendHeader");
 		EngineLoop.Run(1f);
 		Assert.Equal("Rival", Text("FriendsProfile/PlayerName"));
-		Assert.Equal("3", Text("FriendsProfile/RatedGames"));
+		Assert.Equal("25 %", Text("FriendsProfile/WinLoseRatio"));
+		Assert.Equal("4", Text("FriendsProfile/RatedGames"));
 		Click("FriendsProfile/Reviews");
 		Click("FriendsProfile/ReviewsPanel/Stars/Star4");
 		EngineLoop.Run(0.5f);
@@ -221,6 +223,22 @@ public class ProfileTests : GameTest
 		EngineLoop.Run(3f);
 		Assert.True(list.GetComponent<CreditScrollUp>().enabled);
 		Assert.True(list.transform.localPosition.y > 0f);
+	}
+
+	// A7.2: a rounded stat that the game data lacks shows nothing; the stats after it are filled.
+	[Fact]
+	public void StatsPageFillsPastARoundedStatWithoutAValue()
+	{
+		Host.Boot();
+		GameData.Donut();
+		GameObject page = GuiManager.PushGui("StatsPage", string.Empty);
+		StatsView.Stat stat = page.GetComponent<StatsView>().allStats[0];
+		stat.key = "BestDriftAngle";
+		stat.roundToDecimal = true;
+		EngineLoop.Run(3f);
+		Assert.Equal(string.Empty, Text("StatsPage/List/MYXP/valueLabel"));
+		Assert.Equal("1", Text("StatsPage/List/DonutCount/valueLabel"));
+		Assert.True(GameObject.Find("StatsPage/List").GetComponent<CreditScrollUp>().enabled);
 	}
 
 	// A7.3
