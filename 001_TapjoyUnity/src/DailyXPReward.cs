@@ -80,9 +80,8 @@ public class DailyXPReward : MonoBehaviour
                     break;
                 }
             }
-            // timeLimit reaching zero means the loop stopped by count, not because the request
-            // finished.
-            if (timeLimit <= 0)
+            // A request still not done when the loop stops has run out of time.
+            if (!www.isDone)
             {
                 error = "time limit";
             }
@@ -116,8 +115,9 @@ public class DailyXPReward : MonoBehaviour
 	            }
 				
 			} 
-			catch 
+			catch (Exception e)
 			{
+				Debug.LogException(e);
 			}
 		} 
 		else 

@@ -49,7 +49,7 @@ public class DownloadManager : MonoBehaviour {
 	
 	void Awake()
 	{
-		if (instance != null)
+		if (instance != null && instance != this)
 		{
 			Destroy(gameObject);
 		}

@@ -82,6 +82,8 @@ public class LeaderBoardItemIcon : MonoBehaviour
     void OnDestroy()
     {
         all.Remove(this);
+        if (uiTex != null) Destroy(uiTex.material);
+        if (flag != null) Destroy(flag.material);
     }
     
     void OnSelectItem()

@@ -299,6 +299,7 @@ public class LeaderBoardView : MonoBehaviour
                         }
                     }
                 }
+                www.Dispose();
                 www = null;
             }
             // A failed or empty reply keeps the last list and is retried after the delay.

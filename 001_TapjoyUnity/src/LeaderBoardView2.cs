@@ -337,10 +337,11 @@ public class LeaderBoardView2 : MonoBehaviour
     }
 
     // Friends added by checkFriends are unsubscribed when the screen closes, limiting status
-    // updates to while it is visible.
+    // updates to while it is visible; checkFriends adds them again once it shows.
     if (friends != null && friends.Count > 0)
     {
       ChatManager.Instance.chatClient.RemoveFriends(friends.ConvertAll(ChatManager.ChatUserId).ToArray());
+      friends.Clear();
     }
   }
 
@@ -679,6 +680,8 @@ public class LeaderBoardView2 : MonoBehaviour
       string room = (string)mStatus.message;
       if (utiles.NotNullOrEmpty(room))
       {
+        if (gui.joinWatchButton)
+          gui.joinWatchButton.gameObject.SetActive(false);
         int count = NetworkLobby.UseWebRooms ? webRooms.Count : rooms.Count;
         for (int i = 0; i < count; ++i)
         {
@@ -701,8 +704,7 @@ public class LeaderBoardView2 : MonoBehaviour
                   gui.joinWatchButton.SetRoom(rooms[i]);
               }
             }
-            // Stops at the first matching room; if no room matches, the button keeps its earlier
-            // state.
+            // Stops at the first matching room; if no room matches, the button stays hidden.
             break;
           }
         }
@@ -802,6 +804,7 @@ public class LeaderBoardView2 : MonoBehaviour
             yield return new WaitForEndOfFrame();
           }
         }
+        www.Dispose();
         www = null;
       }
 
@@ -952,6 +955,14 @@ public class LeaderBoardView2 : MonoBehaviour
         if (!friends.Contains(guid))
         {
           names.Add(guid);
+        }
+      }
+      foreach (ScoreRecord[] list in new ScoreRecord[][] { replay.week_scores, replay.competition_scores })
+      {
+        for (int i = 0; i < list.Length; i++)
+        {
+          if (!friends.Contains(list[i].getGuid()))
+            names.Add(list[i].getGuid());
         }
       }
 

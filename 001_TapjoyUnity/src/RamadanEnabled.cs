@@ -35,7 +35,8 @@ public class RamadanEnabled : MonoBehaviour
 	public void StartEventLogic()
 	{
 		StopCoroutine("_StartEventLogic");
-		StartCoroutine("_StartEventLogic");
+		// Run in place: a coroutine would not start on the object that an earlier run deactivated.
+		_StartEventLogic().MoveNext();
 	}
 
 	IEnumerator _StartEventLogic()

@@ -113,22 +113,16 @@ public class RamadanManager : MonoBehaviour
 								int eventMinutes = startDate.Minute;
 								int eventSeconds = startDate.Second;
 								
-								// Repeating events move their start to the current year or month.
-								// The DateTime constructor throws on an invalid day such as the
-								// 31st in a short month, and the catch below then discards every
-								// event.
+								// Repeating events move their start to the current year or month,
+								// on the month's last day when it is shorter than the event's day
+								// (the 31st in a short month, the 29th of February).
 								if(timeRepeat == 4) { // annually
-									startDate = new DateTime(now.Year, eventMonth, eventDay, eventHour, eventMinutes, eventSeconds);
+									startDate = new DateTime(now.Year, eventMonth, Math.Min(eventDay, DateTime.DaysInMonth(now.Year, eventMonth)), eventHour, eventMinutes, eventSeconds);
 								}else if(timeRepeat == 3) { // monthly
-									startDate = new DateTime(now.Year, now.Month, eventDay, eventHour, eventMinutes, eventSeconds);
+									startDate = new DateTime(now.Year, now.Month, Math.Min(eventDay, DateTime.DaysInMonth(now.Year, now.Month)), eventHour, eventMinutes, eventSeconds);
 								}else if(timeRepeat == 2) { // weekly
-									int day = now.Day;
-									// Moves back by whole weeks from today toward the original day
-									// of the month.
-									while(day - eventDay >= 7) {
-										day -= 7;
-									}
-									startDate = new DateTime(now.Year, now.Month, day, eventHour, eventMinutes, eventSeconds);
+									// Moves on by whole weeks to the last start not after now.
+									startDate = startDate.AddDays(Math.Max(0, Math.Floor((now - startDate).TotalDays / 7)) * 7);
 								}
 								
 								

@@ -47,17 +47,15 @@ public static partial class GameServer
 	}
 
 	// The start of the event's current round, as RamadanManager moves it: a yearly event to this
-	// year, a monthly one to this month, a weekly one by whole weeks back from today.
+	// year, a monthly one to this month (each on the month's last day when it is shorter), a weekly
+	// one by whole weeks on to the last start not after now.
 	static DateTime Start(ScheduledEvent e, DateTime now)
 	{
 		DateTime s = DateTimeOffset.FromUnixTimeMilliseconds(e.start).UtcDateTime;
-		int day = now.Day;
-		while (day - s.Day >= 7)
-			day -= 7;
 		if (e.repeat == 4)
-			return new DateTime(now.Year, s.Month, s.Day, s.Hour, s.Minute, s.Second);
+			return new DateTime(now.Year, s.Month, Math.Min(s.Day, DateTime.DaysInMonth(now.Year, s.Month)), s.Hour, s.Minute, s.Second);
 		if (e.repeat == 3)
-			return new DateTime(now.Year, now.Month, s.Day, s.Hour, s.Minute, s.Second);
-		return e.repeat == 2 ? new DateTime(now.Year, now.Month, day, s.Hour, s.Minute, s.Second) : s;
+			return new DateTime(now.Year, now.Month, Math.Min(s.Day, DateTime.DaysInMonth(now.Year, now.Month)), s.Hour, s.Minute, s.Second);
+		return e.repeat == 2 ? s.AddDays(Math.Max(0, Math.Floor((now - s).TotalDays / 7)) * 7) : s;
 	}
 }

@@ -293,6 +293,36 @@ public class ProfileTests : GameTest
 		Assert.Null(InitializeMultiplayerTimeTrialMode.instance.PlayerCar);
 	}
 
+	// A12.4: a row's button follows its player: hidden once the player's room is not listed, shown
+	// again when the player plays in a listed race after the board was hidden and shown.
+	[Fact]
+	public void ABoardRowsButtonFollowsItsPlayersRoom()
+	{
+		Rival("2000", "Rival", "MYXP", "900");
+		var properties = LobbyTests.RaceRoom("Rival");
+		properties["gameIsPlaying"] = true;
+		PhotonCloud.AddPlayer(PhotonCloud.CreateRoom("race", 6, properties), "Rival");
+		Host.Boot();
+		EngineLoop.Run(0.5f);
+		var rival = new ChatTests.OtherPlayer("2000", "Rival").client;
+		rival.SetOnlineStatus(ExitGames.Client.Photon.Chat.ChatUserStatus.Playing, "race");
+		Click("Leaderboard");
+		EngineLoop.Run(5f);
+		GameObject button = Find("DriftKingBoard/Pages/Overall/player_0").GetComponent<LeaderBoardItemIcon>().joinWatchButton.gameObject;
+		Assert.True(button.activeSelf);
+
+		rival.SetOnlineStatus(ExitGames.Client.Photon.Chat.ChatUserStatus.Playing, "elsewhere");
+		EngineLoop.Run(3f);
+		Assert.False(button.activeSelf);
+
+		GameObject board = GameObject.Find("DriftKingBoard");
+		board.SetActive(false);
+		board.SetActive(true);
+		rival.SetOnlineStatus(ExitGames.Client.Photon.Chat.ChatUserStatus.Playing, "race");
+		EngineLoop.Run(3f);
+		Assert.True(button.activeSelf);
+	}
+
 	// A7.3
 	[Fact]
 	public void ConeBoardRanksThePlayersConesPerDifficulty()
@@ -438,6 +468,40 @@ public class ProfileTests : GameTest
 		Assert.Equal(0, PlayerPrefs.GetInt("Ramadan", -1));
 		Assert.False(GameObject.Find("_Inst_GarageScene").transform.Find("RamadanLights").gameObject.activeSelf);
 		Assert.False(GameObject.Find("_Inst_GarageScene").transform.Find("NationalDayFlags").gameObject.activeSelf);
+	}
+
+	// A7.6: a weekly event runs on its own weekday; an annual one on a day this year lacks (29
+	// February) runs on the month's last day and leaves the other events listed.
+	[Fact]
+	public void RepeatingEventsRunOnTheirOwnDays()
+	{
+		GameServer.ScheduleEvent("Halloween", true, DateTime.UtcNow.Date.AddDays(-3), TimeSpan.FromDays(1), 2);
+		GameServer.ScheduleEvent("LeapDay", true, new DateTime(2024, 2, 29), TimeSpan.FromDays(1), 4);
+		GameServer.ScheduleEvent("NationalDay", true, DateTime.UtcNow.AddDays(-1), TimeSpan.FromDays(3));
+		Host.Boot();
+		EngineLoop.Run(0.5f);
+		Assert.False(RamadanManager.HasEvent("Halloween"));
+		Assert.True(RamadanManager.HasEvent("NationalDay"));
+	}
+
+	// A7.6: a decoration that hid itself before the schedule came shows once its event runs.
+	[Fact]
+	public void ADecorationHiddenBeforeTheScheduleShowsWhenItsEventRuns()
+	{
+		GameServer.ScheduleEvent("NationalDay", true, DateTime.UtcNow.AddDays(-1), TimeSpan.FromDays(3));
+		GameObject flags = new GameObject("Flags");
+		flags.SetActive(false);
+		RamadanEnabled decoration = flags.AddComponent<RamadanEnabled>();
+		decoration.Enable = true;
+		decoration.OnEvent = "NationalDay";
+		decoration.ApplyTo.Add(Prefabs.Child(flags, "Pole").transform);
+		UnityEngine.Object.DontDestroyOnLoad(flags);
+		flags.SetActive(true);
+		Assert.False(flags.activeSelf);
+
+		Host.Boot();
+		EngineLoop.Run(0.5f);
+		Assert.True(flags.activeSelf);
 	}
 
 	// A7.7
