@@ -153,8 +153,8 @@ public class JoinWatchButton : MonoBehaviour
     void OnClick()
     {
 
-        // A drag of more than 5 units counts as a scroll, not a join.
-        if (dragDelta > 5)
+        // A drag of more than 5 units, up or down, counts as a scroll, not a join.
+        if (Mathf.Abs(dragDelta) > 5)
             return;
         if (room == null && webRoom == null)
         {

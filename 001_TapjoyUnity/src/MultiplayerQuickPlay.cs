@@ -418,7 +418,7 @@ public class MultiplayerQuickPlay : MonoBehaviour {
 		if(connectionTryCount >= NetworkLobby.FindMatchRangRetryCount)
 		{
 			GuiManager.ClearGui();
-			StartCoroutine(CreateRoom());
+			StartCoroutine("CreateRoom");
 		}
 		else
 		{
@@ -441,6 +441,7 @@ public class MultiplayerQuickPlay : MonoBehaviour {
 	{
 		Debug.LogError("stopQuickPlay");
 		StopCoroutine("QuickPlay");
+		StopCoroutine("CreateRoom");
 		ProgressLoadingMultiLevel.DoDestroy();
 	}
 	

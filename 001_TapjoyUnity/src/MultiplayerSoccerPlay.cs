@@ -427,7 +427,7 @@ public class MultiplayerSoccerPlay : MonoBehaviour {
 		if(connectionTryCount >= NetworkLobby.FindMatchRangRetryCount)
 		{
 			GuiManager.ClearGui();
-			StartCoroutine(CreateRoom());
+			StartCoroutine("CreateRoom");
 		}
 		else
 		{
@@ -450,6 +450,7 @@ public class MultiplayerSoccerPlay : MonoBehaviour {
 	{
 		Debug.LogError("stopQuickPlay");
 		StopCoroutine("QuickPlay");
+		StopCoroutine("CreateRoom");
 		ProgressLoadingMultiLevel.DoDestroy();
 	}
 	

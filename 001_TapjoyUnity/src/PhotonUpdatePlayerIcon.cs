@@ -79,6 +79,10 @@ public class PhotonUpdatePlayerIcon : MonoBehaviour
                     readyLabel.gameObject.SetActive(true);
                 }
             }
+            else if (background.File != null && background.File.EndsWith("_d"))
+            {
+                background.File = background.File.Substring(0, background.File.Length - 2);
+            }
             // While disconnected, this adds a 0.2 s pause before the ping step.
             if (!PhotonNetwork.connected)
             {

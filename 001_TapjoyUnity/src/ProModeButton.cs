@@ -55,13 +55,13 @@ public class ProModeButton : MonoBehaviour
             {
                 this.icon.gameObject.SetActive(false);
                 this.icon_d.gameObject.SetActive(false);
-                this.label.gameObject.SetActive(false);
+                if (this.label) this.label.gameObject.SetActive(false);
             }
             else
             {
                 this.icon.gameObject.SetActive(NetworkLobby.isPro);
                 this.icon_d.gameObject.SetActive(!NetworkLobby.isPro);
-                this.label.gameObject.SetActive(true);
+                if (this.label) this.label.gameObject.SetActive(true);
             }
         }
     }
@@ -72,13 +72,13 @@ public class ProModeButton : MonoBehaviour
         {
             this.icon.gameObject.SetActive(false);
             this.icon_d.gameObject.SetActive(false);
-            this.label.gameObject.SetActive(false);
+            if (this.label) this.label.gameObject.SetActive(false);
         }
         else
         {
             this.icon.gameObject.SetActive(NetworkLobby.isPro);
             this.icon_d.gameObject.SetActive(!NetworkLobby.isPro);
-            this.label.gameObject.SetActive(true);
+            if (this.label) this.label.gameObject.SetActive(true);
         }
     }
 }

@@ -6,8 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// Each Join call makes its own GameObject with this component. It keeps the room state across the
-/// password prompt and the token callback, and it destroys itself in TakeTheToken or
-/// OnPasswordCancel.
+/// password prompt and the token callback, and it destroys itself in TakeTheToken,
+/// OnPasswordCancel or when a check refuses the room.
 /// </summary>
 public class RoomJoiner : MonoBehaviour
 {
@@ -150,17 +150,20 @@ public class RoomJoiner : MonoBehaviour
         if (version < NetworkLobby.version)
         {
             GuiManager.ShowGameIsOldVersion();
+            Destroy(this.gameObject);
             return;
         }
         else if (version > NetworkLobby.version) // DO NOT JOIN GREATER VERSION
         {
             GuiManager.ShowUpdateToJoin();
+            Destroy(this.gameObject);
             return;
         }
         //  check full
         if (this.room.playerCount >= this.room.maxPlayers)
         {
             GuiManager.ShowRoomIsFull();
+            Destroy(this.gameObject);
             return;
         }
 
@@ -174,6 +177,7 @@ public class RoomJoiner : MonoBehaviour
         if (blocked)
         {
            GuiManager.ShowLessThanTwoMinutesLeft();
+            Destroy(this.gameObject);
             return;
         }
 
@@ -195,17 +199,20 @@ public class RoomJoiner : MonoBehaviour
         if (version < NetworkLobby.version)
         {
             GuiManager.ShowGameIsOldVersion();
+            Destroy(this.gameObject);
             return;
         }
         else if (version > NetworkLobby.version) // DO NOT JOIN GREATER VERSION
         {
             GuiManager.ShowUpdateToJoin();
+            Destroy(this.gameObject);
             return;
         }
         //  check full
         if (this.webRoom.ActorNr >= this.webRoom.CreateOptions.MaxPlayers)
         {
             GuiManager.ShowRoomIsFull();
+            Destroy(this.gameObject);
             return;
         }
 
@@ -218,6 +225,7 @@ public class RoomJoiner : MonoBehaviour
         if (blocked)
         {
             GuiManager.ShowLessThanTwoMinutesLeft();
+            Destroy(this.gameObject);
             return;
         }
 

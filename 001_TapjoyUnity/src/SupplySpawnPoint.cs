@@ -28,15 +28,15 @@ public class SupplySpawnPoint : MonoBehaviour
         created = PhotonNetwork.Instantiate( prefab, transform.position, transform.rotation, 0 );
         if (destroyAfter != -1)
         {
-            // Only the latest object is tracked; if Spawn runs again before the delay ends, the
-            // earlier timer destroys the newer object.
+            // Each timer destroys the object spawned with it, even if Spawn runs again meanwhile.
             StartCoroutine(dodestroy(destroyAfter));
         }
     }
 
     IEnumerator dodestroy(int delay)
     {
+        GameObject spawned = created;
         yield return new WaitForSeconds(delay);
-        PhotonNetwork.Destroy(created);
+        PhotonNetwork.Destroy(spawned);
     }
 }

@@ -220,6 +220,7 @@ public class WatcherGui : MonoBehaviour
 				Debug.LogError ("Can not find target in list");
 			}
 		}
+		targetHelmet = utiles.findChildByName<Transform> (Target, "HelmetLookat", false);
 		
 		if (TargetCar != null) {
 			
@@ -668,9 +669,11 @@ public class WatcherGui : MonoBehaviour
 		if (gestureEnable) {
 		
 			// Halving each frame lets gesture input fade out: a value of 1 drops to about 0.03
-			// after five frames.
+			// after five frames. While auto-rotate is on, rotateVector.x holds the orbit's speed.
 			moveVector *= 0.5f;
-			rotateVector *= 0.5f;
+			rotateVector.y *= 0.5f;
+			if (!autoRotateCamera)
+				rotateVector.x *= 0.5f;
 			_zoomOut *= 0.5f;
 			_zoomIn *= 0.5f;
 			zoomTime *= 0.5f;

@@ -470,6 +470,36 @@ public class LobbyTests : GameTest
 		Assert.Equal(1, waiting.playerCount);
 	}
 
+	// A quick match (a soccer one after its arena is bought) asks for its own room and the request
+	// fails: the match gives it up, and a room joined later from the list opens its waiting room,
+	// not the match's track.
+	[Theory]
+	[InlineData("QuickPlay", "OnPhotonCreateRoomFailed")]
+	[InlineData("SoccerPlay", "OnConnectionFail")]
+	public void QuickPlayRules_AQuickMatchWhoseRoomFailsGivesItUp(string button, string failure)
+	{
+		PhotonCloud.CreateRoom("race", 6, RaceRoom("Sami"), "Sami");
+		GoogleIAB.SetPaidForTest(InAppProducts.SoccerArenaInApp);
+		Host.Boot();
+		EngineLoop.Run(0.5f);
+		Click(button);
+		if (button == "SoccerPlay")
+			Click("Messages/YouDontHaveSoccerArena/Buy");
+		for (float t = 0; t < 20f && NetworkLobby.Instance.state != "CreateRoom"; t += EngineLoop.FrameSeconds)
+			EngineLoop.Frame();
+		// The connection is lost with the request, and the button is told.
+		PhotonNetwork.Disconnect();
+		Find(button).SendMessage(failure);
+		EngineLoop.Run(0.5f);
+
+		Click("Multiplayer");
+		EngineLoop.Run(5f);
+		Click(Row("Sami") + "/Join");
+		EngineLoop.Run(3f);
+		Assert.Equal("race", PhotonNetwork.room.name);
+		Assert.Equal(NetworkChecker.sceneToLoad, Application.loadedLevelName);
+	}
+
 	[Fact]
 	public void SoccerRules_TheArenaBoughtFromItsNoticeGoesOnToASoccerRoomOnly()
 	{

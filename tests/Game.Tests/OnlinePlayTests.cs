@@ -103,6 +103,8 @@ public class OnlinePlayTests : GameTest
 		PlayerPrefsWrapper.SetString("player_number_plate", "777");
 		PhotonNetwork.playerName = "Ann";
 		var mode = Online(Levels.FreeRoamLevel, "Free");
+		// The client that holds the copy has saved a country of its own.
+		PlayerPrefsWrapper.SetString("car_CountryCode", "sa");
 		var copy = CopyFor(mode.PlayerCar, "Bob");
 
 		Assert.Equal("Ann", copy.name);
@@ -254,14 +256,18 @@ public class OnlinePlayTests : GameTest
 		var gui = Object.FindObjectOfType<WatcherGui>();
 		Assert.Same(mode.nextCone, gui.Target);
 		Assert.Equal(string.Empty, gui.TargetLabel.text);
+		var helmet = Prefabs.Child(GameObject.Find("Bob"), "HelmetLookat").transform;
+		helmet.localPosition = new Vector3(0f, 1.5f, 0f);
 
 		Assert.True(Host.Execute("click WatcherGui(Clone)/Next"));
 		Assert.Equal("Bob", gui.TargetLabel.text);
-		// The camera rig is turned towards the car watched.
+		// The camera rig is turned towards the car watched, its guide faces the driver's helmet.
 		EngineLoop.Run(0.2f);
 		var rig = RelayGUIInput.instance.mainCamera.transform.parent.parent;
 		Vector3 towards = Vector3.Cross(rig.forward, (gui.Target.transform.position - rig.position).normalized);
 		Assert.True(Vector3.Dot(rig.rigidbody.angularVelocity, towards) > 0.5f);
+		var guide = GameObject.Find("SelfieStickObject").transform;
+		Assert.True(Vector3.Distance(guide.forward, (helmet.position - guide.position).normalized) < 0.01f);
 		Assert.True(gui.LikeButton.activeSelf);
 		// Bob's game publishes his id and bundle; the like is recorded for him.
 		string bob = (string)gui.TargetCar.owner.customProperties["ID"];

@@ -284,6 +284,13 @@ public class ProfileTests : GameTest
 		Assert.True(button.gameObject.activeInHierarchy);
 		Assert.True(button.watchLabel.gameObject.activeSelf);
 		Assert.False(button.joinLabel.gameObject.activeSelf);
+		// A drag down the board released over the button is a scroll: nothing is joined.
+		button.SendMessage("OnPress", true);
+		button.SendMessage("OnDrag", new Vector2(0f, -30f));
+		button.SendMessage("OnPress", false);
+		button.SendMessage("OnClick");
+		EngineLoop.Run(8f);
+		Assert.False(PhotonNetwork.inRoom);
 		Click(row + "/JoinWatch");
 		EngineLoop.Run(8f);
 		Assert.Equal(Levels.FreeRoamLevel, Application.loadedLevelName);
