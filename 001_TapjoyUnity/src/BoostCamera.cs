@@ -177,7 +177,7 @@ public class BoostCamera : MonoBehaviour
                 }
                 else
                 {
-                 _theCamera.fieldOfView = originalCamFieldValue;
+                 _theCamera.fieldOfView = camFOV;
                 }
 				
 				if(shouldCamShake && thisAnimator.enabled == false)

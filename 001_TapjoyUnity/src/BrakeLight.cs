@@ -24,15 +24,15 @@ public class BrakeLight : MonoBehaviour
             return;
 
         if (this.car.brakeInput > 0 || this.car.handbrakeInput > 0) {
-            // Renderer.materials returns a copy, so the array has to be assigned back for the
-            // change to show.
-            var mtrs = carBody.renderer.materials;
+            // Renderer.sharedMaterials returns a copy, so the array has to be assigned back for the
+            // change to show; the shared ones are swapped so no material is instanced each frame.
+            var mtrs = carBody.renderer.sharedMaterials;
             mtrs[brakeMaterialIndex] = brakeMaterials[1];
-            carBody.renderer.materials = mtrs;
+            carBody.renderer.sharedMaterials = mtrs;
         } else {
-            var mtrs = this.carBody.renderer.materials;
+            var mtrs = this.carBody.renderer.sharedMaterials;
             mtrs[brakeMaterialIndex] = brakeMaterials[0];
-            this.carBody.renderer.materials = mtrs;
+            this.carBody.renderer.sharedMaterials = mtrs;
         }
     }
 }

@@ -144,7 +144,8 @@ public class CarAntiRollBar2 : MonoBehaviour {
 		}
 		else {
 			// set temp2 to the origional centerOffmass location so we dont get wierd random off-center placement
-			temp2 = orginalCenterPos;
+			// unless the roll above has already shifted it this frame
+			if (!apply) temp2 = orginalCenterPos;
 			
 	
 			// calculate a value from 1 to 0 with 0 being at threshold

@@ -106,6 +106,7 @@ public class DetectDonut : MonoBehaviour {
 				Debug.Log("Donut one time call");
 				totalRotation++;
 				tempRotation = 0f;
+				currentRotation = 0;
 				
 				// notify the player
 				main.SendMessage("didDonut",SendMessageOptions.DontRequireReceiver);

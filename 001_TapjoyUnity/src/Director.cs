@@ -133,7 +133,7 @@ public class Director : MonoBehaviour
 	void OnDestroy()
 	{
 		
-		Close();
+		if(IsVisible) Close();
 		Settings.DirectorTimeScale = 1f;
 		snapShotMode = false;
 		UnregisterInput();
@@ -1390,7 +1390,7 @@ public class Director : MonoBehaviour
            
 			// Compares the gap between the two fingers with the gap from the last frame. When the
 			// fingers move closer, the zoom direction flips to zoom out.
-			var currentDrag = second.PreviousPosition - finger.PreviousPosition;
+			var currentDrag = second.Position - finger.Position;
 			if(currentDrag.magnitude<twoFingerDrag.magnitude)
 			{
 				moveVector.z = -moveVector.z;

@@ -23,6 +23,7 @@ public class DriftBehaviour : MonoBehaviour
 	
 	float orginalFrontGrip;
 	float orginalSideGrip;
+	float orginalAngularDrag;
 	
 	Vector3 skidForcePosition = Vector3.zero;
 	Vector3 skidForceVector = Vector3.zero;
@@ -73,6 +74,7 @@ public class DriftBehaviour : MonoBehaviour
 		// elsewhere during a drift would be overwritten.
 		orginalFrontGrip = control.ForwardWheelFriction.grip;
 		orginalSideGrip = control.SidewaysWheelFriction.grip;	
+		orginalAngularDrag = rigidbody.angularDrag;
 		
 		settings.tc = true;
 		control.carType = CarType.RWD;
@@ -103,6 +105,7 @@ public class DriftBehaviour : MonoBehaviour
 		}
 		
 		control.SidewaysWheelFriction.grip = orginalSideGrip;
+		rigidbody.angularDrag = orginalAngularDrag;
 	}
 	
 	void loseTraction()

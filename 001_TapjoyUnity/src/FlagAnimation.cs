@@ -77,8 +77,8 @@ public class FlagAnimation : MonoBehaviour {
         // Speed in units per second divided by 10: moving 0.5 units in 0.05 s gives 1.0, full wave
         // and no idle.
         float ang = (transform.position - oldPos).magnitude / deltaTime/10.0f;
-        // The upper limit of 100 lets the weights pass 1, which sends the idle weight negative.
-        ang = Mathf.Clamp(ang, 0.0f, 100.0f);
+        // Capped at 1, full wave, so the idle weight never goes negative.
+        ang = Mathf.Clamp(ang, 0.0f, 1.0f);
         if ((bool)flagAnimation_wave)
         {
             flagAnimation_wave.weight = ang;

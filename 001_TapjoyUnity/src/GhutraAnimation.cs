@@ -66,10 +66,9 @@ public class GhutraAnimation : MonoBehaviour {
         if (Time.deltaTime < 0.001f)
             return;
 
-        // Same speed scale as FlagAnimation, but the 0–10 clamp means any value above 1 makes the
-        // idle weight negative.
+        // Same speed scale as FlagAnimation, capped at 1 so the idle weight never goes negative.
         animSpeed = (transform.position - oldPos).magnitude / Time.deltaTime/10f;
-        animSpeed = Mathf.Clamp(animSpeed, 0, 10);
+        animSpeed = Mathf.Clamp(animSpeed, 0, 1);
 
         if ((bool)wave)
         {

@@ -535,6 +535,7 @@ public class InitializeFreeMode : MonoBehaviour
 			col.r = PlayerPrefsWrapper.GetFloat("NeonColor_r", 1);
 			col.g = PlayerPrefsWrapper.GetFloat("NeonColor_g", 1);
 			col.b = PlayerPrefsWrapper.GetFloat("NeonColor_b", 1);
+			neon.light.color = col;
 		}
 	}
 	

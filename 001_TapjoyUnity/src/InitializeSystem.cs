@@ -278,10 +278,6 @@ public class InitializeSystem : MonoBehaviour {
 	
 	public void showFinalScore(Vector2 score, GameObject completedPath)
 	{
-		// startPathTime is zeroed first, so the off-path test below is always false here and the
-		// final score label is always filled.
-		pfPathScript.startPathTime = 0f;
-		
 		currentScoreLabel.text = string.Empty;
 		currentTimeLabel.text = string.Empty;
 		
@@ -318,6 +314,8 @@ public class InitializeSystem : MonoBehaviour {
 			if(prevScore < finalScore)
 				PlayerPrefsWrapper.SetFloat(pathKey2, finalScore);
 		}
+		// Zeroed after the off-path test above, which reads it.
+		pfPathScript.startPathTime = 0f;
 		
 		setCamToPath(finalScore);
 	}

@@ -62,9 +62,7 @@ public class PlayMakerProxy : MonoBehaviour {
         StopAllCoroutines();
         StartCoroutine(Initialize());
 
-        // gm is used here without the null check made above, so a scene without a GUIManager stops
-        // Start at this line.
-        gm.ChangeTargetButton.gameObject.SetActive(false);
+        if(gm) gm.ChangeTargetButton.gameObject.SetActive(false);
 
         // A "RoomType" of "Free" marks a hangout room; ShowGo uses that flag to show the
         // change-target button.
@@ -177,7 +175,7 @@ public class PlayMakerProxy : MonoBehaviour {
         if(lookAtTheTarget)
 		{
 			lookAtTheTarget.enabled = false;
-			lookAtTheTarget.transform.localRotation = new Quaternion(0,0,0,0);
+			lookAtTheTarget.transform.localRotation = Quaternion.identity;
 		}
 
 
@@ -189,7 +187,7 @@ public class PlayMakerProxy : MonoBehaviour {
         object isPro;
         // Pro mode is read from the room's "proMode" property and applies only when it is exactly
         // the boolean true.
-        if( PhotonNetwork.connected && PhotonNetwork.room.customProperties.TryGetValue("proMode", out isPro)  && isPro.Equals(true))
+        if( PhotonNetwork.connected && PhotonNetwork.room != null && PhotonNetwork.room.customProperties.TryGetValue("proMode", out isPro)  && isPro.Equals(true))
         {
             CameraControl camControl = MainCamera.GetComponent<CameraControl>();
             camControl.Target = storePlayerCar.transform;
@@ -242,7 +240,7 @@ public class PlayMakerProxy : MonoBehaviour {
         // back. The drone button also needs a "HoverCem" object in the scene.
         if (!isMulti)
         {
-            gm.showGUI(true);
+            if(gm) gm.showGUI(true);
 
             var rlInput = (RelayGUIInput)FindObjectOfType(typeof(RelayGUIInput));
             if (rlInput.slowmoButton != null) rlInput.slowmoButton.gameObject.SetActive(true);
@@ -260,7 +258,7 @@ public class PlayMakerProxy : MonoBehaviour {
             // Tyre bursts are on unless the scene sets the "NoTyreBurst" parameter, and the car
             // health widget is shown only when they are on.
             CarVisuals.tyreBurstable = SceneParameters.ParamExist("NoTyreBurst") == false;
-            if (CarVisuals.tyreBurstable)
+            if (CarVisuals.tyreBurstable && gm)
             {
                 GameObject  carHealthMobile = System.Array.Find(gm.restoreObjects, (x) => x.name == "CarHealthMobile");
 
@@ -395,7 +393,7 @@ public class PlayMakerProxy : MonoBehaviour {
         yield return new WaitForSeconds(1f);
         StopAllCoroutines();
 
-        if (isHangout)
+        if (isHangout && gm)
 		{
 			gm.ChangeTargetButton.gameObject.SetActive(true);
 		}

@@ -265,7 +265,7 @@ public class RacingSystem : MonoBehaviour {
 		Rect messageTextLabelRect = new Rect(Screen.width * 0.1f, 0, Screen.width * 0.8f, Screen.height * 0.3f);
 
 		if(!raceStarted){
-			int time = (int)elapsed;
+			int time = 3 - (int)elapsed;
 			GUI.Label(messageTextLabelRect, "Be ready " + time, MessageStyle);
 		}else{
             #region Debug

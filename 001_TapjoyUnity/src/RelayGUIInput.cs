@@ -1482,9 +1482,8 @@ public class RelayGUIInput : MonoBehaviour
         {
             if (currentCarControl != null)
             {
-                // With no horn key held, the Moga right button acts as the horn; this needs rMoga
-                // set.
-                currentCarControl.honkHorn = rMoga.pressedRight;
+                // With no horn key held, the Moga right button, if there is one, acts as the horn.
+                currentCarControl.honkHorn = rMoga != null && rMoga.pressedRight;
             }
         }
     }
@@ -1577,8 +1576,8 @@ public class RelayGUIInput : MonoBehaviour
 		// Filter factor 0.1 has no effect, as the filter returns its input.
 		filteredVector = lowPassFilter(nguiStick.position, 0.1f);
 		
-		// Above the threshold throttle follows stick y; below it, |y| becomes reverse. Exactly at
-		// the threshold, all input is released.
+		// Above the threshold throttle follows stick y; below it, a backward y becomes reverse.
+		// Exactly at the threshold, all input is released.
 		if (filteredVector.y > accToRevFactor) {
 			doReverse(false);
 			doAccelerate(filteredVector.y);
@@ -1594,7 +1593,7 @@ public class RelayGUIInput : MonoBehaviour
 			}
 		} else if (filteredVector.y < accToRevFactor) {
 			doAccelerate(false);
-			doReverse(Mathf.Abs(filteredVector.y));
+			doReverse(Mathf.Max(0f, -filteredVector.y));
 			if (filteredVector.x > 0) {
 				doTurn(filteredVector.x * revToTurnFactor);
 			} else if (filteredVector.x < 0) {

@@ -78,6 +78,17 @@ public class DrivingTests : GameTest
 	}
 
 	[Fact]
+	public void KeyboardDrivesInALevelWithoutThePadRelay()
+	{
+		var main = Drive();
+		Object.DestroyImmediate(main.GetComponent<RelayMoga>());
+		main.GetComponent<RelayGUIInput>().rMoga = null;
+		Hold(KeyCode.UpArrow, 0.5f);
+		Input.Release(KeyCode.UpArrow);
+		Assert.True(PlayerCar(main).motorInput > 0.4f);
+	}
+
+	[Fact]
 	public void JoystickSteersAndDrivesForwardOrBack()
 	{
 		var main = Drive("Joystick");
@@ -89,6 +100,13 @@ public class DrivingTests : GameTest
 		Assert.Equal(1, car.gearInput);
 		Assert.Equal(1f, car.motorInput);
 		Assert.Equal(0.447f, car.steerInput, 3);
+
+		// Slightly forward, below the forward threshold: no reverse.
+		stick.SendMessage("OnPress", false);
+		stick.SendMessage("OnDrag", new Vector2(0f, 15f));
+		EngineLoop.Frame();
+		Assert.Equal(1, car.gearInput);
+		Assert.Equal(0f, car.motorInput);
 
 		stick.SendMessage("OnPress", false);
 		stick.SendMessage("OnDrag", new Vector2(0f, -60f));
@@ -542,6 +560,14 @@ public class DrivingTests : GameTest
 		EngineLoop.Frame();
 		Assert.Equal(0f, wave.weight);
 		Assert.Equal(1f, flag.animation["idle"].weight);
+
+		// Faster than full wave: the weights stay within 0 and 1.
+		car.transform.position += Vector3.forward * 2f;
+		EngineLoop.Frame();
+		Assert.Equal(1f, wave.weight);
+		Assert.Equal(0f, flag.animation["idle"].weight);
+		Assert.Equal(1f, ghutra.anim["Animated01"].weight);
+		Assert.Equal(0f, ghutra.anim["GhuthraIdle"].weight);
 	}
 
 	// ---- A5.5 drift, donut, wheelie ----

@@ -315,6 +315,18 @@ public class PlayModeTests : GameTest
 		Assert.True(main.GetComponent<RelayGUIInput>().enableControls);
 	}
 
+	// In a level without the GUI manager, the intro still finds that the room is a hangout.
+	[Fact]
+	public void IntroWithoutTheGuiManagerStillFindsTheHangoutRoom()
+	{
+		Host.Boot();
+		Assert.True(Host.Execute("online " + Levels.FreeRoamLevel + " Free"));
+		Object.DestroyImmediate(Object.FindObjectOfType<GUIManager>());
+		var intro = new GameObject("Intro").AddComponent<PlayMakerProxy>();
+		EngineLoop.Frame();
+		Assert.True(intro.isHangout);
+	}
+
 	// A6.5
 	[Fact]
 	public void DirectorPausesStepsSlowsFollowsAndZooms()
