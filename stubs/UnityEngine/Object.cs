@@ -389,7 +389,7 @@ namespace UnityEngine
 		{
 			if (destroyed) return;
 			bool was = activeInHierarchy;
-			foreach (Transform child in transform.children.ToArray()) child.gameObject.DestroyNow();
+			// As in Unity, the object's own scripts go first, while its children still stand.
 			foreach (var c in components.ToArray())
 			{
 				var mb = c as MonoBehaviour;
@@ -398,6 +398,7 @@ namespace UnityEngine
 				EngineLoop.StopCoroutines(mb, null);
 				c.destroyed = true;
 			}
+			foreach (Transform child in transform.children.ToArray()) child.gameObject.DestroyNow();
 			if (transform.parent != null) transform.parent.children.Remove(transform);
 			destroyed = true;
 			sceneObjects.Remove(this);

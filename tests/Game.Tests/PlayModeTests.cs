@@ -373,6 +373,15 @@ public class PlayModeTests : GameTest
 		Assert.Null(Director.instance);
 		Assert.False(Director.IsVisible);
 		Assert.Null(cameraRoot.GetComponent<Rigidbody>());
+
+		// Closed while paused, it plays on and gives the controls back.
+		Assert.True(Host.Execute("click UI Root/Director Button"));
+		Assert.True(Host.Execute("click Director/TimeX"));
+		Assert.True(Host.Execute("click Director/Step"));
+		Assert.True(Host.Execute("click UI Root/Director Button"));
+		Assert.Null(Director.instance);
+		Assert.Equal(1f, Settings.DirectorTimeScale);
+		Assert.Same(car.transform, GameObject.Find("SelfieStickObject").transform.parent);
 	}
 
 	[Fact]
