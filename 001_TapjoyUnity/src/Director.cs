@@ -941,10 +941,13 @@ public class Director : MonoBehaviour
 
 		// Gesture input only sets values for the current frame, so halving them every frame fades
 		// a swipe out smoothly. For example, a speed of 1 drops below 0.01 after seven frames.
+		// While auto-rotate is on, rotateVector.x holds the orbit's speed.
 		if(gestureEnable)
 		{
 			moveVector*=0.5f;
-			rotateVector*=0.5f;
+			rotateVector.y*=0.5f;
+			if(!autoRotateCamera)
+				rotateVector.x*=0.5f;
 			_zoomOut*=0.5f;
 			_zoomIn*=0.5f;
 			zoomTime*=0.5f;
