@@ -219,6 +219,10 @@ public class InboxTests : GameTest
 		Assert.Equal("Drifters", Text("GlobalChat/Groups/1000_Drifters/label"));
 		Assert.Contains(Me, GroupsManager.Instance.MyGroups["1000_Drifters"].Members);
 		Assert.True(ChatManager.Instance.chatClient.PublicChannels.ContainsKey("1000_Drifters"));
+		// Both are on disk at once, should the game be killed now.
+		string[] saved = System.IO.File.ReadAllLines(System.IO.Path.Combine(dataDir, "PlayerPrefs.txt"));
+		Assert.Contains(saved, line => line.StartsWith("MyFriends\t") && line.Contains("\"2000\""));
+		Assert.Contains(saved, line => line.StartsWith("MyGroups\t") && line.Contains("1000_Drifters"));
 
 		EngineLoop.Reset();
 		InboxUIHandler.isVisible = false;
@@ -230,27 +234,6 @@ public class InboxTests : GameTest
 		Assert.Equal(Me, GroupsManager.Instance.MyGroups["1000_Drifters"].Owner);
 		// The group chats in its channel again.
 		Assert.True(ChatManager.Instance.chatClient.PublicChannels.ContainsKey("1000_Drifters"));
-	}
-
-	[Fact]
-	public void AnAcceptedFriendAndANewGroupAreSavedAtOnce()
-	{
-		Boot(() =>
-		{
-			Rival("2000", "Rival");
-			GameServer.RequestFriend("2000", Me);
-		});
-		Click("InboxButton");
-		Click(RowOf("FriendsPage/Requests", "Rival") + "/Accept");
-		EngineLoop.Run(0.2f);
-		Click("GlobalChatTab");
-		Click("GlobalChat/NewGroup");
-		Assert.True(Host.Execute("type CreateGroup/Input Drifters"));
-		Click("CreateGroup/Create");
-		// The game is killed now: the next run reads only what is on disk.
-		string[] saved = System.IO.File.ReadAllLines(System.IO.Path.Combine(dataDir, "PlayerPrefs.txt"));
-		Assert.Contains(saved, line => line.StartsWith("MyFriends\t") && line.Contains("\"2000\""));
-		Assert.Contains(saved, line => line.StartsWith("MyGroups\t") && line.Contains("1000_Drifters"));
 	}
 
 	// A8.4
