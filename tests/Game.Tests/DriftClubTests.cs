@@ -126,12 +126,6 @@ public class DriftClubTests : GameTest
 		return dialog == null ? null : dialog.Find("Label").GetComponent<UILabel>().text;
 	}
 
-	// Whether the screen "Messages/name" (a dialog or a progress) is up.
-	static bool Up(string name)
-	{
-		return Object.FindObjectsOfType<Transform>().Any(t => t.name == "Messages/" + name);
-	}
-
 	[Fact]
 	public void JoinListShowsTheSearchByPointsAndJoinsAPrivateClubWithItsPin()
 	{
@@ -407,15 +401,15 @@ public class DriftClubTests : GameTest
 			Click("DriftClub/MyClub/List/Row1/Select");
 			Click("DriftClub/MyClub/Kick");
 			Click("Messages/KickPlayerFromClub/OK");
-			Assert.False(Up("KickingPlayer"));
+			Assert.False(LobbyTests.Dialog("KickingPlayer"));
 			Assert.False(MyClub.instance.stopRefresh);
 
 			Click("DriftClub/MyClub/Lock");
-			Assert.False(Up("ChangingClubState"));
+			Assert.False(LobbyTests.Dialog("ChangingClubState"));
 			Click("Messages/ToggleLockClubError/OK");
 
 			Click("DriftClub/MyClub/Leave");
-			Assert.False(Up("LeavingClub"));
+			Assert.False(LobbyTests.Dialog("LeavingClub"));
 			Assert.Equal("Crew", clubs.joinedClub.club_info.name);
 
 			ConfigFile.InAppVerificationServer = server;
@@ -423,7 +417,7 @@ public class DriftClubTests : GameTest
 			EngineLoop.Run(1.5f);
 			ConfigFile.InAppVerificationServer = unreachable;
 			Click("DriftClub/JoinClub/List/Row1/Join");
-			Assert.False(Up("JoiningClub"));
+			Assert.False(LobbyTests.Dialog("JoiningClub"));
 			Assert.Null(clubs.joinedClub);
 		}
 		finally

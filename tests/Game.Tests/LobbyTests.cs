@@ -49,8 +49,8 @@ public class LobbyTests : GameTest
 		return GameObject.Find(path) != null;
 	}
 
-	// Whether the dialog "Messages/name" is up.
-	static bool Dialog(string name)
+	// Whether the dialog (or progress) "Messages/name" is up.
+	internal static bool Dialog(string name)
 	{
 		return System.Array.Exists(Object.FindObjectsOfType<Transform>(), t => t.name == "Messages/" + name);
 	}
