@@ -13,8 +13,6 @@ public class ConfigFile
 	public static string InformationServer = SERVER_URL + "info/";
 	public static string InAppVerificationServer = SERVER_URL + "inapp/";
 	public static string REVIEW_SERVER_URL = SERVER_URL + "DubaiDriftReview/";
-	// Host and port (and any base path) without the scheme.
-	public static string REVIEW_DOMAIN = SERVER_URL.Substring(SERVER_URL.IndexOf("://") + 3).TrimEnd('/');
 
 	// Set once the player has signed in.
 	public static string UserId = string.Empty;
